@@ -1,0 +1,26 @@
+using UnityEngine;
+
+public class SpawnArea : MonoBehaviour {
+    public CapsuleCollider area;
+    public Waypoint nextWp;
+
+    /// <summary>
+    /// Used only when no capsule is assigned.
+    /// </summary>
+    private float radius = 0.1f;
+    
+    public Vector3 GetRandomPoint()
+    {
+        Vector2 ret;
+        if(area == null)
+        {
+            ret = UnityEngine.Random.insideUnitCircle * radius;
+        }
+        else
+        {
+            ret = UnityEngine.Random.insideUnitCircle * area.radius;
+        }
+        // Random point on a flat disc around this object, raised 1 unit on Y.
+        return new Vector3(ret.x, 1f, ret.y) + transform.position;
+    }
+}
