@@ -28,6 +28,8 @@ public class BreathController : MonoBehaviour
         WAITDROP,
         DROP,
         LOWHOLD,
+        CHECKEVENTS,
+        END = CHECKEVENTS,
         ROUTEMODE
     };
 

@@ -295,7 +295,7 @@ public class CalibrateController : BreathController
         stateUpdateDelegates[i] = null;
 
         // Low Hold Phase
-        i = (int)GameStates.LOW_HOLD;
+        i = (int)GameStates.LOWHOLD;
         stateStartDelegates[i] = OnLowHoldPhase;
         stateCheckEndDelegates[i] = CheckTimer;
         stateUpdateDelegates[i] = LowHoldEndAnim;

@@ -33,7 +33,7 @@ public class NewEndScreen : EndGameScreen
 		Application.LoadLevel(Application.loadedLevel);
 	}
 
-	public void DoEndGameScreen()
+	public override int DoEndGameScreen()
 	{
 		base.gameObject.SetActive(true);
 		// The sequence lasts 3 seconds. Cleanup and element setup happen once 1 second remains.
@@ -55,6 +55,7 @@ public class NewEndScreen : EndGameScreen
 		{
 			this.inLvlClaude.MoveOut(1f);
 		}
+		return currStarRating;
 	}
 
 	private void Start()

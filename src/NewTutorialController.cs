@@ -308,7 +308,7 @@ public class NewTutorialController : BreathController
 
 	protected void OnWaitDropStart()
 	{
-		breathIndicator.StartDrop();
+		breathIndicator.StartDrop(0f);
 		
 		if(promptHoldBreath != null)
 			promptHoldBreath.FadeOut(0.5f);

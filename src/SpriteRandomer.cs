@@ -18,7 +18,7 @@ public class SpriteRandomer : MonoBehaviour {
 			SpriteRenderer sr = srs[i];
 			// The int Range excludes its max, so any index from 0 to Length-1 can come up;
 			// renderers pick independently and may repeat.
-			sr.sprite = sprites[Random.Range(0, sprites.Length)];
+			sr.sprite = sprites[UnityEngine.Random.Range(0, sprites.Length)];
 			
 		}
 		

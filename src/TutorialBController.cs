@@ -263,7 +263,7 @@ public class TutorialBController : BreathController
 		stateUpdateDelegates[idx] = null;
 		
 		
-		idx = (int)GameStates.LOW_HOLD;
+		idx = (int)GameStates.LOWHOLD;
 		stateStartDelegates[idx] = OnLowHoldPhase;
 		stateCheckEndDelegates[idx] = CheckTimer;
 		stateUpdateDelegates[idx] = LowHoldEndAnim;

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// Plays the game as Unity's player would: loads a scene, runs frames of 1/30 s and hands over the
+/// input script's actions at their game times.
+/// </summary>
+public class Player {
+	public const float FrameTime = 1f / 30f;
+	readonly List<KeyValuePair<float, string>> actions = new List<KeyValuePair<float, string>>();
+	readonly List<Action> nextFrame = new List<Action>();
+
+	/// <summary>A new run: the engine is cleared, the scenes registered and prefs read again from PLAYERPREFS_FILE.</summary>
+	public Player(string input = null) {
+		Engine.Reset();
+		Engine.ReloadPrefs();
+		Engine.SceneLoaded = name => Engine.Output(string.Format("[{0,7:0.00}] Loaded scene {1}", Time.time, name));
+		Scenes.Register();
+		foreach (string part in (input ?? "").Split(';')) {
+			string a = part.Trim();
+			if (a.Length == 0) continue;
+			int sp = a.IndexOf(' ');
+			actions.Add(new KeyValuePair<float, string>(float.Parse(sp < 0 ? a : a.Substring(0, sp), CultureInfo.InvariantCulture), sp < 0 ? "" : a.Substring(sp + 1).Trim()));
+		}
+		actions.Sort((x, y) => x.Key.CompareTo(y.Key));
+	}
+
+	public void Start(string scene = null) { Engine.LoadNow(scene ?? Scenes.Names[0]); }
+
+	/// <summary>Runs frames until the game time has advanced by the given seconds.</summary>
+	public void Run(float seconds) {
+		float end = Time.time + seconds - FrameTime / 2;
+		while (Time.time < end) {
+			foreach (Action a in nextFrame.ToArray()) { nextFrame.Remove(a); a(); }
+			while (actions.Count > 0 && actions[0].Key <= Time.time + FrameTime / 2) {
+				string a = actions[0].Value;
+				actions.RemoveAt(0);
+				Do(a);
+			}
+			Engine.Step(FrameTime);
+		}
+	}
+
+	/// <summary>Saves the prefs, as Unity does when the app quits.</summary>
+	public void Quit() { PlayerPrefs.Save(); }
+
+	public void Do(string action) {
+		string[] w = action.Split(new[] { ' ' }, 2);
+		string rest = w.Length > 1 ? w[1] : "";
+		float[] xy = rest.Split(' ').Where(s => s.Length > 0).Select(s => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : 0f).ToArray();
+		switch (w[0]) {
+		case "press": Engine.Touch(true, xy[0], xy[1]); break;
+		case "move": Engine.Touch(true, xy[0], xy[1]); break;
+		case "release": Engine.Touch(false, 0, 0); break;
+		case "tap": Engine.Touch(true, xy[0], xy[1]); nextFrame.Add(() => Engine.Touch(false, 0, 0)); break;
+		case "key": Engine.Key((KeyCode)Enum.Parse(typeof(KeyCode), rest.Trim())); break;
+		case "call": Call(rest); break;
+		default: Debug.LogError("Unknown input action: " + action); break;
+		}
+	}
+
+	/// <summary>Calls a public method of the active component of that type, as a button or animation event wired in the scene would.</summary>
+	void Call(string rest) {
+		string[] w = rest.Split(new[] { ' ' }, 2);
+		int dot = w[0].LastIndexOf('.');
+		string typeName = w[0].Substring(0, dot), method = w[0].Substring(dot + 1);
+		Type type = typeof(StartSceneController).Assembly.GetType(typeName) ?? typeof(Engine).Assembly.GetType("UnityEngine." + typeName);
+		UnityEngine.Object target = type == null ? null : UnityEngine.Object.FindObjectOfType(type);
+		if (target == null) { Debug.LogError("call: no active " + typeName); return; }
+		MethodInfo m = type.GetMethods().First(mi => mi.Name == method && mi.GetParameters().Length == (w.Length > 1 ? 1 : 0));
+		object[] args = w.Length > 1 ? new[] { Convert.ChangeType(w[1], m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) } : null;
+		m.Invoke(target, args);
+	}
+
+	/// <summary>The texts the player sees and the stored prefs, for --dump.</summary>
+	public IEnumerable<string> Dump() {
+		yield return "-- PlayerPrefs";
+		foreach (KeyValuePair<string, object> p in Engine.Prefs().OrderBy(p => p.Key, StringComparer.Ordinal))
+			yield return string.Format(CultureInfo.InvariantCulture, "{0} = {1}", p.Key, p.Value);
+	}
+}
