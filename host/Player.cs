@@ -59,6 +59,9 @@ public class Player {
 		case "tap": Engine.Touch(true, xy[0], xy[1]); nextFrame.Add(() => Engine.Touch(false, 0, 0)); break;
 		case "key": Engine.Key((KeyCode)Enum.Parse(typeof(KeyCode), rest.Trim())); break;
 		case "call": Call(rest); break;
+		case "gui": Engine.Gui(rest); break;
+		case "type": Engine.Type(rest); break;
+		case "web": { string[] pa = rest.Split(new[] { ' ' }, 2); Engine.Web(pa[0], pa.Length > 1 ? pa[1] : ""); break; }
 		default: Debug.LogError("Unknown input action: " + action); break;
 		}
 	}
@@ -73,11 +76,14 @@ public class Player {
 		if (target == null) { Debug.LogError("call: no active " + typeName); return; }
 		MethodInfo m = type.GetMethods().First(mi => mi.Name == method && mi.GetParameters().Length == (w.Length > 1 ? 1 : 0));
 		object[] args = w.Length > 1 ? new[] { Convert.ChangeType(w[1], m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) } : null;
-		m.Invoke(target, args);
+		try { m.Invoke(target, args); } catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 	}
 
 	/// <summary>The texts the player sees and the stored prefs, for --dump.</summary>
 	public IEnumerable<string> Dump() {
+		yield return "-- Texts";
+		foreach (UnityEngine.UI.Text t in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>()) if (t.enabled) yield return t.name + ": " + t.text;
+		foreach (GUIText t in UnityEngine.Object.FindObjectsOfType<GUIText>()) if (t.enabled) yield return t.name + ": " + t.text;
 		yield return "-- PlayerPrefs";
 		foreach (KeyValuePair<string, object> p in Engine.Prefs().OrderBy(p => p.Key, StringComparer.Ordinal))
 			yield return string.Format(CultureInfo.InvariantCulture, "{0} = {1}", p.Key, p.Value);

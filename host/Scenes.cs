@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using TouchScript.Gestures;
 using UnityEngine;
 
 /// <summary>
@@ -23,7 +24,11 @@ public static partial class Scenes {
 
 	static void AddMessage() {}
 
-	static void Level_Infinite() {}
+	static void Level_Infinite() {
+		GameObject touch = Add<PlayerTouchController>("TouchController").gameObject;
+		touch.AddComponent<PressGesture>(); touch.AddComponent<PanGesture>(); touch.AddComponent<ReleaseGesture>(); touch.AddComponent<FlickGesture>();
+		Add<StarterArrow>("StarterArrow");
+	}
 
 	// ---- helpers ----
 

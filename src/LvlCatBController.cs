@@ -386,10 +386,9 @@ public class LvlCatBController : BreathController {
         // means the press ran past it.
         int perf = PerfectRingController.EvalDoPerfect(BreathingCalculator.GetInhaleDuration() - pressTime);
 
-        // perf is used 1-based, so index perf-1 is read; perf of 0 or below shows no feedback, and
-        // perf equal to the array length is not shown either.
-        if (perf > 0 && perf < perfectFeedbackNew.Length) {
-            perfectFeedbackNew[perf-1].TriggerStart();
+        // perf is 0-based; a negative perf shows no feedback.
+        if (perf >= 0 && perf < perfectFeedbackNew.Length) {
+            perfectFeedbackNew[perf].TriggerStart();
         }
 
         if (promptReleaseGO != null && promptReleaseGO.GetIsIn()) {

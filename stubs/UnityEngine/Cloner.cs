@@ -47,7 +47,7 @@ internal static class Cloner {
 			bool engine = t.Assembly == typeof(Cloner).Assembly;
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 				if (f.IsInitOnly || (!engine && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
-				if (!engine && typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+				if (typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
 				f.SetValue(dst, Copy(f.GetValue(src), map, engine));
 			}
 		}

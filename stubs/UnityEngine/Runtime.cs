@@ -65,6 +65,8 @@ public class Camera : Behaviour {
 	public float orthographicSize = 9.6f, nearClipPlane = 0.3f, farClipPlane = 1000f;
 	public Color backgroundColor;
 	public float aspect { get { return (float)Screen.width / Screen.height; } }
+	public int pixelWidth { get { return Screen.width; } }
+	public int pixelHeight { get { return Screen.height; } }
 	public static Camera main {
 		get {
 			foreach (Camera c in Object.FindObjectsOfType<Camera>()) if (c.enabled && c.tag == "MainCamera") return c;
