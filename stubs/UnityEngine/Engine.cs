@@ -34,8 +34,9 @@ public static class Engine {
 	/// <summary>Keeps a builder's object out of the scene as a prefab: it never runs; Instantiate makes live copies.</summary>
 	public static GameObject Prefab(GameObject go) { go.asset = true; Unregister(go); return go; }
 
-	/// <summary>Clears every object, scene, resource and static engine state, for a new run.</summary>
+	/// <summary>Ends the run as quitting does (OnDisable and OnDestroy run), then clears every scene, resource and static engine state, for a new run.</summary>
 	public static void Reset() {
+		foreach (GameObject go in live.ToArray()) if (go.transform.parent == null && !go.destroyed) DestroyNow(go);
 		live.Clear(); behaviours.Clear(); toDestroy.Clear(); sceneNames.Clear(); builders.Clear(); resources.Clear();
 		pendingScene = null; fixedTime = 0; building = false;
 		guiClicks.Clear(); typedText = null;
