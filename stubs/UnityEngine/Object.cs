@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine {
 
@@ -98,18 +97,18 @@ public class GameObject : Object {
 	public T GetComponent<T>() { foreach (Component c in components) if (c is T) return (T)(object)c; return default(T); }
 	public Component GetComponent(Type type) { foreach (Component c in components) if (type.IsInstanceOfType(c)) return c; return null; }
 	public Component GetComponent(string type) { foreach (Component c in components) if (c.GetType().Name == type) return c; return null; }
-	public T[] GetComponents<T>() { return Collect<T>(false, true, true).ToArray(); }
+	public T[] GetComponents<T>() { return Collect<T>(false, true).ToArray(); }
 	public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-	public T GetComponentInChildren<T>(bool includeInactive) { List<T> l = Collect<T>(true, includeInactive, false); return l.Count > 0 ? l[0] : default(T); }
+	public T GetComponentInChildren<T>(bool includeInactive) { List<T> l = Collect<T>(true, includeInactive); return l.Count > 0 ? l[0] : default(T); }
 	public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-	public T[] GetComponentsInChildren<T>(bool includeInactive) { return Collect<T>(true, includeInactive, false).ToArray(); }
+	public T[] GetComponentsInChildren<T>(bool includeInactive) { return Collect<T>(true, includeInactive).ToArray(); }
 	public T GetComponentInParent<T>() {
 		for (Transform t = transform; t != null; t = t.parent) { T c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
 		return default(T);
 	}
-	List<T> Collect<T>(bool children, bool includeInactive, bool self) {
+	List<T> Collect<T>(bool children, bool includeInactive) {
 		List<T> l = new List<T>();
-		Collect(l, children, includeInactive || self);
+		Collect(l, children, includeInactive);
 		return l;
 	}
 	void Collect<T>(List<T> l, bool children, bool includeInactive) {
