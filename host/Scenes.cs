@@ -9,12 +9,12 @@ using UnityEngine;
 /// sets their inspector fields as the scene file would.
 /// </summary>
 public static partial class Scenes {
-	public static readonly string[] Names = { "Start", "AddMessage", "Level_Infinite" };
+	public static readonly string[] Names = { "Start", "AddMessage", "Level_Infinite", "LevelSelect", "NewOpening", "Level_1_ex", "Calibrate", "SailRepair", "EndingScene" };
 
 	public static void Register() {
 		foreach (string name in Names) {
 			MethodInfo m = typeof(Scenes).GetMethod(name, BindingFlags.Static | BindingFlags.NonPublic);
-			Engine.AddScene(name, () => { Camera(); m.Invoke(null, null); });
+			Engine.AddScene(name, () => { Camera(); if (m != null) m.Invoke(null, null); });
 		}
 	}
 
