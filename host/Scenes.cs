@@ -9,7 +9,7 @@ using UnityEngine;
 /// sets their inspector fields as the scene file would.
 /// </summary>
 public static partial class Scenes {
-	public static readonly string[] Names = { "Start", "AddMessage", "Level_Infinite", "LevelSelect", "NewOpening", "Level_1_ex", "Calibrate", "SailRepair", "EndingScene" };
+	public static readonly string[] Names = { "Start", "AddMessage", "Level_Infinite", "LevelSelect", "NewOpening", "Level_1_ex", "Calibrate", "SailRepair", "EndingScene", "Store" };
 
 	public static void Register() {
 		foreach (string name in Names) {
