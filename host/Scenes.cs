@@ -47,6 +47,31 @@ public static partial class Scenes {
 		return c;
 	}
 
+	/// <summary>Hidden art, as a scene's prompts start: a blank sprite at alpha 0 with an Animator and a FadeMeInOut, holding a T.</summary>
+	static T Art<T>(string name, Transform parent = null) where T : Component { return (T)Art(name, parent, typeof(T)); }
+	static Component Art(string name, Transform parent, Type type) {
+		GameObject go = new GameObject(name, typeof(SpriteRenderer), typeof(Animator), typeof(FadeMeInOut));
+		go.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
+		if (parent != null) go.transform.SetParent(parent, false);
+		Component c = go.GetComponent(type) ?? go.AddComponent(type);
+		if (c is VariableFrameAnim) ((VariableFrameAnim)c).frames = Frames(10);
+		return c;
+	}
+
+	/// <summary>Blank frames named "0", "1", ...</summary>
+	static Sprite[] Frames(int n) {
+		Sprite[] frames = new Sprite[n];
+		for (int i = 0; i < n; i++) frames[i] = new Sprite { name = i.ToString() };
+		return frames;
+	}
+
+	/// <summary>Sets each unset public field of c that holds art (a fader, prompt, triggerer, frame animation or button) to new hidden art named after the field, under parent.</summary>
+	static void FillArt(Component c, Transform parent) {
+		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+			if (Array.IndexOf(ArtTypes, f.FieldType) >= 0 && (UnityEngine.Object)f.GetValue(c) == null) f.SetValue(c, Art(f.Name, parent, f.FieldType));
+	}
+	static readonly Type[] ArtTypes = { typeof(FadeMeInOut), typeof(FloatySprite), typeof(AnimatorTriggerer), typeof(VariableFrameAnim), typeof(UnityEngine.UI.Button) };
+
 	/// <summary>Fills each unset public field of an engine-object type with the scene's one component of that type, or a new object holding one.</summary>
 	static void Fill(Component c) {
 		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)) {

@@ -87,8 +87,7 @@ public class CalibrateConfirmUI : MonoBehaviour
             btnRecalibrate.transform.localPosition = pos;
 
             pos = transform.position;
-            // promptPosYAdd is used as an absolute world y here, not added to the start position.
-            pos.y = promptPosYAdd;
+            pos.y = promptPosYStart + promptPosYAdd;
             transform.position = pos;
         }
         else
