@@ -9,7 +9,7 @@ using UnityEngine;
 /// sets their inspector fields as the scene file would.
 /// </summary>
 public static partial class Scenes {
-	public static readonly string[] Names = { "Start", "AddMessage", "Level_Infinite", "LevelSelect", "NewOpening", "Level_1_ex", "Calibrate", "SailRepair", "EndingScene" };
+	public static readonly string[] Names = { "Start", "AddMessage", "Level_Infinite", "LevelSelect", "NewOpening", "Level_1_ex", "Calibrate", "SailRepair", "EndingScene", "Title", "Loading" };
 
 	public static void Register() {
 		foreach (string name in Names) {
@@ -25,8 +25,7 @@ public static partial class Scenes {
 	static void AddMessage() {}
 
 	static void Level_Infinite() {
-		GameObject touch = Add<PlayerTouchController>("TouchController").gameObject;
-		touch.AddComponent<PressGesture>(); touch.AddComponent<PanGesture>(); touch.AddComponent<ReleaseGesture>(); touch.AddComponent<FlickGesture>();
+		TouchController();
 		Add<StarterArrow>("StarterArrow");
 	}
 
@@ -36,6 +35,14 @@ public static partial class Scenes {
 		GameObject cam = new GameObject("Main Camera", typeof(Camera));
 		cam.tag = "MainCamera";
 		cam.transform.position = new Vector3(0, 0, -10);
+	}
+
+	/// <summary>The scene's PlayerTouchController, with the press, pan, release and flick gestures that it reads.</summary>
+	static PlayerTouchController TouchController() {
+		PlayerTouchController ptc = Add<PlayerTouchController>("TouchController");
+		GameObject touch = ptc.gameObject;
+		touch.AddComponent<PressGesture>(); touch.AddComponent<PanGesture>(); touch.AddComponent<ReleaseGesture>(); touch.AddComponent<FlickGesture>();
+		return ptc;
 	}
 
 	/// <summary>A new object holding a T, its unset engine-object fields filled.</summary>

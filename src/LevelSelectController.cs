@@ -260,7 +260,7 @@ public class LevelSelectController : MonoBehaviour
         {
             currXOffset = 0f;
         }
-        else if (currXOffset < 0f && currLevelIdx >= levelSelectionPrefabs.Length - 1)
+        else if (currXOffset < 0f && currLevelIdx >= loadedLevels.Length - 1)
         {
             currXOffset = 0f;
         }
@@ -350,7 +350,7 @@ public class LevelSelectController : MonoBehaviour
         {
             if(i >= rangeMin && i <= rangeMax && loadedLevels[i] != null)
                 loadedLevels[i].SetActive(true);
-            else
+            else if (loadedLevels[i] != null)
             {
                 loadedLevels[i].SetActive(false);
             }
