@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,6 +14,7 @@ public static partial class Scenes {
 			Card("1", "Level 1", "Level_1_ex", 0),
 			Card("Infinite", "Endless", "Level_Infinite", 10),
 		};
+		// listed at feedbackFormPos until feedback is given; its empty id is always unlocked
 		lsc.feedbackFormLevel = Card("", "Feedback", "", 0);
 		lsc.pipPrefab = Engine.Prefab(new GameObject("Pip", typeof(SpriteRenderer)));
 		lsc.swipePrompt = Add<PromptController>("SwipePrompt");
@@ -40,11 +40,5 @@ public static partial class Scenes {
 		card.costText = Child(card, name + " cost", typeof(Text)).GetComponent<Text>();
 		Child(card, "Backdrop", typeof(ParalaxScrolling));
 		return Engine.Prefab(card.gameObject);
-	}
-
-	static GameObject Child(Component parent, string name, params Type[] types) {
-		GameObject go = new GameObject(name, types);
-		go.transform.SetParent(parent.transform, false);
-		return go;
 	}
 }

@@ -54,6 +54,13 @@ public static partial class Scenes {
 		return c;
 	}
 
+	/// <summary>A new child object of parent holding components of the given types.</summary>
+	static GameObject Child(Component parent, string name, params Type[] types) {
+		GameObject go = new GameObject(name, types);
+		go.transform.SetParent(parent.transform, false);
+		return go;
+	}
+
 	/// <summary>Fills each unset public field of an engine-object type with the scene's one component of that type, or a new object holding one.</summary>
 	static void Fill(Component c) {
 		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)) {
