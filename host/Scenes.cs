@@ -9,7 +9,7 @@ using UnityEngine;
 /// sets their inspector fields as the scene file would.
 /// </summary>
 public static partial class Scenes {
-	public static readonly string[] Names = { "Start", "AddMessage", "Level_Infinite", "LevelSelect", "NewOpening", "Level_1_ex", "Calibrate", "SailRepair", "EndingScene", "Store" };
+	public static readonly string[] Names = { "Start", "AddMessage", "Level_Infinite", "LevelSelect", "NewOpening", "Level_1_ex", "Calibrate", "SailRepair", "EndingScene", "Store", "Title", "Loading" };
 
 	public static void Register() {
 		foreach (string name in Names) {
@@ -25,8 +25,7 @@ public static partial class Scenes {
 	static void AddMessage() {}
 
 	static void Level_Infinite() {
-		GameObject touch = Add<PlayerTouchController>("TouchController").gameObject;
-		touch.AddComponent<PressGesture>(); touch.AddComponent<PanGesture>(); touch.AddComponent<ReleaseGesture>(); touch.AddComponent<FlickGesture>();
+		TouchController();
 		Add<StarterArrow>("StarterArrow");
 	}
 
@@ -36,6 +35,14 @@ public static partial class Scenes {
 		GameObject cam = new GameObject("Main Camera", typeof(Camera));
 		cam.tag = "MainCamera";
 		cam.transform.position = new Vector3(0, 0, -10);
+	}
+
+	/// <summary>The scene's PlayerTouchController, with the press, pan, release and flick gestures that it reads.</summary>
+	static PlayerTouchController TouchController() {
+		PlayerTouchController ptc = Add<PlayerTouchController>("TouchController");
+		GameObject touch = ptc.gameObject;
+		touch.AddComponent<PressGesture>(); touch.AddComponent<PanGesture>(); touch.AddComponent<ReleaseGesture>(); touch.AddComponent<FlickGesture>();
+		return ptc;
 	}
 
 	/// <summary>A new object holding a T, its unset engine-object fields filled.</summary>
@@ -71,6 +78,13 @@ public static partial class Scenes {
 			if (Array.IndexOf(ArtTypes, f.FieldType) >= 0 && (UnityEngine.Object)f.GetValue(c) == null) f.SetValue(c, Art(f.Name, parent, f.FieldType));
 	}
 	static readonly Type[] ArtTypes = { typeof(FadeMeInOut), typeof(FloatySprite), typeof(AnimatorTriggerer), typeof(VariableFrameAnim), typeof(UnityEngine.UI.Button) };
+
+	/// <summary>A new child object of parent holding components of the given types.</summary>
+	static GameObject Child(Component parent, string name, params Type[] types) {
+		GameObject go = new GameObject(name, types);
+		go.transform.SetParent(parent.transform, false);
+		return go;
+	}
 
 	/// <summary>Fills each unset public field of an engine-object type with the scene's one component of that type, or a new object holding one.</summary>
 	static void Fill(Component c) {
