@@ -47,6 +47,14 @@ public static partial class Scenes {
 		return c;
 	}
 
+	/// <summary>Sets each public field of c that is named among the scene's objects, as the scene file's references would.</summary>
+	static void Wire(Component c, Dictionary<string, object> named) {
+		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)) {
+			object v;
+			if (named.TryGetValue(f.Name, out v) && f.FieldType.IsInstanceOfType(v)) f.SetValue(c, v);
+		}
+	}
+
 	/// <summary>Fills each unset public field of an engine-object type with the scene's one component of that type, or a new object holding one.</summary>
 	static void Fill(Component c) {
 		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)) {

@@ -202,6 +202,7 @@ public class NewCalibrateController : BreathController {
       breathIndicator.Reset();
       BIBG.FadeOut( 0.5f );
       gameObject.SetActive( false );
+      BreathingCalculator.SetBPM( GetBPM() );
       noc.OnCalibrateEnd();
     }
   }
