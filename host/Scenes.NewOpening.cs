@@ -12,8 +12,8 @@ public static partial class Scenes {
 	static void NewOpening() {
 		UIController ui = Add<UIController>("UI");
 		Add<Button>("Tap", ui.transform); Add<Button>("Skip", ui.transform);
-		GameObject touch = Add<PlayerTouchController>("TouchController").gameObject;
-		touch.AddComponent<PressGesture>(); touch.AddComponent<PanGesture>(); touch.AddComponent<ReleaseGesture>();
+		PlayerTouchController ptc = Add<PlayerTouchController>("TouchController");
+		ptc.gameObject.AddComponent<PressGesture>(); ptc.gameObject.AddComponent<PanGesture>(); ptc.gameObject.AddComponent<ReleaseGesture>();
 		PlayerController bi = New<PlayerController>("BreathIndicator", true);
 		bi.innerCircle = Circle("InnerCircle", bi.transform); bi.outerCircle = Circle("OuterCircle", bi.transform);
 		Fill(bi);
@@ -21,10 +21,10 @@ public static partial class Scenes {
 		foreach (string b in new[] { "Slower", "Faster", "Great", "Recalibrate" }) Add<Button>(b, prompts.transform);
 		prompts.SetActive(false);
 		DialogBubbleController bubbleCal = Bubble("DialogBubbleCalibrate");
-		Text bpm = New<Text>("BPM", true); bpm.transform.SetParent(bubbleCal.transform, false);
-		bpm.gameObject.AddComponent<BPMDisplayer>().doUpdate = true;
+		BPMDisplayer bpm = New<BPMDisplayer>("BPM", true, typeof(Text));
+		bpm.doUpdate = true; bpm.transform.SetParent(bubbleCal.transform, false);
 		var named = new Dictionary<string, object> {
-			{ "ptc", touch.GetComponent<PlayerTouchController>() }, { "touchController", touch.GetComponent<PlayerTouchController>() },
+			{ "ptc", ptc }, { "touchController", ptc },
 			{ "breathIndicator", bi }, { "BIflasher", bi.gameObject.AddComponent<FlashMe>() },
 			{ "BIBG", New<FadeMeInOut>("BIBG", false, typeof(SpriteRenderer)) }, { "BIArrow", New<FadeMeInOut>("BIArrow", false, typeof(SpriteRenderer)) },
 			{ "dialogBubble", Bubble("DialogBubble") }, { "dialogBubble2", Bubble("DialogBubble2") }, { "dialogBubbleCalibrate", bubbleCal },

@@ -20,7 +20,8 @@ public class NewOpeningTests {
 	[Fact]
 	public void TheTutorialRefusesAShortPressAndEndsAfterOneHeldBreath() {
 		Player player = Play("0.5" + Tap + "1 call NewOpeningController.EnterPart 2; 1.5" + Tap + "2" + Tap + "2.5" + Tap + "3" + Tap
-			+ "3.5" + Tap + "11" + Tap + "11.5" + Tap + "16 press 540 960; 17 release; 18 press 540 960; 21 release", 3.7f);
+			+ "3.5" + Tap + "11" + Tap + "11.5" + Tap + "16 press 540 960; 17 release; 18 press 540 960; 21 release; 23.5" + Tap
+			+ "24 call NewOpeningController.EnterPart 3; 24.5" + Tap, 3.7f);
 		Assert.True(Anim("Opening", "Next"));
 		Assert.Contains("DialogBubbleText: Inhale gently", player.Dump());
 		player.Run(8.6f);
@@ -30,6 +31,8 @@ public class NewOpeningTests {
 		player.Run(6f);
 		Assert.Contains("DialogBubbleText: Haha! You're doing great!", player.Dump());
 		Assert.False(GameObject.Find("TutorialController"));
+		player.Run(1.2f);
+		Assert.Contains("DialogBubbleText: He's <b>taking a nap</b>", player.Dump());
 	}
 
 	[Fact]
