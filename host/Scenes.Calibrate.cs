@@ -54,12 +54,4 @@ public static partial class Scenes {
 		Fill(cc); Fill(ic); Fill(popups);
 		tut.tutorialUI.SetActive(false); ic.UI.SetActive(false); confirm.gameObject.SetActive(false);
 	}
-
-	static BICircleController Circle(string name, Transform parent) {
-		BICircleController c = new GameObject(name).AddComponent<BICircleController>();
-		c.transform.SetParent(parent, false);
-		c.firstHalf = Art<RectTransform>("FirstHalf", c.transform);
-		c.secondHalf = Art<RectTransform>("SecondHalf", c.transform);
-		return c;
-	}
 }

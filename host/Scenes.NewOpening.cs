@@ -59,12 +59,4 @@ public static partial class Scenes {
 		b.tapFMIO = New<FadeMeInOut>(name + "Tap", false, typeof(SpriteRenderer));
 		return b;
 	}
-
-	/// <summary>A breath-indicator circle with its two halves.</summary>
-	static BICircleController Circle(string name, Transform parent) {
-		BICircleController c = New<BICircleController>(name, true);
-		c.transform.SetParent(parent, false);
-		c.firstHalf = New<RectTransform>(name + "First", true); c.secondHalf = New<RectTransform>(name + "Second", true);
-		return c;
-	}
 }

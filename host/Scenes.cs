@@ -94,6 +94,15 @@ public static partial class Scenes {
 		}
 	}
 
+	/// <summary>A breath-indicator circle with its two halves.</summary>
+	static BICircleController Circle(string name, Transform parent) {
+		BICircleController c = new GameObject(name).AddComponent<BICircleController>();
+		c.transform.SetParent(parent, false);
+		c.firstHalf = Art<RectTransform>("FirstHalf", c.transform);
+		c.secondHalf = Art<RectTransform>("SecondHalf", c.transform);
+		return c;
+	}
+
 	/// <summary>Fills each unset public field of an engine-object type with the scene's one component of that type, or a new object holding one.</summary>
 	static void Fill(Component c) {
 		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)) {
