@@ -416,8 +416,7 @@ public class FinishLine : MonoBehaviour {
 		timer -= Time.deltaTime;
 		scoreText.transform.Translate(dropVel * Time.deltaTime, Space.World);
 		dropVel += dropAccel * Time.deltaTime;
-		// Exact zero is unlikely after subtracting deltaTime, so this switch back may not happen.
-		if (timer == 0.0f)
+		if (timer <= 0.0f)
 		{
 			scorePosUpdate = UpdateScorePosStickToLine;
 		}

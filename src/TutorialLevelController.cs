@@ -41,6 +41,7 @@ public class TutorialLevelController : MonoBehaviour
 		currPhase = 9;
 		updateDelegate = null;
 		showTutorialPrompts.SetActive(false);
+		failPrompts.SetActive(false);
 		NextPhase();
 	}
 
@@ -261,9 +262,10 @@ public class TutorialLevelController : MonoBehaviour
 			cloudGuy.BoolPlayFalse("Talk", true);
 			break;
 		case 12:
-			// Phase 12 does not set a timer or an early return, so after switching itself off it
-			// ends up marked as waiting for a tap. AskRedo switches it back on.
+			// Switches itself off with taps off, so the game's presses don't move the phases on.
+			// AskRedo switches it back on.
 			gameObject.SetActive(false);
+			earlyReturn = true;
 			break;
 		case 13:
 

@@ -65,11 +65,15 @@ public static class Engine {
 		Time.Advance(dt);
 		Input.BeginFrame();
 		RunStarts();
+		// Inside FixedUpdate, Time.deltaTime is the fixed step, as in Unity.
+		float frameDelta = Time.deltaTime;
+		Time.deltaTime = Time.fixedDeltaTime;
 		while (fixedTime + Time.fixedDeltaTime <= Time.time) {
 			fixedTime += Time.fixedDeltaTime;
 			Broadcast("FixedUpdate");
 			if (FixedStep != null) FixedStep();
 		}
+		Time.deltaTime = frameDelta;
 		RunStarts();
 		Broadcast("Update");
 		foreach (MonoBehaviour mb in behaviours.ToArray()) {
