@@ -12,6 +12,7 @@ public static partial class Scenes {
 		coin.id = "Coin";
 		coin.audioClip = new AudioClip { name = "coin" };
 		Add<SoundManager>("SoundManager").coinSounds = new[] { coin };
+		new GameObject("WinCon").AddComponent<WinConController>();
 
 		BICircleController inner = Add<BICircleController>("InnerCircle"), outer = Add<BICircleController>("OuterCircle");
 		PlayerController indicator = Add<PlayerController>("BreathIndicator");
@@ -37,7 +38,9 @@ public static partial class Scenes {
 		BoxCollider2D coinArea = finish.gameObject.AddComponent<BoxCollider2D>();
 		coinArea.isTrigger = true;
 		coinArea.size = new Vector2(2f, 2f);
+		finish.pickupValue = 100;
 		finish.scoreText = Add<Text>("FinishScore");
+		finish.scoreText.text = "100";
 		finish.bigCoin = Animated("FinishBigCoin", finish.transform);
 
 		ModuleTutorialLevel module = new GameObject("TutorialModule").AddComponent<ModuleTutorialLevel>();

@@ -129,6 +129,8 @@ public class ModuleTutorialLevel : ModuleFinishLine {
     parentBController.canInteract = false;
     parentBController.UnhookUpdateDelegate();
     reverting = true; 
+    // The missed coin scrolls on out of reach, as it does at the rise.
+    finishLine.scrollingOut = true;
     inhaleClouds.TriggerStart();
     boat.Reset( GetTimer(), false );
   }

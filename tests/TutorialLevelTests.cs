@@ -12,8 +12,10 @@ public class TutorialLevelTests {
 
 	static bool Animated(string name, string parameter) { return GameObject.Find(name).GetComponent<Animator>().GetBool(parameter); }
 
+	/// <summary>The level with a 3 s calibrated inhale: a 4 s exhale.</summary>
 	static Player Play(string input) {
 		Player player = new Player(input);
+		BreathingCalculator.SetCalibratedTime(3f);
 		player.Start("Level_1_ex");
 		return player;
 	}
@@ -48,6 +50,7 @@ public class TutorialLevelTests {
 		Assert.Equal("Can I show you the breath again?", Said());
 		Assert.NotNull(GameObject.Find("FailPrompts"));
 		Assert.Equal(GameObject.Find("FinishLine").transform.position, GameObject.Find("FinishScore").transform.position);
+		Assert.Equal("0", GameObject.Find("ScoreTop").GetComponent<Text>().text);
 		player.Run(1f);
 		Assert.Null(GameObject.Find("FailPrompts"));
 		Assert.Equal("3", GameObject.Find("Countdown").GetComponent<Text>().text);
