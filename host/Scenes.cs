@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using TouchScript.Gestures;
 using UnityEngine;
 
 /// <summary>
@@ -9,7 +8,7 @@ using UnityEngine;
 /// sets their inspector fields as the scene file would.
 /// </summary>
 public static partial class Scenes {
-	public static readonly string[] Names = { "Start", "AddMessage", "Level_Infinite", "LevelSelect", "NewOpening", "Level_1_ex", "Calibrate", "SailRepair", "EndingScene" };
+	public static readonly string[] Names = { "Start", "AddMessage", "Level_Infinite", "LevelSelect", "NewOpening", "Level_1_ex", "Calibrate", "SailRepair", "EndingScene", "Level_Infinite_Fixed" };
 
 	public static void Register() {
 		foreach (string name in Names) {
@@ -23,12 +22,6 @@ public static partial class Scenes {
 	}
 
 	static void AddMessage() {}
-
-	static void Level_Infinite() {
-		GameObject touch = Add<PlayerTouchController>("TouchController").gameObject;
-		touch.AddComponent<PressGesture>(); touch.AddComponent<PanGesture>(); touch.AddComponent<ReleaseGesture>(); touch.AddComponent<FlickGesture>();
-		Add<StarterArrow>("StarterArrow");
-	}
 
 	// ---- helpers ----
 

@@ -104,6 +104,10 @@ public class ModuleFinishLine : ModuleBase {
         // phase.
         if (currBoard != null)
             currBoard.MoveToOffscreen(0f);
+
+        // No breath starts after a death, so the best distance is saved here.
+        if (distanceCounter != null)
+            distanceCounter.SaveBest();
     }
 	public override void ForceEnd()
 	{

@@ -139,7 +139,7 @@ public static class Engine {
 		if (obj.destroyed) return;
 		GameObject go = obj as GameObject;
 		if (go != null) {
-			if (go.activeInHierarchy) Deactivated(go, true);
+			if (go.activeInHierarchy) go.SetActive(false);
 			foreach (Transform ch in go.transform.children.ToArray()) DestroyNow(ch.gameObject);
 			foreach (Component c in go.components.ToArray()) Kill(c, false);
 			if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);

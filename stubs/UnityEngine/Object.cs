@@ -78,9 +78,10 @@ public class GameObject : Object {
 	public void SetActive(bool value) {
 		if (active == value) return;
 		bool was = activeInHierarchy;
-		if (!value) Engine.Deactivated(this, was);
+		// Off before OnDisable runs, as in Unity, so a SetActive(false) from OnDisable does nothing.
 		active = value;
-		if (value && activeInHierarchy) Engine.Activated(this);
+		if (!value) Engine.Deactivated(this, was);
+		else if (activeInHierarchy) Engine.Activated(this);
 	}
 
 	public bool CompareTag(string t) { return tag == t; }
