@@ -60,7 +60,7 @@ public static partial class Scenes {
 		FadeMeInOut shadow = Put("BoatShadow", ship.transform, 0, 0, typeof(SpriteRenderer), typeof(FadeMeInOut)).GetComponent<FadeMeInOut>();
 		PlayerPathController pather = Put("PlayerPather", null, 0, -6, typeof(TrailRenderer), typeof(CircleCollider2D), typeof(Rigidbody2D)).AddComponent<PlayerPathController>();
 		pather.GetComponent<Rigidbody2D>().isKinematic = true;
-		new GameObject("Analytics", typeof(GoogleAnalyticsV3)).AddComponent<SendAnalyticsViewOnStart>().viewStr = "Level_Infinite";
+		new GameObject("Analytics", typeof(GoogleAnalyticsV3)).AddComponent<SendAnalyticsViewOnStart>().viewStr = Application.loadedLevelName;
 		Add<SessionDataManager>("SessionDataManager");
 		Add<ObjectPooling>("ObjectPooling");
 		Add<UIController>("UI");
@@ -185,16 +185,20 @@ public static partial class Scenes {
 		return c;
 	}
 
-	/// <summary>The SoundManager and the sound prefabs it loads from Resources/Prefabs/Sounds.</summary>
+	/// <summary>The SoundManager, its coin sound and the breath sounds it loads from Resources/Prefabs/Sounds.</summary>
 	static void Sounds() {
 		SoundManager sm = Put("SoundManager", null, 0, 0, typeof(AudioSource)).AddComponent<SoundManager>();
 		sm.inhaleExhaleSource = sm.GetComponent<AudioSource>();
-		foreach (string id in new[] { "Inhale", "Exhale", "Coin" }) {
+		Func<string, SoundGO> sound = id => {
 			SoundGO s = Engine.Prefab(new GameObject(id, typeof(SoundGO))).GetComponent<SoundGO>();
 			s.id = id;
 			s.audioClip = new AudioClip { name = id };
-			if (Resources.LoadAll<GameObject>("Prefabs/Sounds").Length < 3) Engine.AddResource("Prefabs/Sounds", s.gameObject);
-			sm.coinSounds = new[] { sm.coinBig = s };
+			return s;
+		};
+		sm.coinSounds = new[] { sm.coinBig = sound("Coin") };
+		if (Resources.LoadAll<GameObject>("Prefabs/Sounds").Length == 0) {
+			Engine.AddResource("Prefabs/Sounds", sound("Inhale").gameObject);
+			Engine.AddResource("Prefabs/Sounds", sound("Exhale").gameObject);
 		}
 	}
 }
