@@ -8,11 +8,12 @@ public class InfiniteRunTests {
 	// The finger takes the boat up to the Play pickup; the level starts at 4.47 s and the first exhale is awaited from 12.5 s.
 	const string ToPlay = "0.5 press 540 1100; 3 release; ";
 
-	/// <summary>A returning player in Level_Infinite (or its variant), with the input given.</summary>
+	/// <summary>A returning player with a 3 s inhale in Level_Infinite (or its variant), with the input given.</summary>
 	static Player Play(string input, string scene = "Level_Infinite") {
 		Player player = new Player(input);
 		PlayerPrefs.SetInt("IsFirstTime", 0);
 		PlayerPrefs.SetString("AppVersion", "1.0");
+		BreathingCalculator.SetCalibratedTime(3f);
 		player.Start(scene);
 		return player;
 	}
