@@ -1,12 +1,10 @@
-using TouchScript.Gestures;
 using UnityEngine;
 using UnityEngine.UI;
 
 public static partial class Scenes {
 	/// <summary>The tutorial level: the guide's demonstrated breath, then one real exhale that has to reach the finish coin.</summary>
 	static void Level_1_ex() {
-		GameObject touch = Add<PlayerTouchController>("TouchController").gameObject;
-		touch.AddComponent<PressGesture>(); touch.AddComponent<PanGesture>(); touch.AddComponent<ReleaseGesture>(); touch.AddComponent<FlickGesture>();
+		PlayerTouchController touch = TouchController();
 		Add<Button>("Tap", Add<UIController>("UI").transform);
 		SoundGO coin = Add<SoundGO>("CoinSound");
 		coin.id = "Coin";
@@ -58,7 +56,7 @@ public static partial class Scenes {
 		GameObject countdown = new GameObject("CountdownTimer");
 		LvlExhaleCombinationBController main = new GameObject("LevelController").AddComponent<LvlExhaleCombinationBController>();
 		main.autoStart = false;
-		main.touchController = touch.GetComponent<PlayerTouchController>();
+		main.touchController = touch;
 		main.gameModules = new ModuleBase[] { module };
 		main.playerBoat = boatGo;
 		main.playerPather = pather;
