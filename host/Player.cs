@@ -61,6 +61,7 @@ public class Player {
 		case "call": Call(rest); break;
 		case "gui": Engine.Gui(rest); break;
 		case "type": Engine.Type(rest); break;
+		case "field": Engine.Focus((int)xy[0]); break;
 		case "web": { string[] pa = rest.Split(new[] { ' ' }, 2); Engine.Web(pa[0], pa.Length > 1 ? pa[1] : ""); break; }
 		default: Debug.LogError("Unknown input action: " + action); break;
 		}
@@ -79,11 +80,13 @@ public class Player {
 		try { m.Invoke(target, args); } catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 	}
 
-	/// <summary>The texts the player sees and the stored prefs, for --dump.</summary>
+	/// <summary>The texts the player sees, the IMGUI controls of the last frame and the stored prefs, for --dump.</summary>
 	public IEnumerable<string> Dump() {
 		yield return "-- Texts";
 		foreach (UnityEngine.UI.Text t in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>()) if (t.enabled) yield return t.name + ": " + t.text;
 		foreach (GUIText t in UnityEngine.Object.FindObjectsOfType<GUIText>()) if (t.enabled) yield return t.name + ": " + t.text;
+		yield return "-- GUI";
+		foreach (string c in Engine.GuiShown()) yield return c;
 		yield return "-- PlayerPrefs";
 		foreach (KeyValuePair<string, object> p in Engine.Prefs().OrderBy(p => p.Key, StringComparer.Ordinal))
 			yield return string.Format(CultureInfo.InvariantCulture, "{0} = {1}", p.Key, p.Value);

@@ -9,7 +9,7 @@ using UnityEngine;
 /// sets their inspector fields as the scene file would.
 /// </summary>
 public static partial class Scenes {
-	public static readonly string[] Names = { "Start", "AddMessage", "Level_Infinite", "LevelSelect", "NewOpening", "Level_1_ex", "Calibrate", "SailRepair", "EndingScene", "Store", "Title", "Loading" };
+	public static readonly string[] Names = { "Start", "AddMessage", "Level_Infinite", "LevelSelect", "NewOpening", "Level_1_ex", "Calibrate", "SailRepair", "EndingScene", "Store", "Title", "Loading", "DevLevel" };
 
 	public static void Register() {
 		foreach (string name in Names) {
@@ -27,6 +27,7 @@ public static partial class Scenes {
 	static void Level_Infinite() {
 		TouchController();
 		Add<StarterArrow>("StarterArrow");
+		DevMenu();
 	}
 
 	// ---- helpers ----

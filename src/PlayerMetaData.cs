@@ -70,9 +70,9 @@ public class PlayerMetaData {
 	}
 
 	public static void ResetPlayerPref() {
-		// DeleteAll wipes every key, including the player id and stars, but the cached userId and
-		// pmd.starsNum stay in memory.
 		PlayerPrefs.DeleteAll();
+		pmd = null;
+		userId = string.Empty;
 		NewOpeningController.freshFromLoad = true;
 	}
 

@@ -39,7 +39,7 @@ public static class Engine {
 		foreach (GameObject go in live.ToArray()) if (go.transform.parent == null && !go.destroyed) DestroyNow(go);
 		live.Clear(); behaviours.Clear(); toDestroy.Clear(); sceneNames.Clear(); builders.Clear(); resources.Clear();
 		pendingScene = null; fixedTime = 0; building = false;
-		guiClicks.Clear(); typedText = null;
+		guiClicks.Clear(); typedText = null; focusedField = 0;
 		if (OnReset != null) OnReset();
 		Time.Reset(); Input.Reset(); Application.loadedLevel = -1; Application.loadedLevelName = "";
 	}
@@ -53,6 +53,10 @@ public static class Engine {
 	public static void Gui(string label) { guiClicks.Add(label); }
 	/// <summary>Types into the focused IMGUI text field.</summary>
 	public static void Type(string text) { typedText = text; }
+	/// <summary>Focuses the n-th IMGUI text field drawn in a frame (0, the first, unless told), as a tap on it would.</summary>
+	public static void Focus(int n) { focusedField = n; }
+	/// <summary>The IMGUI controls drawn in the last frame: buttons as [label], text fields as &lt;text&gt;, labels as they read.</summary>
+	public static IEnumerable<string> GuiShown() { return guiShown.ToArray(); }
 	/// <summary>A message from the web-view page: its path and its k=v&amp;k=v arguments.</summary>
 	public static void Web(string path, string args) { if (WebMessage != null) WebMessage(path, args); }
 	/// <summary>A key that goes down in the next frame.</summary>
@@ -88,6 +92,8 @@ public static class Engine {
 	internal static Action<string, string> WebMessage;
 	internal static readonly List<string> guiClicks = new List<string>();
 	internal static string typedText;
+	internal static int focusedField;
+	internal static readonly List<string> guiShown = new List<string>();
 
 	internal static IEnumerable<GameObject> Live() { return live.ToArray(); }
 	internal static IEnumerable<MonoBehaviour> Behaviours() { return behaviours.ToArray(); }

@@ -27,15 +27,16 @@ public class GUIText : Behaviour {
 }
 
 public static class GUILayout {
-	public static bool Button(string text, GUIStyle style) { return IMGUI.Clicked(text); }
-	public static void Label(string text, GUIStyle style) {}
+	public static bool Button(string text, GUIStyle style) { Engine.guiShown.Add("[" + text + "]"); return IMGUI.Clicked(text); }
+	public static void Label(string text, GUIStyle style) { Engine.guiShown.Add(text); }
 	public static string TextField(string text, int maxLength, GUIStyle style) {
-		if (Engine.typedText == null) return text;
+		Engine.guiShown.Add("<" + text + ">");
+		if (Engine.typedText == null || IMGUI.fields++ != Engine.focusedField) return text;
 		string typed = Engine.typedText;
 		Engine.typedText = null;
 		return maxLength > 0 && typed.Length > maxLength ? typed.Substring(0, maxLength) : typed;
 	}
-	public static bool Toggle(bool value, string text) { return IMGUI.Clicked(text) ? !value : value; }
+	public static bool Toggle(bool value, string text) { Engine.guiShown.Add((value ? "[x] " : "[ ] ") + text); return IMGUI.Clicked(text) ? !value : value; }
 	public static void BeginArea(Rect screenRect) {}
 	public static void EndArea() {}
 	public static void BeginVertical() {}
@@ -52,7 +53,10 @@ internal static class IMGUI {
 	internal static void Register() { Engine.GuiPass += Pass; }
 #pragma warning restore CA2255
 
+	internal static int fields;
+
 	internal static void Pass() {
+		Engine.guiShown.Clear(); fields = 0;
 		foreach (MonoBehaviour mb in Engine.Behaviours())
 			if (mb.started && !mb.destroyed && mb.isActiveAndEnabled) Engine.Call(mb, "OnGUI", null);
 		// A click on a label that no control showed this frame is dropped, as a click on empty screen is.
