@@ -60,10 +60,21 @@ public class Player {
 		case "key": Engine.Key((KeyCode)Enum.Parse(typeof(KeyCode), rest.Trim())); break;
 		case "call": Call(rest); break;
 		case "gui": Engine.Gui(rest); break;
-		case "type": Engine.Type(rest); break;
+		case "type": Engine.Type(rest); Field(rest); break;
+		case "toggle": {
+			UnityEngine.UI.Toggle t = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Toggle>().FirstOrDefault(x => x.name == rest && x.interactable);
+			if (t == null) Debug.LogError("toggle: no active " + rest); else t.isOn = !t.isOn;
+			break;
+		}
 		case "web": { string[] pa = rest.Split(new[] { ' ' }, 2); Engine.Web(pa[0], pa.Length > 1 ? pa[1] : ""); break; }
 		default: Debug.LogError("Unknown input action: " + action); break;
 		}
+	}
+
+	/// <summary>Types into the active, interactable uGUI InputField, if one shows.</summary>
+	static void Field(string text) {
+		UnityEngine.UI.InputField f = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.InputField>().FirstOrDefault(x => x.interactable);
+		if (f != null) f.text = text;
 	}
 
 	/// <summary>Calls a public method of the active component of that type, as a button or animation event wired in the scene would.</summary>

@@ -26,6 +26,7 @@ public static partial class Scenes {
 		StarCounter stars = Add<StarCounter>("Stars");
 		stars.gameObject.AddComponent<Text>(); stars.gameObject.AddComponent<NumberRunner>();
 		Add<LSCastaway>("Castaway");
+		LevelSelectPanels(lsc);
 	}
 
 	/// <summary>A level card prefab: its lock overlay, three rating stars, hi-score and cost texts, and a parallax backdrop.</summary>

@@ -519,7 +519,7 @@ public class GAD7Questionairre : MonoBehaviour
 
                 }
 
-
+                SaveGad7Data(currScore);
                 SaveScoreToSystem();
                 
                 break;
@@ -564,8 +564,7 @@ public class GAD7Questionairre : MonoBehaviour
             case 3:
                 dialogBubble.ShowText("You seem anxious.");
                 claude.enabled = false;
-                // Moods 2 and 3 share the same sprite. Only the rain effect tells them apart.
-                claude.GetComponent<SpriteRenderer>().sprite = claudeMoods[1];
+                claude.GetComponent<SpriteRenderer>().sprite = claudeMoods[2];
 
 
                 //turn on fx

@@ -39,7 +39,7 @@ public class MailingListForm : MonoBehaviour
 				{
 					hasRegistered = true;
 				}
-				else if (mlf != null)
+				if (email != string.Empty && mlf != null)
 				{
 					mlf.SendMailChimp(email);
 				}
@@ -247,6 +247,7 @@ public class MailingListForm : MonoBehaviour
         }
         else
         {
+            reallyClose = true;
             StartCoroutine(Alert("There seems to be a problem with some of the values you entered, did you fill out the form correctly?", null));
         }
     }

@@ -111,10 +111,10 @@ public class SurveyStuffAndMailchimp : MonoBehaviour {
 					(System.Xml.XmlDocument doc) => {
 
 			if (myCore.isErrored) {
-				var codeList = doc.GetElementsByTagName ("code");
+				var codeList = doc != null ? doc.GetElementsByTagName ("code") : null;
 				// A reply with no code element is handled as code zero and falls through to the
 				// generic failure message.
-				int code = codeList.Count > 0 ? int.Parse(codeList[0].InnerText) : 0;
+				int code = codeList != null && codeList.Count > 0 ? int.Parse(codeList[0].InnerText) : 0;
 
 				switch (code)
 				{

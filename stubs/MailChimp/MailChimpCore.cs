@@ -1,5 +1,6 @@
 // Stand-in for the MailChimp (API 1.3, XML) Unity plugin: the subscriber list is a local file (MAILCHIMP_FILE), the reply an XmlDocument with MailChimp's codes; nothing is sent.
 using System;
+using System.Collections;
 using System.IO;
 using System.Xml;
 using UnityEngine;
@@ -25,7 +26,7 @@ public class MailChimpCore : MonoBehaviour {
 		return instance;
 	}
 
-	/// <summary>Answers at once: code 502 for an address that is not name@domain.tld, 214 when already listed, otherwise adds it to the file and answers true.</summary>
+	/// <summary>Answers in the next frame: code 502 for an address that is not name@domain.tld, 214 when already listed, otherwise adds it to the file and answers true.</summary>
 	public void Subscribe(string apiKey, string listId, string email, Action<XmlDocument> callback) {
 		string address = (email ?? "").Trim();
 		XmlDocument doc = new XmlDocument();
@@ -45,7 +46,13 @@ public class MailChimpCore : MonoBehaviour {
 			doc.LoadXml("<MCAPI type=\"boolean\">true</MCAPI>");
 			isErrored = false;
 		}
-		if (callback != null) callback(doc);
+		if (callback != null) StartCoroutine(Reply(callback, doc));
+	}
+
+	/// <summary>The reply comes in a later frame, as a web request's would; callers mark the request pending after Subscribe returns.</summary>
+	IEnumerator Reply(Action<XmlDocument> callback, XmlDocument doc) {
+		yield return null;
+		callback(doc);
 	}
 
 	static bool Valid(string a) {
