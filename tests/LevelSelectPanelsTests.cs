@@ -48,7 +48,7 @@ public class LevelSelectPanelsTests : IDisposable {
 		player.Run(11f);
 		Assert.Equal("You seem tense.", Bubble(q));
 		Assert.Equal("Tense", q.claude.GetComponent<SpriteRenderer>().sprite.name);
-		Assert.True(q.rainFX.activeSelf == false && q.sunFX.activeSelf == false);
+		Assert.False(q.rainFX.activeSelf || q.sunFX.activeSelf);
 		Assert.Equal(13, PlayerPrefs.GetInt("PrevGAD7"));
 		Assert.Matches(@"^13,[^|]+\|$", PlayerPrefs.GetString("AllPrevGad7"));
 		Assert.True(PlayerPrefs.HasKey("PrevGad7Time"));
@@ -94,8 +94,8 @@ public class LevelSelectPanelsTests : IDisposable {
 
 	[Fact]
 	public void TheFeedbackSurveyJoinsTheTicksKeepsTheFreeTextMarksItDoneAndTheCardGoes() {
-		Player player = LevelSelect(2, "4 call FeedbackMenu.OnFeedback; 4.2 call SurveyStuffAndMailchimp.LinkToOnlineSurvey; 4.4 toggle Yes; " + Answers(4.5f, "No") + "5.4 type Calmer; "
-			+ Answers(5.5f, "-", "No", "Yes", "Yes", "Yes", "Yes") + "8.9 type me@example.com; 9 call SurveyEntry.Submit");
+		Player player = LevelSelect(2, "4 call FeedbackMenu.OnFeedback; 4.2 call SurveyStuffAndMailchimp.LinkToOnlineSurvey; 4.4 toggle Yes; " + Answers(4.5f, "No") + "5.4 type Calmer; 5.5 call SurveyEntry.Submit; "
+			+ Answers(6f, "No", "Yes", "Yes", "Yes", "Yes") + "8.9 type me@example.com; 9 call SurveyEntry.Submit");
 		player.Run(11f);
 		Assert.Equal(new[] { "Yes|No", "Calmer", "No", "me@example.com" }, new[] { "0", "1", "2", "7" }.Select(i => PlayerPrefs.GetString("FeedbackA_" + i)));
 		Assert.Equal(new[] { "Question 1", "Email" }, new[] { PlayerPrefs.GetString("FeedbackQ_0"), PlayerPrefs.GetString("FeedbackQ_7") });
