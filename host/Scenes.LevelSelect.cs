@@ -27,6 +27,7 @@ public static partial class Scenes {
 		stars.gameObject.AddComponent<Text>(); stars.gameObject.AddComponent<NumberRunner>();
 		Add<LSCastaway>("Castaway");
 		ResetMenu();
+		LevelSelectPanels(lsc);
 	}
 
 	/// <summary>A level card prefab: its lock overlay, three rating stars, hi-score and cost texts, and a parallax backdrop.</summary>
