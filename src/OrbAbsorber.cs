@@ -161,10 +161,6 @@ public class OrbAbsorber : MonoBehaviour
 
    protected void UpdateSmoothMovement()
    {
-      // The orb is lerped twice per step; only the second lerp is measured against the speed
-      // bounds.
-      transform.position = Vector3.Lerp(transform.position, targetMove, (lerpSpeed * Time.deltaTime));
-
       Vector3 oldPos = transform.position;
       transform.position = Vector3.Lerp(transform.position, targetMove, (lerpSpeed * Time.deltaTime));
 

@@ -149,6 +149,7 @@ public class OrbController : MonoBehaviour {
 			{
 				collected = true;
 				SailRepairController.PingCollect( points );
+				SailRepairController_old.PingCollect( points );
 
 				WinConController.PingScore( points, true, false );
 
@@ -170,6 +171,7 @@ public class OrbController : MonoBehaviour {
 				return;
 			
 			SailRepairController.PingCollectDisp( points );
+			SailRepairController_old.PingCollectDisp( points );
 			WinConController.PingScoreDisp( points );
 
 			KillMe();

@@ -274,10 +274,8 @@ public class OrbSpawnerController : MonoBehaviour {
 	{
 		if ( killWhenSpawn && spawningOrbs != null )
 		{
-			// The list is emptied before KillOrbs, so the old orbs are not culled here and stay
-			// out of the new spawn.
-			spawningOrbs.Clear();
 			KillOrbs();
+			spawningOrbs.Clear();
 		}
 
 		if ( firstSpawn )
