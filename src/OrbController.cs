@@ -104,7 +104,8 @@ public class OrbController : MonoBehaviour {
 	}
 	public void SpawnMe()
 	{
-		if ( currState != STATE.SPAWNING )
+		// An orb touched before its release still reads SPAWNING for a frame; it stays collected.
+		if ( currState != STATE.SPAWNING || collected )
 		{
 			return;
 		}
@@ -167,7 +168,9 @@ public class OrbController : MonoBehaviour {
 		}
 		case ( STATE.SHIPPING ):
 		{
-			if ( other.tag != "Ship" )
+			// A killed orb stays until the end of the frame, and a second physics step may touch
+			// the ship again; it counts once.
+			if ( other.tag != "Ship" || updateDelegate == null )
 				return;
 			
 			SailRepairController.PingCollectDisp( points );

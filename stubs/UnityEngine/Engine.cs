@@ -65,11 +65,15 @@ public static class Engine {
 		Time.Advance(dt);
 		Input.BeginFrame();
 		RunStarts();
+		float frameDelta = Time.deltaTime;
 		while (fixedTime + Time.fixedDeltaTime <= Time.time) {
 			fixedTime += Time.fixedDeltaTime;
+			// As in Unity, deltaTime read in FixedUpdate is the fixed step.
+			Time.deltaTime = Time.fixedDeltaTime;
 			Broadcast("FixedUpdate");
 			if (FixedStep != null) FixedStep();
 		}
+		Time.deltaTime = frameDelta;
 		RunStarts();
 		Broadcast("Update");
 		foreach (MonoBehaviour mb in behaviours.ToArray()) {
