@@ -88,11 +88,12 @@ public static partial class Scenes {
 		OrbAbsorber a = new GameObject("OrbAbsorber", typeof(Rigidbody2D)).AddComponent<OrbAbsorber>();
 		a.GetComponent<Rigidbody2D>().isKinematic = true;
 		a.transform.position = a.restPosition = rest;
-		a.orbToucher = new GameObject("OrbToucher").AddComponent<CircleCollider2D>();
-		a.orbToucher.tag = "Player";
-		a.orbToucher.isTrigger = true;
-		((CircleCollider2D)a.orbToucher).radius = 1f;
-		a.orbToucher.transform.SetParent(a.transform, false);
+		CircleCollider2D toucher = new GameObject("OrbToucher").AddComponent<CircleCollider2D>();
+		toucher.tag = "Player";
+		toucher.isTrigger = true;
+		toucher.radius = 1f;
+		toucher.transform.SetParent(a.transform, false);
+		a.orbToucher = toucher;
 		return a;
 	}
 

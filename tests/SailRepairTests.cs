@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -33,7 +32,7 @@ public class SailRepairTests {
 	/// <summary>The finger, at the point that puts the glow (a quarter unit above it) on world.</summary>
 	static void Finger(Player p, string action, Vector3 world) {
 		Vector3 s = Camera.main.WorldToScreenPoint(world - new Vector3(0, 0.25f, 0));
-		p.Do(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", action, s.x, s.y));
+		p.Do(FormattableString.Invariant($"{action} {s.x} {s.y}"));
 	}
 
 	/// <summary>One breath once the game waits in that state: press, steer the glow over each orb waiting and off the spawn area, release after 3 s; the points it scored.</summary>
