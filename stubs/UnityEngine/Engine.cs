@@ -69,11 +69,11 @@ public static class Engine {
 		Time.Advance(dt);
 		Input.BeginFrame();
 		RunStarts();
-		// Inside FixedUpdate, Time.deltaTime is the fixed step, as in Unity.
 		float frameDelta = Time.deltaTime;
-		Time.deltaTime = Time.fixedDeltaTime;
 		while (fixedTime + Time.fixedDeltaTime <= Time.time) {
 			fixedTime += Time.fixedDeltaTime;
+			// As in Unity, deltaTime read in FixedUpdate is the fixed step.
+			Time.deltaTime = Time.fixedDeltaTime;
 			Broadcast("FixedUpdate");
 			if (FixedStep != null) FixedStep();
 		}
