@@ -74,7 +74,7 @@ public class Player {
 		Type type = typeof(StartSceneController).Assembly.GetType(typeName) ?? typeof(Engine).Assembly.GetType("UnityEngine." + typeName);
 		UnityEngine.Object target = type == null ? null : UnityEngine.Object.FindObjectOfType(type);
 		if (target == null) { Debug.LogError("call: no active " + typeName); return; }
-		MethodInfo m = type.GetMethods().First(mi => mi.Name == method && mi.GetParameters().Length == (w.Length > 1 ? 1 : 0));
+		MethodInfo m = type.GetMethods().First(mi => mi.Name == method && mi.GetParameters().Length == (w.Length > 1 ? 1 : 0) && (w.Length == 1 || typeof(IConvertible).IsAssignableFrom(mi.GetParameters()[0].ParameterType)));
 		object[] args = w.Length > 1 ? new[] { Convert.ChangeType(w[1], m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) } : null;
 		try { m.Invoke(target, args); } catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 	}

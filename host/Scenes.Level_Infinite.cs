@@ -13,6 +13,7 @@ public static partial class Scenes {
 		s.prefabs = new[] { Board("Coins_A", 0), Board("Coins_B", 0) };
 		s.subPools = new[] { new InfiniteRunnerSpawnerCat.PoolEntry { pool = new[] { Board("Rocks_A", 0, 3), Board("Rocks_B", 0, -3) } } };
 		s.tutorialBoards = new InfiniteRunnerSpawnerCat.TutorialBoards[0];
+		ElementBoards(s);
 		InfiniteRun(s);
 	}
 
@@ -32,9 +33,7 @@ public static partial class Scenes {
 	/// (at the x given) come after them, to be dodged with a flick at the release. Other pieces go on in the same way.
 	/// </summary>
 	static GameObject Board(string name, params float[] rocks) {
-		GameObject b = new GameObject(name, typeof(Rigidbody2D), typeof(BoardData), typeof(Despawner));
-		b.GetComponent<Rigidbody2D>().isKinematic = true;
-		b.AddComponent<BoardSplineMover>().waypoints = Points(b.transform, 0, 0, 0, 12);
+		GameObject b = BoardRoot(name);
 		for (int i = 0; i < 5; i++) {
 			SimplePickup coin = Put("Coin", b.transform, 0, 2 * i, typeof(SimplePickup)).GetComponent<SimplePickup>();
 			coin.addMultiplier = 0.5f;
@@ -52,8 +51,7 @@ public static partial class Scenes {
 		PlayerTouchController touch = TouchController();
 		GameObject ship = Put("Ship", null, 0, -6, typeof(Rigidbody2D), typeof(PlayerBoatMovement));
 		ship.tag = "Ship";
-		ship.GetComponent<Rigidbody2D>().isKinematic = true;
-		Trigger<CircleCollider2D>(ship);
+		ship.AddComponent<CircleCollider2D>();
 		PlayerBoatMovement pbm = ship.GetComponent<PlayerBoatMovement>();
 		FadeMeInOut shadow = Put("BoatShadow", ship.transform, 0, 0, typeof(SpriteRenderer), typeof(FadeMeInOut)).GetComponent<FadeMeInOut>();
 		PlayerPathController pather = Put("PlayerPather", null, 0, -6, typeof(TrailRenderer), typeof(CircleCollider2D), typeof(Rigidbody2D)).AddComponent<PlayerPathController>();

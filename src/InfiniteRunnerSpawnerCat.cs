@@ -71,6 +71,17 @@ public class InfiniteRunnerSpawnerCat : PrefabSpawner
                 }
             }
         }
+        foreach (BossPack bp in bossPacks)
+        {
+            foreach (GameObject go in bp.boards)
+            {
+                if (pname == go.name)
+                {
+                    nextPrefabToSpawn = go;
+                    return;
+                }
+            }
+        }
     }
 	
     // Select Random prefab to spawn, then pos the prefab in random Vector3 pos.

@@ -2,14 +2,13 @@ using UnityEngine;
 
 public class PickupFry : SimplePickup {
 
-    protected float appearChance;
+    public float appearChance;
 
     public static bool hasPickedUp = false;
 
     void Awake()
     {
-        // appearChance is only ever assigned outside this class. While it stays at 0, Random.Range
-        // is above it except in the exact case of 0, so almost every instance is destroyed.
+        // appearChance is set on the prefab; at 0 almost every instance is destroyed.
         if (Random.Range(0f, 1f) > appearChance)
             Destroy(gameObject);
         else
