@@ -7,7 +7,7 @@ using UnityEngine;
 /// boat's lane (x 0): a piece at local y meets the boat about (12 + y) / 24 of the way through a prompt exhale.
 /// </summary>
 public static partial class Scenes {
-	/// <summary>Gives the spawner the element boards as a pool after the rocks, and the boss packs played between them.</summary>
+	/// <summary>Gives the spawner the element boards as a pool after the rocks, and the boss packs, played between the two.</summary>
 	static void ElementBoards(InfiniteRunnerSpawnerCat s) {
 		GameObject coin = Engine.Prefab(Box<SimplePickup>(null, 0, 0).gameObject), rock = Engine.Prefab(Box<ObstacleController>(null, 0, 0).gameObject);
 		s.subPools = s.subPools.Append(new InfiniteRunnerSpawnerCat.PoolEntry { pool = new[] { Gold(coin), Whale(coin, rock), Clouds(), Tunnel(), Lock() } }).ToArray();
@@ -68,10 +68,10 @@ public static partial class Scenes {
 		return Engine.Prefab(b.gameObject);
 	}
 
-	/// <summary>A storm cloud, then a shield bubble whose bigger collider covers a second cloud.</summary>
+	/// <summary>A long storm cloud, a shield bubble whose bigger collider covers a second cloud, then a rock sliding into the lane.</summary>
 	static GameObject Clouds() {
 		Transform b = BoardRoot("Clouds").transform;
-		Cloud(b, -8);
+		Cloud(b, -7, 8);
 		ShieldBubble sb = Box<ShieldBubble>(b, 0, 0, 1.5f, 1.5f);
 		sb.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
 		BoxCollider2D big = sb.gameObject.AddComponent<BoxCollider2D>();
@@ -79,12 +79,13 @@ public static partial class Scenes {
 		big.offset = new Vector2(0, 4); big.size = new Vector2(3, 9);
 		sb.biggerCollider2D = big;
 		sb.sprite = Put("Bubble", sb.transform, 0, 0, typeof(SpriteRenderer), typeof(LerpScaler)).GetComponent<LerpScaler>();
-		Cloud(b, 4);
+		Cloud(b, 4, 2);
+		Walker(Box<ObstacleController>(b, -3, 11), 1, 0.64f);
 		return Engine.Prefab(b.gameObject);
 	}
 
-	static void Cloud(Transform b, float y) {
-		DamageZoneClouds cloud = Box<DamageZoneClouds>(b, 0, y, 3, 2);
+	static void Cloud(Transform b, float y, float h) {
+		DamageZoneClouds cloud = Box<DamageZoneClouds>(b, 0, y, 3, h);
 		cloud.gameObject.AddComponent<ObstacleController>();
 		cloud.spriteFMIO = Put("CloudSprite", cloud.transform, 0, 0, typeof(SpriteRenderer), typeof(FadeMeInOut)).GetComponent<FadeMeInOut>();
 	}
