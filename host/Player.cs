@@ -66,13 +66,13 @@ public class Player {
 		}
 	}
 
-	/// <summary>Calls a public method of the active component of that type, as a button or animation event wired in the scene would.</summary>
+	/// <summary>Calls a public method of the active component of that type (else of an inactive one), as a button or animation event wired in the scene would.</summary>
 	void Call(string rest) {
 		string[] w = rest.Split(new[] { ' ' }, 2);
 		int dot = w[0].LastIndexOf('.');
 		string typeName = w[0].Substring(0, dot), method = w[0].Substring(dot + 1);
 		Type type = typeof(StartSceneController).Assembly.GetType(typeName) ?? typeof(Engine).Assembly.GetType("UnityEngine." + typeName);
-		UnityEngine.Object target = type == null ? null : UnityEngine.Object.FindObjectOfType(type);
+		UnityEngine.Object target = type == null ? null : UnityEngine.Object.FindObjectOfType(type) ?? Engine.FindInactive(type);
 		if (target == null) { Debug.LogError("call: no active " + typeName); return; }
 		MethodInfo m = type.GetMethods().First(mi => mi.Name == method && mi.GetParameters().Length == (w.Length > 1 ? 1 : 0));
 		object[] args = w.Length > 1 ? new[] { Convert.ChangeType(w[1], m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) } : null;

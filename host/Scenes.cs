@@ -22,8 +22,6 @@ public static partial class Scenes {
 		Add<StartSceneController>("StartScene");
 	}
 
-	static void AddMessage() {}
-
 	// ---- helpers ----
 
 	static void Camera() {

@@ -53,6 +53,11 @@ public static class Engine {
 	public static void Gui(string label) { guiClicks.Add(label); }
 	/// <summary>Types into the focused IMGUI text field.</summary>
 	public static void Type(string text) { typedText = text; }
+	/// <summary>A live component of that type on an inactive object, or null: a scene's button event reaches it too.</summary>
+	public static Object FindInactive(Type type) {
+		foreach (MonoBehaviour mb in behaviours) if (!mb.destroyed && !mb.go.activeInHierarchy && type.IsInstanceOfType(mb)) return mb;
+		return null;
+	}
 	/// <summary>A message from the web-view page: its path and its k=v&amp;k=v arguments.</summary>
 	public static void Web(string path, string args) { if (WebMessage != null) WebMessage(path, args); }
 	/// <summary>A key that goes down in the next frame.</summary>
