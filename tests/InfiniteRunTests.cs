@@ -9,8 +9,10 @@ public class InfiniteRunTests {
 	const string ToPlay = "0.5 press 540 1100; 3 release; ";
 
 	/// <summary>A returning player with a 3 s inhale in Level_Infinite (or its variant), with the input given.</summary>
-	static Player Play(string input, string scene = "Level_Infinite") {
+	internal static Player Play(string input, string scene = "Level_Infinite") {
 		Player player = new Player(input);
+		// A new app run: a first-time boot in another test leaves the tutorial flag set.
+		NewNewFirstLoad.runningFirstLoad = false;
 		PlayerPrefs.SetInt("IsFirstTime", 0);
 		PlayerPrefs.SetString("AppVersion", "1.0");
 		BreathingCalculator.SetCalibratedTime(3f);
@@ -18,7 +20,7 @@ public class InfiniteRunTests {
 		return player;
 	}
 
-	static string Shown(string name) {
+	internal static string Shown(string name) {
 		Text t = Object.FindObjectsOfType<Text>().FirstOrDefault(x => x.name == name);
 		return t == null ? null : t.text;
 	}

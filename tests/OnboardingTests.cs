@@ -2,17 +2,12 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
+using static InfiniteRunTests;
 using States = BreathController.GameStates;
 
 public class OnboardingTests {
 	const string Tap = " tap 540 960; ";
-
-	static string Shown(string name) {
-		Text t = UnityEngine.Object.FindObjectsOfType<Text>().FirstOrDefault(x => x.name == name);
-		return t == null ? null : t.text;
-	}
 
 	[Fact]
 	public void AFirstLaunchRunsTheTutorialWithASinkingAndARetryThenHandsOverToTheRunAndTheNextBootSkipsIt() {
@@ -60,13 +55,10 @@ public class OnboardingTests {
 
 	[Fact]
 	public void PracticeModeTalksThenRunsModuleOneWhoseBoardsShareAMinutesCoinsAmongItsBreathsAndStartRealGameLeavesIt() {
-		Player player = new Player("0.5 call GameStarter.StartPractice; 5" + Tap + "5.5" + Tap + "15 press 540 800; 20.4 release; 22 call GameStarter.StartRealGame");
-		PlayerPrefs.SetInt("IsFirstTime", 0);
-		PlayerPrefs.SetString("AppVersion", "1.0");
+		Player player = Play("0.5 call GameStarter.StartPractice; 5" + Tap + "5.5" + Tap + "15 press 540 800; 20.4 release; 22 call GameStarter.StartRealGame");
 		// A 4 s inhale is 4.5 breaths a minute: five breaths share the six coins.
 		BreathingCalculator.SetCalibratedTime(4f);
 		PracticeCoinSpawner.spawnNumQueue = null;
-		player.Start("Level_Infinite");
 		GameStarter gs = UnityEngine.Object.FindObjectOfType<GameStarter>();
 		player.Run(4.95f);
 		Assert.Equal(0f, gs.practiceMode.transform.localPosition.x);
