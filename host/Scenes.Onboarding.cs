@@ -1,6 +1,5 @@
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.UI;
 
 public static partial class Scenes {
 	/// <summary>
