@@ -16,6 +16,7 @@ public static partial class Scenes {
 		ElementBoards(s);
 		InfiniteRun(s);
 		DevMenu();
+		Onboarding();
 	}
 
 	static void Level_Infinite_Fixed() {

@@ -14,12 +14,7 @@ public class BoardElementTests {
 		string input = "0.5 press 540 1100; 3 release; ";
 		for (int i = 0; i < boards.Length; i++)
 			input += FormattableString.Invariant($"{5 + 10.4f * i} call InfiniteRunnerSpawnerCat.SetNextPrefabSpawn {boards[i]}; {12.6f + 10.4f * i} press 540 800; {16.6f + 10.4f * i} release; ");
-		Player player = new Player(input);
-		PlayerPrefs.SetInt("IsFirstTime", 0);
-		PlayerPrefs.SetString("AppVersion", "1.0");
-		BreathingCalculator.SetCalibratedTime(3f);
-		player.Start("Level_Infinite");
-		return player;
+		return InfiniteRunTests.Play(input);
 	}
 
 	static PlayerBoatMovement Boat() { return GameObject.FindWithTag("Ship").GetComponent<PlayerBoatMovement>(); }

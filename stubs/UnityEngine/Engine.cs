@@ -57,6 +57,11 @@ public static class Engine {
 	public static void Focus(int n) { focusedField = n; }
 	/// <summary>The IMGUI controls drawn in the last frame: buttons as [label], text fields as &lt;text&gt;, labels as they read.</summary>
 	public static IEnumerable<string> GuiShown() { return guiShown.ToArray(); }
+	/// <summary>A live component of that type on an inactive object, or null: a scene's button event reaches it too.</summary>
+	public static Object FindInactive(Type type) {
+		foreach (MonoBehaviour mb in behaviours) if (!mb.destroyed && !mb.go.activeInHierarchy && type.IsInstanceOfType(mb)) return mb;
+		return null;
+	}
 	/// <summary>A message from the web-view page: its path and its k=v&amp;k=v arguments.</summary>
 	public static void Web(string path, string args) { if (WebMessage != null) WebMessage(path, args); }
 	/// <summary>A key that goes down in the next frame.</summary>
