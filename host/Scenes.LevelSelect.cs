@@ -13,6 +13,7 @@ public static partial class Scenes {
 			Card("Calibrate", "Calibrate", "Calibrate", 0),
 			Card("1", "Level 1", "Level_1_ex", 0),
 			Card("Infinite", "Endless", "Level_Infinite", 10),
+			Card("Popper", "Orb popper", "PopperGame", 20),
 		};
 		// listed at feedbackFormPos until feedback is given; its empty id is always unlocked
 		lsc.feedbackFormLevel = Card("", "Feedback", "", 0);

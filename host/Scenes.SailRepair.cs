@@ -19,13 +19,8 @@ public static partial class Scenes {
 		Transform ui = UI("Tap", "PressHold");
 		new GameObject("WinCon").AddComponent<WinConController>();
 		Dialog("StartDialog", 3, ui);
-		PlayerController indicator = new GameObject("BreathIndicator").AddComponent<PlayerController>();
-		indicator.transform.position = new Vector3(0, -5, 0);
-		indicator.innerCircle = Circle("InnerCircle", indicator.transform);
-		indicator.outerCircle = Circle("OuterCircle", indicator.transform);
-		Fill(indicator);
-		PlayerPathController ppc = new GameObject("PlayerPath", typeof(TrailRenderer), typeof(CircleCollider2D), typeof(Rigidbody2D)).AddComponent<PlayerPathController>();
-		ppc.GetComponent<Rigidbody2D>().isKinematic = true;
+		PlayerController indicator = Indicator();
+		PlayerPathController ppc = PlayerPath();
 		OrbAbsorber absorber = Absorber(indicator.transform.position);
 		ShipGlowController ship = Ship(new Vector3(0, 7, 0));
 		OrbSpawnerController spawner = OrbSpawner(OrbPrefab("Orb"), ship.target, new Vector3(0, 1, 0), new Vector2(7, 4));
@@ -41,9 +36,7 @@ public static partial class Scenes {
 		c.orbAbsorber = absorber;
 		c.orbSpawner = spawner;
 		c.shipGO = ship;
-		c.playerGlow = Fade("PlayerGlow", absorber.transform);
-		c.playerGlow.gameObject.AddComponent<RotaterController>();
-		c.playerGlow.gameObject.AddComponent<Animator>();
+		c.playerGlow = Glow(absorber.transform);
 		c.playerCircle = Fade("PlayerCircle", indicator.transform);
 		c.perfectFeedbackRings = new[] { Fade("PerfectRing", indicator.transform), Fade("GreatRing", indicator.transform), Fade("GoodRing", indicator.transform) };
 		foreach (FadeMeInOut ring in c.perfectFeedbackRings) ring.gameObject.AddComponent<ScalePulser>();
@@ -74,13 +67,43 @@ public static partial class Scenes {
 		OrbSpawnerController s = new GameObject("OrbSpawner").AddComponent<OrbSpawnerController>();
 		s.orbPrefabs = new[] { new OrbSpawnerController.PickUpChances { prefab = orb, weight = 1 } };
 		s.targetShip = ship;
-		BoxCollider2D area = new GameObject("SpawnArea").AddComponent<BoxCollider2D>();
-		area.transform.position = areaCentre;
-		area.size = areaSize;
-		area.enabled = false;
-		area.transform.SetParent(s.transform, true);
-		s.spawnAreas = new[] { area };
+		s.spawnAreas = new[] { Area(s, areaCentre, areaSize) };
 		return s;
+	}
+
+	/// <summary>A spawn area of a spawner: a disabled box, centred there, of that size.</summary>
+	static BoxCollider2D Area(Component spawner, Vector3 centre, Vector2 size) {
+		BoxCollider2D area = new GameObject("SpawnArea").AddComponent<BoxCollider2D>();
+		area.transform.position = centre;
+		area.size = size;
+		area.enabled = false;
+		area.transform.SetParent(spawner.transform, true);
+		return area;
+	}
+
+	/// <summary>The breath indicator below the play field, with its inner and outer circles.</summary>
+	static PlayerController Indicator() {
+		PlayerController indicator = new GameObject("BreathIndicator").AddComponent<PlayerController>();
+		indicator.transform.position = new Vector3(0, -5, 0);
+		indicator.innerCircle = Circle("InnerCircle", indicator.transform);
+		indicator.outerCircle = Circle("OuterCircle", indicator.transform);
+		Fill(indicator);
+		return indicator;
+	}
+
+	/// <summary>The path the finger draws: a trail on a kinematic body with a circle.</summary>
+	static PlayerPathController PlayerPath() {
+		PlayerPathController ppc = new GameObject("PlayerPath", typeof(TrailRenderer), typeof(CircleCollider2D), typeof(Rigidbody2D)).AddComponent<PlayerPathController>();
+		ppc.GetComponent<Rigidbody2D>().isKinematic = true;
+		return ppc;
+	}
+
+	/// <summary>The glow that turns on the absorber while it takes orbs.</summary>
+	static FadeMeInOut Glow(Transform absorber) {
+		FadeMeInOut glow = Fade("PlayerGlow", absorber);
+		glow.gameObject.AddComponent<RotaterController>();
+		glow.gameObject.AddComponent<Animator>();
+		return glow;
 	}
 
 	/// <summary>The glow that absorbs orbs: a "Player"-tagged trigger circle, resting at rest.</summary>

@@ -9,7 +9,7 @@ using UnityEngine;
 /// sets their inspector fields as the scene file would.
 /// </summary>
 public static partial class Scenes {
-	public static readonly string[] Names = { "Start", "AddMessage", "Level_Infinite", "LevelSelect", "NewOpening", "Level_1_ex", "Calibrate", "SailRepair", "EndingScene", "Store", "Title", "Loading", "Level_Infinite_Fixed", "DevLevel", "SailRepair_old" };
+	public static readonly string[] Names = { "Start", "AddMessage", "Level_Infinite", "LevelSelect", "NewOpening", "Level_1_ex", "Calibrate", "SailRepair", "EndingScene", "Store", "Title", "Loading", "Level_Infinite_Fixed", "DevLevel", "SailRepair_old", "PopperGame" };
 
 	public static void Register() {
 		foreach (string name in Names) {

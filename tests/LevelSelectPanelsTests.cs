@@ -102,7 +102,7 @@ public class LevelSelectPanelsTests : IDisposable {
 		Assert.Equal(1, PlayerPrefs.GetInt("FeedbackDone"));
 		Assert.Contains(log, l => l.EndsWith("OpenURL: https://www.surveymonkey.com/s/Flowy"));
 		LevelSelectController lsc = UnityEngine.Object.FindObjectOfType<LevelSelectController>();
-		Assert.Equal(5, lsc.GetComponentsInChildren<LevelPrefabController>(true).Length);
+		Assert.Equal(6, lsc.GetComponentsInChildren<LevelPrefabController>(true).Length);
 		player.Start("LevelSelect");
 		player.Run(1f);
 		Assert.DoesNotContain(UnityEngine.Object.FindObjectOfType<LevelSelectController>().GetComponentsInChildren<LevelPrefabController>(true), c => c.name == "Feedback(Clone)");

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 public class LevelSelectTests {
-	// The scene opens on "Level 1", the fifth of six cards (the feedback card sits third), 4.26 units apart.
+	// The scene opens on "Level 1", the fifth of seven cards (the feedback card sits third), 4.26 units apart.
 	const float CardWidth = 4.26f;
 
 	static Player LevelSelect(string input, int stars) {
@@ -30,7 +30,7 @@ public class LevelSelectTests {
 
 	[Fact]
 	public void PanAndFlickBrowseTheCardsUpToTheEndsAndTheSwipePromptGoesOnceSwiped() {
-		Player player = new Player(Pan(7f, -280) + Flick(9f, -200) + Flick(10.5f, 200));
+		Player player = new Player(Pan(7f, -280) + Flick(9f, -200) + Flick(9.75f, -200) + Flick(10.5f, 200));
 		PlayerPrefs.SetInt("level_1_HiScore", 750);
 		PlayerPrefs.SetInt("level_1_Rating", 2);
 		player.Start("LevelSelect");
@@ -48,9 +48,9 @@ public class LevelSelectTests {
 		Assert.Equal(5f, Card(), 3);
 		Assert.Equal(": 10", GameObject.Find("costText").GetComponent<UnityEngine.UI.Text>().text);
 		player.Run(1.5f);
-		Assert.Equal(5f, Card(), 3);
+		Assert.Equal(6f, Card(), 3);
 		player.Run(1.5f);
-		Assert.Equal(4f, Card(), 3);
+		Assert.Equal(5f, Card(), 3);
 		player.Run(6f);
 		Assert.False(finger.activeSelf);
 	}

@@ -18,19 +18,19 @@ public class SailRepairTests {
 		return p;
 	}
 
-	static void Until(Player p, Func<bool> done, float seconds = 20f) {
+	internal static void Until(Player p, Func<bool> done, float seconds = 20f) {
 		for (float t = 0; t < seconds && !done(); t += Player.FrameTime) p.Run(Player.FrameTime);
 		Assert.True(done());
 	}
 
 	static void Tap(Player p) { p.Do("press 540 960"); p.Run(Player.FrameTime); p.Do("release"); }
 
-	static bool Shown(string name) { return GameObject.Find(name) != null; }
+	internal static bool Shown(string name) { return GameObject.Find(name) != null; }
 	static string Text(string name) { return Shown(name) ? GameObject.Find(name).GetComponent<Text>().text : null; }
-	static OrbController[] Orbs(params OrbController.STATE[] states) { return UnityEngine.Object.FindObjectsOfType<OrbController>().Where(o => states.Contains(o.currState)).ToArray(); }
+	internal static OrbController[] Orbs(params OrbController.STATE[] states) { return UnityEngine.Object.FindObjectsOfType<OrbController>().Where(o => states.Contains(o.currState)).ToArray(); }
 
 	/// <summary>The finger, at the point that puts the glow (a quarter unit above it) on world.</summary>
-	static void Finger(Player p, string action, Vector3 world) {
+	internal static void Finger(Player p, string action, Vector3 world) {
 		Vector3 s = Camera.main.WorldToScreenPoint(world - new Vector3(0, 0.25f, 0));
 		p.Do(FormattableString.Invariant($"{action} {s.x} {s.y}"));
 	}
