@@ -13,14 +13,13 @@ public class PopperGameTests {
 		return p;
 	}
 
-	static OrbController[] Waiting() { return Orbs(OrbController.STATE.READY, OrbController.STATE.SPAWNING); }
 	static int Rocks() { return Object.FindObjectsOfType<BoxCollider2D>().Count(b => b.name == "Rock(Clone)"); }
 
 	/// <summary>One breath from the start state: press, steer the glow over each orb waiting, release after that many seconds; the orbs it took.</summary>
 	static int Breath(Player p, float seconds) {
 		Until(p, () => BreathController.S_GetState() == States.START);
 		p.Run(0.3f);
-		OrbController[] orbs = Waiting();
+		OrbController[] orbs = Orbs(OrbController.STATE.READY, OrbController.STATE.SPAWNING);
 		Finger(p, "press", orbs[0].transform.position);
 		p.Run(0.6f);
 		foreach (OrbController orb in orbs) { if (orb) Finger(p, "move", orb.transform.position); p.Run(0.1f); }
