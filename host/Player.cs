@@ -31,12 +31,12 @@ public class Player {
 
 	public void Start(string scene = null) { Engine.LoadNow(scene ?? Scenes.Names[0]); }
 
-	/// <summary>Runs frames until the game time has advanced by the given seconds.</summary>
+	/// <summary>Runs frames until the given seconds have passed (unscaled: frames go on while the game is paused).</summary>
 	public void Run(float seconds) {
-		float end = Time.time + seconds - FrameTime / 2;
-		while (Time.time < end) {
+		float end = Time.unscaledTime + seconds - FrameTime / 2;
+		while (Time.unscaledTime < end) {
 			foreach (Action a in nextFrame.ToArray()) { nextFrame.Remove(a); a(); }
-			while (actions.Count > 0 && actions[0].Key <= Time.time + FrameTime / 2) {
+			while (actions.Count > 0 && actions[0].Key <= Time.unscaledTime + FrameTime / 2) {
 				string a = actions[0].Value;
 				actions.RemoveAt(0);
 				Do(a);

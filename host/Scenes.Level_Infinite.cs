@@ -14,6 +14,7 @@ public static partial class Scenes {
 		s.subPools = new[] { new InfiniteRunnerSpawnerCat.PoolEntry { pool = new[] { Board("Rocks_A", 0, 3), Board("Rocks_B", 0, -3) } } };
 		s.tutorialBoards = new InfiniteRunnerSpawnerCat.TutorialBoards[0];
 		InfiniteRun(s);
+		SidePanel(s);
 	}
 
 	static void Level_Infinite_Fixed() {

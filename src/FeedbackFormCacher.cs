@@ -23,8 +23,8 @@ public class FeedbackFormCacher : MonoBehaviour {
 	public static void TryTestConnection() {
 		if(ffc == null)//init needed
 			return;
-		// Replaces any pending delegate with the test alone, so nothing is sent after this call.
-		ffc.updateDelegate = ffc.UpdateTestConnectionAndSendFeedback;
+		if(ffc.updateDelegate == null)//a pending send tests on its own
+			ffc.updateDelegate = ffc.UpdateTestConnectionAndSendFeedback;
 	}
 	
 	public static void TrySendBatchFeedback(string[] surveyQuestions, string[] surveyAnswers) {

@@ -35,7 +35,8 @@ public class GAD7SendCacher : MonoBehaviour
 			return;
 		}
 
-		gad7Sc.updateDelegate = gad7Sc.UpdateTestConnectionAndSendFeedback;
+		if (gad7Sc.updateDelegate == null)//a pending send tests on its own
+			gad7Sc.updateDelegate = gad7Sc.UpdateTestConnectionAndSendFeedback;
 		Debug.Log("Connection Test...");
 	}
 

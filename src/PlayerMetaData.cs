@@ -70,9 +70,10 @@ public class PlayerMetaData {
 	}
 
 	public static void ResetPlayerPref() {
-		// DeleteAll wipes every key, including the player id and stars, but the cached userId and
-		// pmd.starsNum stay in memory.
+		// DeleteAll wipes every key, including the player id and stars, and their cached copies go too.
 		PlayerPrefs.DeleteAll();
+		userId = string.Empty;
+		pmd = null;
 		NewOpeningController.freshFromLoad = true;
 	}
 

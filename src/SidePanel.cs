@@ -265,7 +265,7 @@ public class SidePanel : MonoBehaviour
 			var fullSessionString = PlayerPrefs.GetString("SessionData", String.Empty);
 			var lastSessionDateString = PlayerPrefs.GetString("currentGameDate");
 			var lastSessionDate = DateTime.Parse(lastSessionDateString).Date;
-            var now = DateTime.Now;
+            var now = DateTime.UtcNow;
             if(now.Date != lastSessionDate){
                 fullSessionString += PlayerPrefs.GetFloat("currentGameTime").ToString() + ","+PlayerPrefs.GetString("currentGameDate")+"|";
                 PlayerPrefs.SetString("SessionData", fullSessionString);

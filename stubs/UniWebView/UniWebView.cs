@@ -1,6 +1,7 @@
-// Stand-in for UniWebView 2 (a native web view): nothing is rendered; Load reports OnLoadComplete, scripts are logged, and the host's Engine.Web delivers page messages.
+// Stand-in for UniWebView 2 (a native web view): nothing is rendered; Load reads the page and reports OnLoadComplete, scripts are logged, and the host's Engine.Web delivers page messages.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 /// <summary>A message from the page: a uniwebview://path?k=v&amp;k=v link, arguments url-decoded.</summary>
@@ -34,6 +35,7 @@ public class UniWebView : MonoBehaviour {
 
 	public string url;
 	bool loading, shown;
+	string page;
 
 	void Awake() { Engine.WebMessage = Deliver; }
 
@@ -55,20 +57,36 @@ public class UniWebView : MonoBehaviour {
 	/// <summary>Reports OnLoadComplete in this view's next Update.</summary>
 	public void Load() { loading = true; }
 
+	/// <summary>Reads a file:///android_asset/ page from the Assets folder that the game's build ships; the error, or null.</summary>
+	string Read() {
+		const string asset = "file:///android_asset/";
+		if (string.IsNullOrEmpty(url)) return "No url to load";
+		if (!url.StartsWith(asset)) return null;
+		string file = Path.Combine(AppContext.BaseDirectory, "Assets", url.Substring(asset.Length));
+		if (!File.Exists(file)) return "File not found: " + url;
+		page = File.ReadAllText(file);
+		return null;
+	}
+
 	public void Show() { if (!shown) Debug.Log("WebView: show " + url); shown = true; }
 	public void Hide() { if (shown) Debug.Log("WebView: hide " + url); shown = false; }
 	/// <summary>Not UniWebView's own API (the game's build added them): a fade with Show and Hide.</summary>
 	public void fadeIn() { Show(); }
 	public void fadeOut() { Hide(); }
 
-	public void EvaluatingJavaScript(string javaScript) { Debug.Log("WebView JS: " + javaScript); }
+	/// <summary>Logs the script; calling a function that the loaded page does not define is an error, as in a browser.</summary>
+	public void EvaluatingJavaScript(string javaScript) {
+		Debug.Log("WebView JS: " + javaScript);
+		string fn = javaScript.Split('(')[0].Trim();
+		if (page != null && fn.IndexOf('.') < 0 && !page.Contains("function " + fn + "(")) Debug.LogError("WebView JS: ReferenceError: " + fn + " is not defined");
+	}
 
 	void Update() {
 		if (loading) {
 			loading = false;
-			bool ok = !string.IsNullOrEmpty(url);
-			Debug.Log(ok ? "WebView: loaded " + url : "WebView: nothing to load");
-			if (OnLoadComplete != null) OnLoadComplete(this, ok, ok ? "" : "No url to load");
+			string error = Read();
+			Debug.Log(error == null ? "WebView: loaded " + url : "WebView: " + error);
+			if (OnLoadComplete != null) OnLoadComplete(this, error == null, error ?? "");
 		}
 		// The Android back key asks whether the shown view should close.
 		if (shown && Input.GetKeyDown(KeyCode.Escape)) {
