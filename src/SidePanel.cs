@@ -234,6 +234,7 @@ public class SidePanel : MonoBehaviour
     {
 		FeedbackFormCacher.TryTestConnection();
 		GAD7SendCacher.TryTestConnection();
+        startedAt = Time.realtimeSinceStartup;
         currPos = transform.localPosition;
         currPos.x = scrollFrom;
         transform.localPosition = currPos;
@@ -279,6 +280,7 @@ public class SidePanel : MonoBehaviour
     public float previousGametime = 0;
     public string currentWebView = "none";
     protected float currentGameTime = -1;
+    protected float startedAt;
     void Update()
     {
         if(updateDelegate != null)
@@ -295,9 +297,10 @@ public class SidePanel : MonoBehaviour
                     Return();
             }
         }
-        // realtimeSinceStartup restarts with each launch, so the day's total is previousGametime
-        // plus this run. For example, 300 saved earlier plus 120 this run gives 420.
-        currentGameTime = Time.realtimeSinceStartup;
+        // previousGametime holds the day's total up to this scene's start (an earlier launch, or
+        // this one before a reload), so the time since then is added. For example, 300 saved
+        // earlier plus 120 in this scene gives 420.
+        currentGameTime = Time.realtimeSinceStartup - startedAt;
         long utcNow = DateTime.UtcNow.ToFileTimeUtc();
         string datePatt = @"M/d/yyyy hh:mm:ss tt";
         // Only the UTC date is kept, so the time part is always 12:00:00 AM.

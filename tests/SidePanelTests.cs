@@ -122,11 +122,13 @@ public class SidePanelTests : IDisposable {
 			PlayerPrefs.SetString("currentGameDate", day);
 			player.Start("Level_Infinite");
 			player.Run(1f);
-			if (day == today) Assert.Equal(301f, PlayerPrefs.GetFloat("currentGameTime"), 2);
+			Application.LoadLevel(Application.loadedLevel); // a replay: the time before it counts once
+			player.Run(1f);
+			if (day == today) Assert.Equal(302f, PlayerPrefs.GetFloat("currentGameTime"), 0);
 		}
 		Assert.Equal("300," + yesterday + "|", PlayerPrefs.GetString("SessionData"));
 		Assert.Equal(today, PlayerPrefs.GetString("currentGameDate"));
-		Assert.Equal(1f, PlayerPrefs.GetFloat("currentGameTime"), 2);
+		Assert.Equal(2f, PlayerPrefs.GetFloat("currentGameTime"), 0);
 	}
 
 	[Fact]
