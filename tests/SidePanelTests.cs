@@ -171,7 +171,7 @@ public class SidePanelTests : IDisposable {
 	public void TheMenuOpensThePageOnItsSectionAndThePagesLinksAreHandled() {
 		string list = Path.GetTempFileName();
 		Environment.SetEnvironmentVariable("MAILCHIMP_FILE", list);
-		Player player = Play("0.5 call SidePanel.TogglePanel; 2.5 call SidePanel.SelectPanel 4; 3 web emaillist email=calm%40example.com; 3.5 web closeexpander; 4 web close");
+		Player player = Play("0.5 call SidePanel.TogglePanel; 2.5 call SidePanel.SelectPanel 4; 3 web emaillist email=calm%40example.com; 3.5 web closeexpander; 4 web close; 4.5 key Escape");
 		player.Run(3.2f);
 		Assert.True(Logged("WebView JS: loadFeedbackCentre()"));
 		Assert.True(Logged("WebView: show file:///android_asset/feedback.html"));
@@ -179,8 +179,9 @@ public class SidePanelTests : IDisposable {
 		Assert.Equal("calm@example.com", File.ReadAllText(list).Trim());
 		Assert.True(Logged("WebView JS: swapThanksEmail()"));
 		Assert.Equal(1, PlayerPrefs.GetInt("SlideUpHidden"));
-		player.Run(0.5f);
+		player.Run(1f);
 		Assert.True(Logged("WebView: hide"));
+		Assert.False(GlobalSettings.gamePaused);
 		Assert.False(Logged("ReferenceError"));
 		File.Delete(list);
 	}

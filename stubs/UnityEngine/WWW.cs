@@ -18,6 +18,7 @@ public class WWW : CustomYieldInstruction {
 	static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 	volatile bool done;
 	string err, body = "";
+	Task sending;
 
 	public WWW(string url) : this(url, null) {}
 	public WWW(string url, WWWForm form) {
@@ -28,7 +29,7 @@ public class WWW : CustomYieldInstruction {
 		if (server == null) { Finish("", "Could not resolve host: " + uri.Host); return; }
 		HttpRequestMessage req = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, server.GetLeftPart(UriPartial.Authority) + server.AbsolutePath.TrimEnd('/') + uri.PathAndQuery);
 		if (form != null) req.Content = new FormUrlEncodedContent(form.fields);
-		Task.Run(() => Send(req));
+		sending = Task.Run(() => Send(req));
 	}
 
 	async Task Send(HttpRequestMessage req) {
@@ -44,7 +45,8 @@ public class WWW : CustomYieldInstruction {
 	void Finish(string text, string error) { body = text; err = error; done = true; }
 
 	public bool isDone { get { return done; } }
-	public override bool keepWaiting { get { return !done; } }
+	/// <summary>A coroutine waiting on the request waits for the reply (the host's frames outrun the network).</summary>
+	public override bool keepWaiting { get { if (!done && sending != null) sending.Wait(); return !done; } }
 	/// <summary>Null on success; a message when the request failed or the reply was not 2xx.</summary>
 	public string error { get { return done ? err : null; } }
 	public string text { get { return done ? body : ""; } }
