@@ -14,9 +14,15 @@ public class Player {
 	readonly List<KeyValuePair<float, string>> actions = new List<KeyValuePair<float, string>>();
 	readonly List<Action> nextFrame = new List<Action>();
 
-	/// <summary>A new run: the engine is cleared, the scenes registered and prefs read again from PLAYERPREFS_FILE.</summary>
+	static Dictionary<FieldInfo, object> gameStatics;
+
+	/// <summary>A new run, as a new start of the app: the engine is cleared, the game's static fields set back to their first values, the scenes registered and prefs read again from PLAYERPREFS_FILE.</summary>
 	public Player(string input = null) {
 		Engine.Reset();
+		IEnumerable<FieldInfo> statics = typeof(StartSceneController).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition)
+			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)).Where(f => !f.IsLiteral && !f.IsInitOnly);
+		if (gameStatics == null) gameStatics = statics.ToDictionary(f => f, f => f.GetValue(null));
+		else foreach (KeyValuePair<FieldInfo, object> f in gameStatics) f.Key.SetValue(null, f.Value);
 		Engine.ReloadPrefs();
 		Engine.SceneLoaded = name => Engine.Output(string.Format("[{0,7:0.00}] Loaded scene {1}", Time.time, name));
 		Scenes.Register();
@@ -31,12 +37,12 @@ public class Player {
 
 	public void Start(string scene = null) { Engine.LoadNow(scene ?? Scenes.Names[0]); }
 
-	/// <summary>Runs frames until the game time has advanced by the given seconds.</summary>
+	/// <summary>Runs frames until the given seconds have passed (unscaled: frames go on while the game is paused).</summary>
 	public void Run(float seconds) {
-		float end = Time.time + seconds - FrameTime / 2;
-		while (Time.time < end) {
+		float end = Time.unscaledTime + seconds - FrameTime / 2;
+		while (Time.unscaledTime < end) {
 			foreach (Action a in nextFrame.ToArray()) { nextFrame.Remove(a); a(); }
-			while (actions.Count > 0 && actions[0].Key <= Time.time + FrameTime / 2) {
+			while (actions.Count > 0 && actions[0].Key <= Time.unscaledTime + FrameTime / 2) {
 				string a = actions[0].Value;
 				actions.RemoveAt(0);
 				Do(a);

@@ -17,6 +17,7 @@ public static partial class Scenes {
 		InfiniteRun(s);
 		DevMenu();
 		Onboarding();
+		SidePanel(s);
 	}
 
 	static void Level_Infinite_Fixed() {

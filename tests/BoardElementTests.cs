@@ -23,7 +23,6 @@ public class BoardElementTests {
 
 	[Fact]
 	public void GoldCoinsPassTheChainOnAHeartGivesALifeBackAndTheFryIsCountedForLevelSelect() {
-		PickupFry.hasPickedUp = false;
 		Player player = Play("Gold");
 		player.Run(13.4f);
 		Assert.Equal(2, Boat().GetHealth());

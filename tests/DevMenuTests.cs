@@ -84,8 +84,6 @@ public class DevMenuTests {
 
 	/// <summary>A new start of the app: from the dev menu into DevLevel, three breaths to the level's end (if play), then quit.</summary>
 	static string Session(bool play) {
-		foreach (FieldInfo f in typeof(SessionDataManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static).Concat(typeof(SessionDataProccess).GetFields(BindingFlags.NonPublic | BindingFlags.Static)))
-			f.SetValue(null, null);
 		string breaths = "; 9.5 press 540 600; 13.5 release; 20 press 540 600; 24 release; 30.5 press 540 600; 34.5 release";
 		Run(null, "0.5 gui Menu; 0.8 gui SceneSelection; 1.2 gui DevLevel" + (play ? breaths : ""), play ? 45f : 2f).Quit();
 		return Text("StatsBubbleText");

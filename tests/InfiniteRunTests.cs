@@ -11,8 +11,6 @@ public class InfiniteRunTests {
 	/// <summary>A returning player with a 3 s inhale in Level_Infinite (or its variant), with the input given.</summary>
 	internal static Player Play(string input, string scene = "Level_Infinite") {
 		Player player = new Player(input);
-		// A new app run: a first-time boot in another test leaves the tutorial flag set.
-		NewNewFirstLoad.runningFirstLoad = false;
 		PlayerPrefs.SetInt("IsFirstTime", 0);
 		PlayerPrefs.SetString("AppVersion", "1.0");
 		BreathingCalculator.SetCalibratedTime(3f);

@@ -76,6 +76,7 @@ public class LevelSelectTests {
 
 	static string Play(string input, string button = "OnBtnPlay") {
 		Player player = LevelSelect(input + "4.5 call LevelSelectController." + button, 0);
+		CalibrateController.skipTutorial = false;
 		player.Run(4.6f);
 		return Application.loadedLevelName;
 	}
@@ -83,7 +84,6 @@ public class LevelSelectTests {
 	[Fact]
 	public void PlayLoadsTheCardsSceneTheCalibrateCardSkipsTheTutorialAndTheButtonsOpenTheOpening() {
 		Assert.Equal("Level_1_ex", Play(""));
-		CalibrateController.skipTutorial = false;
 		Assert.Equal("Calibrate", Play(Flick(1.5f, 200)));
 		Assert.True(CalibrateController.skipTutorial);
 		Assert.Equal("NewOpening", Play(Flick(1.5f, 200) + Flick(2f, 200) + Flick(2.5f, 200)));

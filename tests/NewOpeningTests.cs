@@ -8,7 +8,6 @@ public class NewOpeningTests {
 	const string Calibrate = "0.5 call NewOpeningController.EnterPart 4; 1" + Tap;
 
 	static Player Play(string input, float seconds) {
-		NewOpeningController.freshFromLoad = true;
 		Player player = new Player(input);
 		player.Start("NewOpening");
 		player.Run(seconds);
@@ -63,7 +62,6 @@ public class NewOpeningTests {
 		player.Run(1f);
 		Assert.Equal("Level_1_ex", Application.loadedLevelName);
 
-		NewOpeningController.freshFromLoad = true;
 		player = new Player("0.5" + Tap);
 		PlayerPrefs.SetInt("IsFirstTime", 0); PlayerPrefs.SetString("AppVersion", "1.0");
 		player.Start("NewOpening");

@@ -10,9 +10,9 @@ using States = BreathController.GameStates;
 public class SailRepairTests {
 	/// <summary>A new run of the scene; the start dialog plays as on the first time in an app session, or not.</summary>
 	static Player Play(string scene, bool dialog = false) {
+		Player p = new Player();
 		foreach (Type t in new[] { typeof(SailRepairController), typeof(SailRepairController_old) })
 			t.GetField("hasPlayedSpeech", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, !dialog);
-		Player p = new Player();
 		BreathingCalculator.SetCalibratedTime(3f);
 		p.Start(scene);
 		return p;
