@@ -103,6 +103,10 @@ public class BoardSplineMover : MonoBehaviour {
 		timer = ct;
 		startTime = st;
 		initMove = false;
+		// The move sets off here, also for a board held while the game waited for the press.
+		if(rb2d != null) {
+			rb2d.velocity = Vector2.down * avgYSpd;
+		}
 	}
 	public void MoveToSplineFrac(float frac) {
 		currFrac = frac;

@@ -112,6 +112,14 @@ public class ModuleFinishLine_Ex : ModuleFinishLine {
         TemplatePrefabReplacer.currBreathFrac = 0f;
     }
 
+    public override void OnWaitDropUpdate()
+    {
+        // The board waits where it came in, as the finish line does, until the press starts the
+        // exhale and StartBoardMove sets it going.
+        if (currBoard != null && currBoard.GetComponent<Rigidbody2D>() != null)
+            currBoard.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+    }
+
     public override void OnDropBegin()
     {
         InputStart();

@@ -108,10 +108,10 @@ public class BoardElementTests {
 		player.Run(1.3f);
 		Assert.Equal(2, Object.FindObjectsOfType<ObstacleController>().Length);
 		Assert.Empty(Object.FindObjectsOfType<SimplePickup>());
-		player.Run(1f);
+		player.Run(1.1f);
 		Assert.Single(Object.FindObjectsOfType<SimplePickup>());
 		Assert.Equal(2, boat.GetHealth());
-		player.Run(11.4f);
+		player.Run(11.3f);
 		// The second board's list: one more rock hit, then the heart the head drops as it dies.
 		Assert.Equal(2, boat.GetHealth());
 		Assert.True(head.position.y > 12f);

@@ -66,6 +66,16 @@ public class InfiniteRunTests {
 	}
 
 	[Fact]
+	public void TheBoardWaitsForALatePressAndItsCoinsComeOnlyWithTheExhale() {
+		Player player = Play(ToPlay + "16 press 540 800; 20 release");
+		player.Run(15.9f);
+		Assert.Equal(States.WAITDROP, State());
+		Assert.Equal("", Shown("Coins"));
+		player.Run(3.6f);
+		Assert.Equal("10", Shown("Coins"));
+	}
+
+	[Fact]
 	public void AReleaseIsRatedAgainstTheExhaleTimeAndOneTooShortIsRefused() {
 		Player player = Play(ToPlay + "12.6 press 540 800; 16.2 release; 22.3 press 540 800; 22.5 release; 22.8 press 540 800; 24.8 release");
 		LvlCombinationBController lcbc = Object.FindObjectOfType<LvlCombinationBController>();
