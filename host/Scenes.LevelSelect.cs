@@ -13,6 +13,12 @@ public static partial class Scenes {
 			Card("Calibrate", "Calibrate", "Calibrate", 0),
 			Card("1", "Level 1", "Level_1_ex", 0),
 			Card("Infinite", "Endless", "Level_Infinite", 10),
+			Card("Level_FinishLine", "Finish line", "Level_FinishLine", 2),
+			Card("Level_StormCloud", "Storm clouds", "Level_StormCloud", 6),
+			Card("Level_Tornado", "Tornado", "Level_Tornado", 8),
+			Card("Level_Blocker", "Blocker", "Level_Blocker", 4),
+			Card("Level_JustBreath", "Just breathe", "Level_JustBreath", 2),
+			Card("Level_Enemies", "Enemies", "Level_Enemies", 8),
 		};
 		// listed at feedbackFormPos until feedback is given; its empty id is always unlocked
 		lsc.feedbackFormLevel = Card("", "Feedback", "", 0);

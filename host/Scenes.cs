@@ -9,7 +9,7 @@ using UnityEngine;
 /// sets their inspector fields as the scene file would.
 /// </summary>
 public static partial class Scenes {
-	public static readonly string[] Names = { "Start", "AddMessage", "Level_Infinite", "LevelSelect", "NewOpening", "Level_1_ex", "Calibrate", "SailRepair", "EndingScene", "Store", "Title", "Loading", "Level_Infinite_Fixed" };
+	public static readonly string[] Names = { "Start", "AddMessage", "Level_Infinite", "LevelSelect", "NewOpening", "Level_1_ex", "Calibrate", "SailRepair", "EndingScene", "Store", "Title", "Loading", "Level_Infinite_Fixed", "Level_FinishLine", "Level_StormCloud", "Level_Tornado", "Level_Blocker", "Level_JustBreath", "Level_Enemies" };
 
 	public static void Register() {
 		foreach (string name in Names) {

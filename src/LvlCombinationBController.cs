@@ -293,6 +293,11 @@ public class LvlCombinationBController : BreathController
 			
 		//--------state end delegates
 
+		stateIterator = (int)GameStates.COUNTDOWN;
+
+		stateCheckEndDelegates[(int)stateIterator] = CheckTimer;
+		stateUpdateDelegates[(int)stateIterator] = DoCountdownText;
+
 		stateIterator = (int)GameStates.START;
 
 		if (!autoBreath)

@@ -1,7 +1,6 @@
 using UnityEngine;
 /// <summary>
-/// Module with no phase behaviour; it completes only when the score equals exactly 100, regardless
-/// of targetScore.
+/// Module with no phase behaviour; it completes once the score reaches targetScore.
 /// </summary>
 public class ModuleJustBreath : ModuleBase {
 
@@ -21,7 +20,7 @@ public class ModuleJustBreath : ModuleBase {
 		this.playerBoat = par.playerBoat;
 	}
 	public override bool IsCompleted(){
-		if (WinConController.CurrScore () == 100) {
+		if (WinConController.CurrScore () >= targetScore) {
 			return true;
 		}
 		return false;

@@ -24,8 +24,6 @@ public class MovingObstacle : MonoBehaviour {
 	void Start() {
 		boxCol2d = GetComponent<BoxCollider2D>();
 		speed = Random.Range(speedMin, speedMax);
-		// Speed is stored in direction here, so the branch without the move timescale scales by
-		// speed a second time.
 		direction = direction.normalized * speed;
 		if (inLocalSpace) {
 			space = Space.Self;
@@ -51,7 +49,7 @@ public class MovingObstacle : MonoBehaviour {
 			distanceToMove -= (Time.deltaTime * GlobalSettings.moveTimescale * direction.magnitude);
 		}
 		else {
-			targetToMove.transform.Translate(direction * speed * Time.deltaTime, space);
+			targetToMove.transform.Translate(direction * Time.deltaTime, space);
 			distanceToMove -= (Time.deltaTime * GlobalSettings.moveTimescale * direction.magnitude);
 		}
 

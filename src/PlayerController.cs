@@ -34,6 +34,11 @@ public class PlayerController : MonoBehaviour {
 			return;
 		}
 		PlayerController.playerController.health -= val;
+		// A hit also costs the boat a heart: the hearts and the level's death check read its health.
+		PlayerBoatMovement boat = FindObjectOfType<PlayerBoatMovement>();
+		if( boat != null ) {
+			boat.PingObstacle( -1 );
+		}
 	}
 
 	public static int GetLife() {

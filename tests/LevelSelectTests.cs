@@ -48,9 +48,9 @@ public class LevelSelectTests {
 		Assert.Equal(5f, Card(), 3);
 		Assert.Equal(": 10", GameObject.Find("costText").GetComponent<UnityEngine.UI.Text>().text);
 		player.Run(1.5f);
-		Assert.Equal(5f, Card(), 3);
+		Assert.Equal(6f, Card(), 3);
 		player.Run(1.5f);
-		Assert.Equal(4f, Card(), 3);
+		Assert.Equal(5f, Card(), 3);
 		player.Run(6f);
 		Assert.False(finger.activeSelf);
 	}
