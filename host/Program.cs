@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 
 /// <summary>
-/// The start: dotnet run --project host -- [--scene NAME] [--seconds N] [--input "T ACTION ARGS; ..."] [--dump]
+/// The start: dotnet run --project host -- [--scene NAME] [--seconds N] [--input "T ACTION ARGS; ..."] [--dump] [--seed N]
 /// </summary>
 public static class Program {
 	public static int Main(string[] args) {
@@ -15,8 +15,9 @@ public static class Program {
 			case "--seconds": seconds = float.Parse(args[++i], CultureInfo.InvariantCulture); break;
 			case "--input": input = args[++i]; break;
 			case "--dump": dump = true; break;
+			case "--seed": UnityEngine.Random.seed = int.Parse(args[++i]); break;
 			default:
-				Console.Error.WriteLine("usage: host [--scene NAME] [--seconds N] [--input \"T ACTION ARGS; ...\"] [--dump]");
+				Console.Error.WriteLine("usage: host [--scene NAME] [--seconds N] [--input \"T ACTION ARGS; ...\"] [--dump] [--seed N]");
 				return 2;
 			}
 		}

@@ -9,18 +9,18 @@ using UnityEngine.UI;
 public static partial class Scenes {
 	/// <summary>Boards with a finish line; the prototype menu picks the control type (FLICK until one is picked).</summary>
 	static void Level_FinishLine() {
-		FinishLineModule(ModuleLevel(-6f, "Ship", 100, 200, 300), 3);
+		FinishLineModule(ModuleLevel(-6f, "Ship", 1000, 3000, 5000), 3);
 	}
 
 	/// <summary>Storm clouds fly at the ship each low hold from a spawner that the ship arms by lying in its area.</summary>
 	static void Level_StormCloud() {
 		LvlCombinationBController lcbc = EnemyLevel(1000, 2000, 3000);
 		ModuleStormCloud m = new GameObject("ModuleStormCloud").AddComponent<ModuleStormCloud>();
-		m.spawners = new[] { Spawner("CloudSpawner", lcbc, 0, 5, 10.8f, 10f, StormCloud()) };
-		m.addSpawner = Spawner("AddSpawner", lcbc, 0, 5, 10.8f, 10f, StormCloud());
+		m.spawners = new[] { MapSpawner("CloudSpawner", lcbc, 0, 5, 10.8f, 10f, StormCloud()) };
+		m.addSpawner = MapSpawner("AddSpawner", lcbc, 0, 5, 10.8f, 10f, StormCloud());
 		m.firstPrompts = new[] { Art<FadeMeInOut>("FirstPrompt", m.transform) };
 		m.rhythmPrompts = new[] { Art<FadeMeInOut>("RhythmPrompt", m.transform) };
-		Append(lcbc, m);
+		AddModule(lcbc, m);
 	}
 
 	/// <summary>Rounds of junk (timer targets) and tornadoes from the top; the big tornado comes down on the last round.</summary>
@@ -69,14 +69,14 @@ public static partial class Scenes {
 		m.orbAbsorber.restPosition = m.orbAbsorber.transform.position;
 		m.orbAbsorber.orbToucher = Trigger<CircleCollider2D>(Put("OrbToucher", m.orbAbsorber.transform, 0, 0));
 		m.orbAbsorber.orbToucher.tag = "Player";
-		Append(lcbc, m);
+		AddModule(lcbc, m);
 	}
 
 	/// <summary>Two boards with a finish line, then breathing on until the score reaches the just-breathe target.</summary>
 	static void Level_JustBreath() {
 		LvlCombinationBController lcbc = ModuleLevel(-6f, "Ship", 100, 200, 300);
 		FinishLineModule(lcbc, 2);
-		Append(lcbc, new GameObject("ModuleJustBreath").AddComponent<ModuleJustBreath>());
+		AddModule(lcbc, new GameObject("ModuleJustBreath").AddComponent<ModuleJustBreath>());
 	}
 
 	// ---- module level helpers ----
@@ -93,7 +93,7 @@ public static partial class Scenes {
 	}
 
 	/// <summary>A map spawner of the prefab at (x, y), its trigger area w x h, aimed at the ship.</summary>
-	static MapEnemySpawnerController Spawner(string name, LvlCombinationBController lcbc, float x, float y, float w, float h, GameObject prefab) {
+	static MapEnemySpawnerController MapSpawner(string name, LvlCombinationBController lcbc, float x, float y, float w, float h, GameObject prefab) {
 		MapEnemySpawnerController s = Put(name, null, x, y).AddComponent<MapEnemySpawnerController>();
 		s.spawnArea = Trigger<BoxCollider2D>(s.gameObject);
 		s.spawnArea.size = new Vector2(w, h);
@@ -109,13 +109,13 @@ public static partial class Scenes {
 	/// </summary>
 	static ModuleTornado EnemyRounds(LvlCombinationBController lcbc, GameObject junk, GameObject other, int rounds) {
 		ModuleTornado m = new GameObject("ModuleTornado").AddComponent<ModuleTornado>();
-		m.junkSpawner = Spawner("JunkSpawner", lcbc, -3, 9, 4f, 1f, junk);
-		m.tornadoSpawner = Spawner("TornadoSpawner", lcbc, 3, 9, 4f, 1f, other);
+		m.junkSpawner = MapSpawner("JunkSpawner", lcbc, -3, 9, 4f, 1f, junk);
+		m.tornadoSpawner = MapSpawner("TornadoSpawner", lcbc, 3, 9, 4f, 1f, other);
 		m.tornadoSpawner.number = 2;
 		m.roundsLast = rounds;
 		m.firstPrompts = new[] { Art<FadeMeInOut>("FirstPrompt", m.transform) };
 		m.secondPrompts = new[] { Art<FadeMeInOut>("SecondPrompt", m.transform) };
-		Append(lcbc, m);
+		AddModule(lcbc, m);
 		return m;
 	}
 
@@ -192,22 +192,23 @@ public static partial class Scenes {
 		end.starSpriteGOs = new SpriteRenderer[3];
 		for (int i = 0; i < 3; i++) end.starSpriteGOs[i] = Put("EndStar" + i, panel.transform, i - 1, 2, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
 		end.starSprite = new Sprite { name = "StarOn" };
-		end.endElements = new[] { Button("Replay: EndGameScreen.OnReplay", end.transform), Button("Continue: EndGameScreen.OnContinue", end.transform) };
+		end.endElements = new[] { EndButton("Replay", "EndGameScreen.OnReplay", end.transform), EndButton("Continue", "EndGameScreen.OnContinue", end.transform) };
 
 		LvlCombinationBController lcbc = new GameObject("BreathController").AddComponent<LvlCombinationBController>();
 		lcbc.touchController = touch; lcbc.playerBoat = ship; lcbc.playerPather = pather; lcbc.pdc = pather.pdc; lcbc.breathIndicator = bi;
 		lcbc.BIBG = Put("BreathIndicatorBG", bi.transform, 0, 0, typeof(SpriteRenderer), typeof(FadeMeInOut)).GetComponent<FadeMeInOut>();
 		lcbc.countdownText = Label("Countdown", null);
+		lcbc.guitText = Put("BreathDebug", null, 0, 0, typeof(GUIText)).GetComponent<GUIText>();
 		lcbc.perfectFeedbackRings = new[] { Ring("Perfect"), Ring("Great"), Ring("Good") };
-		lcbc.endScreen = Button("Game over. Replay: LvlCombinationBController.OnEndYes | Menu: LvlCombinationBController.OnEndNo", null);
+		lcbc.endScreen = EndButton("GameOver", "Replay: LvlCombinationBController.OnEndYes | Menu: LvlCombinationBController.OnEndNo", null);
 		lcbc.endScreen.gameObject.SetActive(false);
 		return lcbc;
 	}
 
-	/// <summary>A label that names the method its button calls, with the fader that shows it.</summary>
-	static FadeMeInOut Button(string text, Transform parent) {
-		Text t = Label(text.Substring(0, text.IndexOf(':')), parent);
-		t.text = text;
+	/// <summary>A button's label, naming the method it calls, with the fader that shows it.</summary>
+	static FadeMeInOut EndButton(string name, string calls, Transform parent) {
+		Text t = Label(name, parent);
+		t.text = calls;
 		return t.gameObject.AddComponent<FadeMeInOut>();
 	}
 
@@ -225,6 +226,7 @@ public static partial class Scenes {
 		m.finishLine.scoreText = Label("FinishScore", m.finishLine.transform);
 		m.finishLine.bigCoin = Animated("FinishBigCoin", m.finishLine.transform);
 		m.finishLine.pickupValue = 100;
+		m.finishLine.scoreText.text = "100";
 		m.obstacleSpawner = new GameObject("BoardSpawner").AddComponent<PrefabSpawner>();
 		m.obstacleSpawner.prefabs = new[] { Board("Coins_A"), Board("Coins_B") };
 		m.obstacleSpawner.spawnNumWeightPool = new[] { 0f, 1f };
@@ -236,12 +238,12 @@ public static partial class Scenes {
 		scores.perfectFeedbackText = new[] { Animated("BoardFull", scores.transform), Animated("BoardGreat", scores.transform), Animated("BoardGood", scores.transform) };
 		PrototypeMenu menu = new GameObject("PrototypeMenu").AddComponent<PrototypeMenu>();
 		menu.boat = m.boat; menu.module = m; menu.spawner = m.obstacleSpawner;
-		Append(lcbc, m);
+		AddModule(lcbc, m);
 		return m;
 	}
 
 	/// <summary>Adds m to the end of the breath controller's modules.</summary>
-	static void Append(LvlCombinationBController lcbc, ModuleBase m) {
+	static void AddModule(LvlCombinationBController lcbc, ModuleBase m) {
 		ModuleBase[] all = lcbc.gameModules ?? new ModuleBase[0];
 		Array.Resize(ref all, all.Length + 1);
 		all[all.Length - 1] = m;

@@ -333,9 +333,7 @@ public class EnemyController : MonoBehaviour
 		if ( rotateWhenMove )
 		{
 			Vector3 tempRot = transform.eulerAngles;
-			// Uses Atan, not Atan2, so facing only covers -90 to 90 degrees. A dir.x of zero makes
-			// the result depend on the sign of dir.y.
-			tempRot.z = (180f/Mathf.PI)*Mathf.Atan(dir.y/dir.x);
+			tempRot.z = (180f/Mathf.PI)*Mathf.Atan2(dir.y, dir.x);
 			transform.eulerAngles = tempRot;
 		}
 		

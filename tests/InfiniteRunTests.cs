@@ -14,6 +14,7 @@ public class InfiniteRunTests {
 		PlayerPrefs.SetInt("IsFirstTime", 0);
 		PlayerPrefs.SetString("AppVersion", "1.0");
 		BreathingCalculator.SetCalibratedTime(3f);
+		ModuleFinishLine.gameType = ModuleFinishLine.TYPE.FLICK;
 		player.Start(scene);
 		return player;
 	}

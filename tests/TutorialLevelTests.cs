@@ -16,6 +16,9 @@ public class TutorialLevelTests {
 	static Player Play(string input) {
 		Player player = new Player(input);
 		BreathingCalculator.SetCalibratedTime(3f);
+		ModuleFinishLine.gameType = ModuleFinishLine.TYPE.FLICK;
+		// The level has no boards: its coin is placed by the time, as on a fresh start, not on the spline another level's boards left.
+		typeof(BoardSplineMover).GetField("theLine", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		player.Start("Level_1_ex");
 		return player;
 	}
