@@ -56,11 +56,7 @@ public class Transform : Component, IEnumerable {
 	}
 	public Quaternion rotation {
 		get { return parentT == null ? localRotation : parentT.rotation * localRotation; }
-		set {
-			// As Unity does, an invalid rotation (e.g. Euler angles from 0/0) is refused with an error.
-			if (float.IsNaN(value.x + value.y + value.z + value.w)) { Debug.LogError("transform.rotation assign attempt for '" + name + "' is not valid. Input rotation is " + value + "."); return; }
-			localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
-		}
+		set { localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
 	}
 	public Vector3 lossyScale { get { return parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale); } }
 	public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
