@@ -86,6 +86,7 @@ public static partial class Scenes {
 		LvlCombinationBController lcbc = ModuleLevel(0f, "Player", rating1, rating2, rating3);
 		EnemySpawnerController explosions = new GameObject("EnemySpawner").AddComponent<EnemySpawnerController>();
 		explosions.explosion = Engine.Prefab(new GameObject("Explosion", typeof(SpriteRenderer), typeof(Animator), typeof(ExplosionController)));
+		// its Start reads a first prefab and the border; nothing in the game calls it to spawn
 		explosions.enemyPrefabs = new[] { explosions.explosion };
 		explosions.spawnBorder = explosions.gameObject.AddComponent<BoxCollider>();
 		explosions.spawnBorder.size = new Vector3(10.8f, 19.2f, 1f);
