@@ -9,12 +9,12 @@ using UnityEngine;
 /// sets their inspector fields as the scene file would.
 /// </summary>
 public static partial class Scenes {
-	public static readonly string[] Names = { "Start", "AddMessage", "Level_Infinite", "LevelSelect", "NewOpening", "Level_1_ex", "Calibrate", "SailRepair", "EndingScene", "Store", "Title", "Loading", "Level_Infinite_Fixed", "DevLevel", "SailRepair_old", "PopperGame" };
+	public static readonly string[] Names = { "Start", "AddMessage", "Level_Infinite", "LevelSelect", "NewOpening", "Level_1_ex", "Calibrate", "SailRepair", "EndingScene", "Store", "Title", "Loading", "Level_Infinite_Fixed", "DevLevel", "SailRepair_old", "PopperGame", "Level_FinishLine", "Level_StormCloud", "Level_Tornado", "Level_Blocker", "Level_JustBreath", "Level_Enemies" };
 
 	public static void Register() {
 		foreach (string name in Names) {
 			MethodInfo m = typeof(Scenes).GetMethod(name, BindingFlags.Static | BindingFlags.NonPublic);
-			Engine.AddScene(name, () => { Camera(); if (m != null) m.Invoke(null, null); });
+			Engine.AddScene(name, () => { Camera(); m.Invoke(null, null); });
 		}
 	}
 
