@@ -98,11 +98,7 @@ public static partial class Scenes {
 	static readonly Type[] ArtTypes = { typeof(FadeMeInOut), typeof(FloatySprite), typeof(AnimatorTriggerer), typeof(VariableFrameAnim), typeof(UnityEngine.UI.Button) };
 
 	/// <summary>A new child object of parent holding components of the given types.</summary>
-	static GameObject Child(Component parent, string name, params Type[] types) {
-		GameObject go = new GameObject(name, types);
-		go.transform.SetParent(parent.transform, false);
-		return go;
-	}
+	static GameObject Child(Component parent, string name, params Type[] types) { return Put(name, parent.transform, 0, 0, types); }
 
 	/// <summary>Sets each public field of c that is named among the scene's objects, as the scene file's references would.</summary>
 	static void Wire(Component c, Dictionary<string, object> named) {
