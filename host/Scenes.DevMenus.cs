@@ -22,7 +22,7 @@ public static partial class Scenes {
 	}
 
 	/// <summary>
-	/// A finish-line level (the breath controller with one ModuleFinishLine, the boat, a fixed-order board spawner)
+	/// A finish-line level (the breath controller with one ModuleFinishLine, the boat, a fixed-order board spawner, the sounds)
 	/// that keeps the session data, under the prototype menu, the breathing-rate screen and the session statistics.
 	/// </summary>
 	static void DevLevel() {
@@ -57,6 +57,7 @@ public static partial class Scenes {
 		level.perfectFeedbackRings = new FadeMeInOut[0];
 		level.endScreen = Art<FadeMeInOut>("EndScreen"); level.BIBG = Art<FadeMeInOut>("BIBG", bi.transform);
 		Add<SessionDataManager>("SessionDataManager");
+		Sounds();
 
 		PrototypeMenu proto = new GameObject("PrototypeMenu").AddComponent<PrototypeMenu>();
 		proto.boat = boat; proto.module = module; proto.spawner = spawner;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -82,15 +83,20 @@ public class DevMenuTests {
 		}
 	}
 
-	/// <summary>A new start of the app: from the dev menu into DevLevel, three breaths to the level's end (if play), then quit.</summary>
+	/// <summary>A new start of the app: from the dev menu into DevLevel, three breaths to the level's end (if play), then quit; nothing throws.</summary>
 	static string Session(bool play) {
 		string breaths = "; 9.5 press 540 600; 13.5 release; 20 press 540 600; 24 release; 30.5 press 540 600; 34.5 release";
-		Run(null, "0.5 gui Menu; 0.8 gui SceneSelection; 1.2 gui DevLevel" + (play ? breaths : ""), play ? 45f : 2f).Quit();
+		List<string> log = new List<string>();
+		Engine.Output = log.Add;
+		try {
+			Run(null, "0.5 gui Menu; 0.8 gui SceneSelection; 1.2 gui DevLevel" + (play ? breaths : ""), play ? 45f : 2f).Quit();
+		} finally { Engine.Output = Console.WriteLine; }
+		Assert.DoesNotContain(log, l => l.Contains("Exception"));
 		return Text("StatsBubbleText");
 	}
 
 	[Fact]
-	public void EachRunRecordsASessionAndTheStatisticsListTheEarlierOnesByDayWithTheLifetimeBreaths() {
+	public void EachRunEndsTheLevelWithoutAnErrorRecordsASessionAndTheStatisticsListTheEarlierOnesByDayWithTheLifetimeBreaths() {
 		string file = Path.GetTempFileName();
 		File.WriteAllText(file, "{}");
 		try {
