@@ -70,9 +70,10 @@ public class PlayerMetaData {
 	}
 
 	public static void ResetPlayerPref() {
+		// DeleteAll wipes every key, including the player id and stars, and their cached copies go too.
 		PlayerPrefs.DeleteAll();
-		pmd = null;
 		userId = string.Empty;
+		pmd = null;
 		NewOpeningController.freshFromLoad = true;
 	}
 
