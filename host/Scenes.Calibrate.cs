@@ -10,11 +10,7 @@ public static partial class Scenes {
 		GameObject touch = Add<PlayerTouchController>("TouchController").gameObject;
 		touch.AddComponent<PressGesture>(); touch.AddComponent<PanGesture>(); touch.AddComponent<ReleaseGesture>(); touch.AddComponent<FlickGesture>();
 
-		PlayerController bi = new GameObject("BreathIndicator").AddComponent<PlayerController>();
-		bi.transform.position = new Vector3(0, -1.5f, 0);
-		bi.innerCircle = Circle("InnerCircle", bi.transform);
-		bi.outerCircle = Circle("OuterCircle", bi.transform);
-		Fill(bi);
+		PlayerController bi = Indicator(-1.5f);
 
 		CalibrateController cc = new GameObject("Calibrate", typeof(Animator)).AddComponent<CalibrateController>();
 		cc.tutorialBIPos = new Vector3(0, -4f, 0);

@@ -38,10 +38,7 @@ public static partial class Scenes {
 		spawner.spawnNumWeightPool = new[] { 0f, 1f };
 		spawner.prefabs = Array.ConvertAll(new[] { "Board_A", "Board_B", "Board_C" }, n => Engine.Prefab(new GameObject(n, typeof(BoardData), typeof(Despawner))));
 		Child(spawner, "SpawnArea", typeof(BoxCollider2D)).transform.localPosition = new Vector3(0, 10, 0);
-		PlayerController bi = new GameObject("BreathIndicator").AddComponent<PlayerController>();
-		bi.innerCircle = Circle("InnerCircle", bi.transform);
-		bi.outerCircle = Circle("OuterCircle", bi.transform);
-		Fill(bi);
+		PlayerController bi = Indicator(0);
 
 		ModuleFinishLine module = new GameObject("ModuleFinishLine").AddComponent<ModuleFinishLine>();
 		module.boat = boat; module.pather = pather; module.obstacleSpawner = spawner;

@@ -69,9 +69,7 @@ public static partial class Scenes {
 		water.waveParticle = Engine.Prefab(new GameObject("Wave", typeof(SpriteRenderer), typeof(WaveController)));
 		water.waveNum = 2;
 
-		PlayerController bi = Put("BreathIndicator", null, 0, 0, typeof(PlayerController)).GetComponent<PlayerController>();
-		bi.innerCircle = Circle("InnerCircle", bi.transform); bi.outerCircle = Circle("OuterCircle", bi.transform);
-		Fill(bi);
+		PlayerController bi = Indicator(0);
 
 		InLevelClaude claude = new GameObject("Claude").AddComponent<InLevelClaude>();
 		claude.claude = Put("ClaudeAnim", claude.transform, 0, 0, typeof(Animator)).AddComponent<AnimatorTriggerer>();

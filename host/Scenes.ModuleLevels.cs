@@ -173,9 +173,7 @@ public static partial class Scenes {
 		pather.GetComponent<Rigidbody2D>().isKinematic = true;
 		Trigger<CircleCollider2D>(pather.gameObject).radius = 0.2f;
 		pather.pdc = Trigger<BoxCollider2D>(Put("PlayerDamager", pather.transform, 0, 0)).gameObject.AddComponent<PlayerDamagerController>();
-		PlayerController bi = Put("BreathIndicator", null, 0, 0, typeof(PlayerController)).GetComponent<PlayerController>();
-		bi.innerCircle = Circle("InnerCircle", bi.transform); bi.outerCircle = Circle("OuterCircle", bi.transform);
-		Fill(bi);
+		PlayerController bi = Indicator(0);
 		new GameObject("WinCon").AddComponent<WinConController>();
 		Sounds();
 		HeartContainer hearts = new GameObject("Hearts").AddComponent<HeartContainer>();

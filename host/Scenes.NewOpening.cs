@@ -14,9 +14,7 @@ public static partial class Scenes {
 		Add<Button>("Tap", ui.transform); Add<Button>("Skip", ui.transform);
 		PlayerTouchController ptc = Add<PlayerTouchController>("TouchController");
 		ptc.gameObject.AddComponent<PressGesture>(); ptc.gameObject.AddComponent<PanGesture>(); ptc.gameObject.AddComponent<ReleaseGesture>();
-		PlayerController bi = New<PlayerController>("BreathIndicator", true);
-		bi.innerCircle = Circle("InnerCircle", bi.transform); bi.outerCircle = Circle("OuterCircle", bi.transform);
-		Fill(bi);
+		PlayerController bi = Indicator(0);
 		GameObject prompts = new GameObject("DoneCalibratePrompts");
 		foreach (string b in new[] { "Slower", "Faster", "Great", "Recalibrate" }) Add<Button>(b, prompts.transform);
 		prompts.SetActive(false);

@@ -6,7 +6,7 @@ public static partial class Scenes {
 		TouchController();
 		Transform ui = UI("Tap", "PressHold");
 		new GameObject("WinCon").AddComponent<WinConController>().targetScore = 50;
-		PlayerController indicator = Indicator();
+		PlayerController indicator = Indicator(-5);
 		PlayerPathController pather = PlayerPath();
 		BoxCollider2D sensor = Child(pather, "Sensor", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
 		sensor.isTrigger = true;

@@ -19,7 +19,7 @@ public static partial class Scenes {
 		Transform ui = UI("Tap", "PressHold");
 		new GameObject("WinCon").AddComponent<WinConController>();
 		Dialog("StartDialog", 3, ui);
-		PlayerController indicator = Indicator();
+		PlayerController indicator = Indicator(-5);
 		PlayerPathController ppc = PlayerPath();
 		OrbAbsorber absorber = Absorber(indicator.transform.position);
 		ShipGlowController ship = Ship(new Vector3(0, 7, 0));
@@ -79,16 +79,6 @@ public static partial class Scenes {
 		area.enabled = false;
 		area.transform.SetParent(spawner.transform, true);
 		return area;
-	}
-
-	/// <summary>The breath indicator below the play field, with its inner and outer circles.</summary>
-	static PlayerController Indicator() {
-		PlayerController indicator = new GameObject("BreathIndicator").AddComponent<PlayerController>();
-		indicator.transform.position = new Vector3(0, -5, 0);
-		indicator.innerCircle = Circle("InnerCircle", indicator.transform);
-		indicator.outerCircle = Circle("OuterCircle", indicator.transform);
-		Fill(indicator);
-		return indicator;
 	}
 
 	/// <summary>The path the finger draws: a trail on a kinematic body with a circle.</summary>

@@ -108,6 +108,16 @@ public static partial class Scenes {
 		}
 	}
 
+	/// <summary>The breath indicator at height y, with its inner and outer circles.</summary>
+	static PlayerController Indicator(float y) {
+		PlayerController indicator = new GameObject("BreathIndicator").AddComponent<PlayerController>();
+		indicator.transform.position = new Vector3(0, y, 0);
+		indicator.innerCircle = Circle("InnerCircle", indicator.transform);
+		indicator.outerCircle = Circle("OuterCircle", indicator.transform);
+		Fill(indicator);
+		return indicator;
+	}
+
 	/// <summary>A breath-indicator circle with its two halves.</summary>
 	static BICircleController Circle(string name, Transform parent) {
 		BICircleController c = new GameObject(name).AddComponent<BICircleController>();
