@@ -49,9 +49,7 @@ public static partial class Scenes {
 
 	/// <summary>A practice board: no obstacles; its PracticeCoinSpawner places this breath's coins in the boat's lane, each appearing during the exhale.</summary>
 	static GameObject PracticeBoard(string name) {
-		GameObject b = new GameObject(name, typeof(Rigidbody2D), typeof(BoardData), typeof(Despawner));
-		b.GetComponent<Rigidbody2D>().isKinematic = true;
-		b.AddComponent<BoardSplineMover>().waypoints = Points(b.transform, 0, 0, 0, 12);
+		GameObject b = BoardRoot(name);
 		PracticeCoinSpawner coins = Put("CoinSpawner", b.transform, 0, 0, typeof(PracticeCoinSpawner)).GetComponent<PracticeCoinSpawner>();
 		Put("CoinArea", coins.transform, 0, 7.5f, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = new Vector2(0.1f, 3f);
 		GameObject coin = new GameObject("Coin", typeof(SimplePickup));

@@ -134,8 +134,7 @@ public static partial class Scenes {
 	static TimerController Timer(Transform parent) {
 		TimerController t = new GameObject("Timer").AddComponent<TimerController>();
 		t.transform.SetParent(parent, false);
-		Sprite[] frames = new Sprite[10];
-		for (int i = 0; i < 10; i++) frames[i] = new Sprite { name = i.ToString() };
+		Sprite[] frames = Frames(10);
 		VariableFrameAnim[] d = new VariableFrameAnim[4];
 		for (int i = 0; i < 4; i++) {
 			d[i] = new GameObject("Digit" + i, typeof(SpriteRenderer)).AddComponent<VariableFrameAnim>();
