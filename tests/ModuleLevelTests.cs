@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class ModuleLevelTests {
@@ -14,8 +13,6 @@ public class ModuleLevelTests {
 	}
 
 	static GameObject[] All(string name) { return Object.FindObjectsOfType<Transform>().Where(t => t.name == name).Select(t => t.gameObject).ToArray(); }
-
-	static string Shown(string name) { return All(name).Select(g => g.GetComponent<Text>().text).FirstOrDefault(); }
 
 	static int FullHearts() { return Object.FindObjectOfType<HeartContainer>().GetComponentsInChildren<SpriteRenderer>().Count(s => s.sprite.name == "HeartFull"); }
 
@@ -31,7 +28,7 @@ public class ModuleLevelTests {
 		Assert.Equal(ModuleFinishLine.TYPE.FOLLOW, ModuleFinishLine.gameType);
 		Assert.True(GameObject.FindWithTag("Ship").transform.position.y > 1f);
 		Assert.True(GameObject.Find("FinishBigCoin").GetComponent<Animator>().GetBool("Pickup"));
-		Assert.Equal("100", Shown("ScoreTop"));
+		Assert.Equal("100", InfiniteRunTests.Shown("ScoreTop"));
 		player.Run(2.8f);
 		Assert.True(GameObject.Find("BoardFull").GetComponent<Animator>().GetBool("Start"));
 		player.Run(28.7f);
@@ -39,7 +36,7 @@ public class ModuleLevelTests {
 		Assert.Equal(0, Object.FindObjectOfType<ModuleFinishLine>().roundsLeft);
 		player.Run(0.7f);
 		Assert.True(Ended());
-		Assert.Equal("4300", Shown("ScoreTop"));
+		Assert.Equal("4300", InfiniteRunTests.Shown("ScoreTop"));
 	}
 
 	[Fact]
@@ -51,7 +48,7 @@ public class ModuleLevelTests {
 		Assert.Equal(1450, WinConController.CurrScore());
 		Assert.True(Ended());
 		player.Run(5.1f);
-		Assert.Equal("1450", Shown("EndScore"));
+		Assert.Equal("1450", InfiniteRunTests.Shown("EndScore"));
 		Assert.Equal(3, Object.FindObjectOfType<EndGameScreen>().starSpriteGOs.Count(s => s.sprite != null && s.sprite.name == "StarOn"));
 		Assert.NotNull(GameObject.Find("Continue"));
 		Assert.Equal(stars + 3, PlayerMetaData.GetStars());
