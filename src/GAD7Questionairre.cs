@@ -21,7 +21,8 @@ public class GAD7Questionairre : MonoBehaviour
     protected const string gad7AllPreStr = "AllPrevGad7";
 
     /// <summary>
-    /// These lists are static, so answers collect across instances until Start replaces them.
+    /// These lists are static, so answers collect across instances until Start or OnCloseButton
+    /// replaces them.
     /// SubmitAnswer recreates them if they are null.
     /// </summary>
     protected static List<string> surveyQuestions = null;
@@ -118,8 +119,12 @@ public class GAD7Questionairre : MonoBehaviour
 		CloseQuestions();
 		CloseAll();
 		started = false;
-		// Rewinds to page 0 so that YesStartDoFeedback will accept a restart.
+		// Rewinds to page 0, with no answers or score, so that YesStartDoFeedback will accept a
+		// fresh restart.
 		currSurveyPage = 0;
+		surveyQuestions = new List<string>();
+		surveyAnswers = new List<string>();
+		currScore = 0;
         currPhase = -1;
         if (startButtonFMIO != null)
         {
@@ -264,7 +269,8 @@ public class GAD7Questionairre : MonoBehaviour
 
 	/// <summary>
 	/// Waits out disableTimer so the fade-outs can finish. After that it either returns to the
-	/// start dialog loop or, once a score has been saved, deactivates the object.
+	/// start dialog loop after a close, or, once the results show or a score has been saved,
+	/// deactivates the object.
 	/// </summary>
 	protected void UpdateDisableMe()
 	{
@@ -276,7 +282,7 @@ public class GAD7Questionairre : MonoBehaviour
 
 		updateDelegate = null;
 
-        if (canStart)     {
+        if (canStart && currPhase < 1)     {
 
             if(surveyPages != null)
             {

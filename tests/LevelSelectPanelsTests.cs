@@ -93,6 +93,22 @@ public class LevelSelectPanelsTests : IDisposable {
 	}
 
 	[Fact]
+	public void ACheckClosedHalfwayStartsAfreshAndItsResultsStayUntilTappedOn() {
+		Player player = LevelSelect(4, Gad7Start + Answers(5.5f, "Nearly every day", "Nearly every day", "Nearly every day") + "7.5 call GAD7Questionairre.OnCloseButton; 9 call LevelSelectController.OnBtnPlay; "
+			+ Answers(9.5f, Gad7Score0) + "15 tap 540 960", "PrevGad7Time", Days(14.01), "AllPrevGad7", "12,1/1/2025 10:00:00 AM|");
+		PlayerPrefs.SetInt("PrevGAD7", 12);
+		GAD7Questionairre q = Gad7(player);
+		player.Run(14.7f);
+		Assert.Equal("You're feeling great!", Bubble(q));
+		player.Run(6f);
+		Assert.Equal("You're improving!\nWell done!", Bubble(q));
+		Assert.Equal(0, PlayerPrefs.GetInt("PrevGAD7"));
+		Assert.Equal(new[] { "Feeling nervous, anxious or on edge", "0", "totalscore", "0" },
+			new[] { PlayerPrefs.GetString("GAD7Q_0"), PlayerPrefs.GetString("GAD7A_0"), PlayerPrefs.GetString("GAD7Q_8"), PlayerPrefs.GetString("GAD7A_8") });
+		Assert.False(PlayerPrefs.HasKey("GAD7Q_10"));
+	}
+
+	[Fact]
 	public void TheFeedbackSurveyJoinsTheTicksKeepsTheFreeTextMarksItDoneAndTheCardGoes() {
 		Player player = LevelSelect(2, "4 call FeedbackMenu.OnFeedback; 4.2 call SurveyStuffAndMailchimp.LinkToOnlineSurvey; 4.4 toggle Yes; " + Answers(4.5f, "No") + "5.4 type Calmer; 5.5 call SurveyEntry.Submit; "
 			+ Answers(6f, "No", "Yes", "Yes", "Yes", "Yes") + "8.9 type me@example.com; 9 call SurveyEntry.Submit");
