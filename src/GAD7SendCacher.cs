@@ -179,13 +179,11 @@ public class GAD7SendCacher : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Keys are deleted as soon as the request starts, without waiting for the server reply, so a
-	/// failed upload is not retried.
+	/// Keys are deleted before the request starts, without waiting for the server reply; a failed
+	/// upload caches the pairs again, so it is retried on a later start.
 	/// </summary>
 	protected void SendBatchFeedback(string[] surveyQuestions, string[] surveyAnswers)
 	{
-		StartCoroutine(SendGAD7Data(surveyQuestions, surveyAnswers));
-
 		int endCount = 0;
 		for (; endCount < surveyQuestions.Length; endCount++)
 		{
@@ -207,7 +205,7 @@ public class GAD7SendCacher : MonoBehaviour
 			PlayerPrefs.DeleteKey(aPre + i);
 		}
 		Debug.Log("Sent Feedback");
-
+		StartCoroutine(SendGAD7Data(surveyQuestions, surveyAnswers));
 	}
 
 	protected void TestConnection()
@@ -271,6 +269,7 @@ public class GAD7SendCacher : MonoBehaviour
 		if (!string.IsNullOrEmpty(w.error))
 		{
 			Debug.Log("FAIL??" + w.error);
+			SaveQAToCache(questions, answers);
 		}
 		else
 		{

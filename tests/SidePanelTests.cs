@@ -167,6 +167,20 @@ public class SidePanelTests : IDisposable {
 	}
 
 	[Fact]
+	public void SurveyAnswersWhoseUploadIsCutOffStayCached() {
+		TcpListener dropping = new TcpListener(IPAddress.Loopback, 0);
+		dropping.Start();
+		System.Threading.Tasks.Task.Run(() => { try { while (true) dropping.AcceptTcpClient().Close(); } catch (Exception) { } });
+		try {
+			Environment.SetEnvironmentVariable("SERVER_URL", "http://127.0.0.1:" + ((IPEndPoint)dropping.LocalEndpoint).Port);
+			Player player = Play("1 web gadsurvey a=1&b=3&c=2");
+			player.Run(2f);
+		} finally { dropping.Stop(); }
+		Assert.True(Logged("FAIL??"));
+		Assert.Equal(new[] { "a", "1", "totalscore", "6" }, new[] { "GAD7Q_0", "GAD7A_0", "GAD7Q_3", "GAD7A_3" }.Select(k => PlayerPrefs.GetString(k)));
+	}
+
+	[Fact]
 	public void TheMenuOpensThePageOnItsSectionAndThePagesLinksAreHandled() {
 		string list = Path.GetTempFileName();
 		Environment.SetEnvironmentVariable("MAILCHIMP_FILE", list);
