@@ -42,6 +42,7 @@ public class FeedbackFormCacher : MonoBehaviour {
 		Debug.Log ("FFC init?");
 		ffc.questions = surveyQuestions;
 		ffc.answers = surveyAnswers;
+		ffc.doneTesting = false;//each batch tests the connection again
 		ffc.updateDelegate = ffc.UpdateTestConnectionAndSendFeedback;
 		// Both callbacks run each frame in this order. Sending waits until testing sets
 		// doneTesting.

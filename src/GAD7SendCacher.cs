@@ -60,6 +60,7 @@ public class GAD7SendCacher : MonoBehaviour
 
 		gad7Sc.questions = surveyQuestions;
 		gad7Sc.answers = surveyAnswers;
+		gad7Sc.doneTesting = false;//each batch tests the connection again
 		gad7Sc.updateDelegate = gad7Sc.UpdateTestConnectionAndSendFeedback;
 		// Both handlers run each frame. The first keeps testing and the second waits for
 		// doneTesting and then sends or recaches.
