@@ -15,11 +15,15 @@ public class LocalyticsIntegration : MonoBehaviour
 
     public void SendEvent(string eventName, string[] key, string[] val)
     {
-        // A null key array sends nothing. A shorter val array pads the missing values with empty
-        // strings, giving "key:".
+        // A null key array sends nothing. A null or shorter val array pads the missing values with
+        // empty strings, giving "key:".
         if (key == null)
         {
             return;
+        }
+        if (val == null)
+        {
+            val = new string[0];
         }
 
         string[] keyval = new string[key.Length];
