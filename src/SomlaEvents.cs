@@ -72,13 +72,20 @@ public class SomlaEvents : MonoBehaviour {
 		/* Do it early as slow */
         SoomlaStore.StartIabServiceInBg();
 
-		// Subscribed in Start and never removed.
+		// Subscribed in Start and removed in OnDestroy.
 		StoreEvents.OnMarketPurchase += OnMarketPurchase;
 		StoreEvents.OnItemPurchased += OnItemPurchased;
 		StoreEvents.OnCurrencyBalanceChanged += OnCurrencyBalanceChanged;
 
 
 		UpdateInventory();
+	}
+
+	void OnDestroy()
+	{
+		StoreEvents.OnMarketPurchase -= OnMarketPurchase;
+		StoreEvents.OnItemPurchased -= OnItemPurchased;
+		StoreEvents.OnCurrencyBalanceChanged -= OnCurrencyBalanceChanged;
 	}
 
 	/// <summary>
