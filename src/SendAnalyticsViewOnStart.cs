@@ -302,7 +302,8 @@ public class SendAnalyticsViewOnStart : MonoBehaviour
 	
 	protected void Start()
 	{
-		if(!hasInit)
+		// Only a scene with a tracker pushes the id and marks it done.
+		if(!hasInit && gav3 != null)
 		{
 			hasInit = true;
 			SetUserId(PlayerMetaData.GetUserID());
