@@ -868,7 +868,7 @@ public class LevelSelectController : MonoBehaviour
         // The pip row spans about 9 units. For example, 12 levels give 0.75, raised to
         // maxPipInterval 0.8, and the row is centred on pipPos.
         float pipXInterval = Mathf.Max(9f / numPips, maxPipInterval);
-        float pipStartPos = -pipXInterval * (numPips - 1) * 0.5f;
+        float pipStartPos = pipPos.transform.position.x - pipXInterval * (numPips - 1) * 0.5f;
 
         GameObject go;
         Vector3 pos = pipPos.transform.position;
