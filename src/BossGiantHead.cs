@@ -84,8 +84,8 @@ public class BossGiantHead : MonoBehaviour
 	
 	/// <summary>
 	/// Schedules the spit animation so that it starts spitTiming seconds before the attack is due.
-	/// Example: time 1.0 starts it after 0.68 s. It is ignored while leaving or already waiting, so
-	/// the first request in a cycle wins.
+	/// Example: time 1.0 starts it after 0.68 s. It is ignored while leaving, spawning the boss's
+	/// own list or already waiting, so the first request in a cycle wins.
 	/// </summary>
 	public void SpitInTime(float time)
 	{
@@ -95,7 +95,7 @@ public class BossGiantHead : MonoBehaviour
 		if ( dead )
 			return;
 		
-		if ( updateDelegate == UpdateLeave || updateDelegate == UpdateSpitAnim )
+		if ( updateDelegate == UpdateLeave || updateDelegate == UpdateSpitAnim || updateDelegate == UpdateSpawning )
 			return;		
 		
 		timer = time - spitTiming;

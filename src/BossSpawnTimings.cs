@@ -68,7 +68,7 @@ public class BossSpawnTimings : MonoBehaviour
 		//get next timings
 		for ( int i=0;i<spitGOs.Length;i++ )
 		{
-			if ( nextFrac > spitGOs[i].timing )
+			if ( spitGOs[i].gameObject != null && nextFrac > spitGOs[i].timing )
 			{
 				nextFrac = spitGOs[i].timing;
 				tempVect = spitGOs[i].gameObject.transform.localPosition;

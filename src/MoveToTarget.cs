@@ -44,12 +44,13 @@ public class MoveToTarget : MonoBehaviour
 			timer = startTime;
 		}
 		float moveRatio = timer / startTime;
-		// When squared, the ratio runs from 1 down to 0, so the object eases from the target back
-		// to the start. Example: halfway gives (1-0.5)^2 = 0.25.
+		// When squared, the ratio still runs from 0 to 1 but slows toward the target. Example:
+		// halfway gives 1-(1-0.5)^2 = 0.75.
 		if(squared)
 		{
 			moveRatio = 1 - moveRatio;	
 			moveRatio *= moveRatio;
+			moveRatio = 1 - moveRatio;
 		}
 		if(localPos)	transform.localPosition = Vector3.Lerp(startPos, targetPos, moveRatio);
 		else			transform.position = Vector3.Lerp(startPos, targetPos, moveRatio);

@@ -133,4 +133,26 @@ public class BoardElementTests {
 		Assert.False(BossGiantHead.HasBoss());
 		Assert.Null(Object.FindObjectOfType<BossGiantHead>());
 	}
+
+	[Fact]
+	public void AHeadWithItsOwnListAndTimingsSpitsAllItsListEasesItsAimOntoEachTargetAndWithTheTimingsSpentDiesAsItsSecondRoundStarts() {
+		Player player = Play("Boss", "Coins_A");
+		BossGiantHead head = Object.FindObjectOfType<InfiniteRunnerSpawnerCat>().bossPacks.SelectMany(p => p.boards).First(b => b.name == "Boss").GetComponentInChildren<BossGiantHead>(true);
+		head.bst.moveToTarget.squared = true;
+		head.spitGOs = new GameObject[3];
+		for (int i = 0; i < 3; i++) {
+			head.spitGOs[i] = new GameObject("Own", typeof(BoxCollider2D));
+			head.spitGOs[i].SetActive(false);
+			head.spitGOs[i].transform.SetParent(head.transform, false);
+		}
+		player.Run(17f);
+		// The timings' last move takes the aim down to 5.5 below the head by the exhale's end.
+		Assert.Equal(-5.5f, Object.FindObjectOfType<MoveToTarget>().transform.localPosition.y, 1);
+		Assert.Equal(3, Object.FindObjectsOfType<BoxCollider2D>().Count(c => c.name == "Own"));
+		player.Run(6f);
+		Assert.True(BossGiantHead.HasBoss());
+		// Nothing of its timings is left for the second board, so that round ends at once and the head dies and rises out.
+		player.Run(2.5f);
+		Assert.False(BossGiantHead.HasBoss());
+	}
 }
