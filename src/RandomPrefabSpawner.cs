@@ -102,7 +102,7 @@ public class RandomPrefabSpawner : MonoBehaviour
 		// the collider's extent. Collider scale and rotation are ignored.
 		pos.x = spawnArea.offset.x + Random.Range(-size.x, size.x);
 		pos.y = spawnArea.offset.y + Random.Range(-size.y, size.y); 
-		pos += transform.position;
+		pos += spawnArea.transform.position;
 		return pos;
 	}
 }

@@ -155,4 +155,19 @@ public class BoardElementTests {
 		player.Run(2.5f);
 		Assert.False(BossGiantHead.HasBoss());
 	}
+
+	[Fact]
+	public void ACoinRainWhoseAreaIsAChildColliderDropsItsCoinsInsideThatArea() {
+		Player player = InfiniteRunTests.Play("");
+		RandomPrefabSpawner rain = new GameObject("Rain").AddComponent<RandomPrefabSpawner>();
+		GameObject area = new GameObject("Area", typeof(BoxCollider2D));
+		area.transform.SetParent(rain.transform, false);
+		area.transform.localPosition = new Vector3(3, 5, 0);
+		area.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+		rain.prefabs = new[] { Engine.Prefab(new GameObject("Drop", typeof(SimplePickup))) };
+		player.Run(1f);
+		SimplePickup[] drops = rain.GetComponentsInChildren<SimplePickup>();
+		Assert.NotEmpty(drops);
+		Assert.All(drops, d => Assert.True(Vector3.Distance(d.transform.position, new Vector3(3, 5, 0)) < 0.8f));
+	}
 }
