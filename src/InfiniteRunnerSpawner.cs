@@ -163,14 +163,14 @@ public class InfiniteRunnerSpawner : PrefabSpawner
         }
 
         // Once the quota for the current level is used up, a boss pack for that level is chosen
-        // and difficulty rises by one. For example, with firstSpawnNum 3 the fourth board comes
-        // from subPools[0] or a boss pack.
+        // and difficulty rises by one, up to the hardest pool. For example, with firstSpawnNum 3
+        // the fourth board comes from subPools[0] or a boss pack.
         if ((currDifficulty == 0 && internalCount >= firstSpawnNum) || (currDifficulty > 0 && internalCount >= subPools[currDifficulty-1].spawnNum))
         {
             currBossPack = GetBossPack(currDifficulty);
             internalCount = 0;
 
-            currDifficulty++;
+            currDifficulty = Mathf.Min(currDifficulty + 1, allPools.Count - 1);
         }
 
         // Boss boards play in order and are not counted in internalCount.

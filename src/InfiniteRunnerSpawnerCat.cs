@@ -194,7 +194,7 @@ public class InfiniteRunnerSpawnerCat : PrefabSpawner
             currBossPack = GetBossPack(currDifficulty);
             internalCount = 0;
 
-            currDifficulty++;
+            currDifficulty = Mathf.Min(currDifficulty + 1, allPools.Count - 1);
         }
 
         if (currBossPack != null)

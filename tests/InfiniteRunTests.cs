@@ -122,18 +122,44 @@ public class InfiniteRunTests {
 		Assert.Equal("0x", Shown("CoinsWon"));
 	}
 
-	[Fact]
-	public void TheFixedSpawnerGivesTheTutorialOnceThenTheBaseBoardsTheBossPackAndThePool() {
+	/// <summary>The input of n short breaths, 5.1 s apart, each bringing one board.</summary>
+	static string ShortBreaths(int n) {
 		string input = ToPlay;
-		for (int i = 0; i < 7; i++) input += System.FormattableString.Invariant($"{12.6f + 5.1f * i} press 540 800; {13.2f + 5.1f * i} release; ");
-		Player player = Play(input, "Level_Infinite_Fixed");
+		for (int i = 0; i < n; i++) input += System.FormattableString.Invariant($"{12.6f + 5.1f * i} press 540 800; {13.2f + 5.1f * i} release; ");
+		return input;
+	}
+
+	/// <summary>The names of the n boards that n short breaths bring.</summary>
+	static string Boards(Player player, int n) {
 		player.Run(13.3f);
 		string order = ModuleFinishLine.currBoardName;
-		for (int i = 1; i < 7; i++) {
+		for (int i = 1; i < n; i++) {
 			player.Run(5.1f);
 			order += " " + ModuleFinishLine.currBoardName;
 		}
-		Assert.Equal("Tutorial_1 Coins_A Coins_B Pack_1 Rocks_A Rocks_B Rocks_A", order.Replace("(Clone)", ""));
+		return order.Replace("(Clone)", "");
+	}
+
+	[Fact]
+	public void TheFixedSpawnerGivesTheTutorialOnceThenTheBaseBoardsTheBossPackAndThePool() {
+		Player player = Play(ShortBreaths(7), "Level_Infinite_Fixed");
+		Assert.Equal("Tutorial_1 Coins_A Coins_B Pack_1 Rocks_A Rocks_B Rocks_A", Boards(player, 7));
 		Assert.Equal(1, PlayerPrefs.GetInt("hasdoneTutorial_0"));
+	}
+
+	[Fact]
+	public void ABossPackForTheHardestLevelComesAfterEachOfItsQuotasAndTheHardestPoolGoesOnAfterIt() {
+		Player player = Play(ShortBreaths(9), "Level_Infinite_Fixed");
+		Object.FindObjectOfType<InfiniteRunnerSpawner>().bossPacks[0].difficulty = 1;
+		Assert.Equal("Tutorial_1 Coins_A Coins_B Rocks_A Rocks_B Pack_1 Rocks_A Rocks_B Pack_1", Boards(player, 9));
+		// Level_Infinite's spawner by category, with one board a level and both packs after the element boards, the hardest.
+		player = Play(ShortBreaths(8));
+		InfiniteRunnerSpawnerCat s = Object.FindObjectOfType<InfiniteRunnerSpawnerCat>();
+		s.firstSpawnNum = s.subPools[0].spawnNum = s.subPools[1].spawnNum = 1;
+		foreach (InfiniteRunnerSpawnerCat.BossPack bp in s.bossPacks) bp.difficulty = 2;
+		string[] boards = Boards(player, 8).Split(' ');
+		Assert.Matches("^(Boss|Head) \\1_2$", boards[3] + " " + boards[4]);
+		Assert.Contains(boards[5], s.subPools[1].pool.Select(b => b.name));
+		Assert.Matches("^(Boss|Head) \\1_2$", boards[6] + " " + boards[7]);
 	}
 }
