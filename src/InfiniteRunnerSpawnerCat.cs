@@ -94,7 +94,7 @@ public class InfiniteRunnerSpawnerCat : PrefabSpawner
         {
             float rand = Random.Range(0f, totalSpawnNumChance);			
             float pick = 0; 
-            for (int i = 0; i < spawnNumWeightPool.Length && rand > pick; pick += spawnNumWeightPool[i], i++)
+            for (int i = 0; i < spawnNumWeightPool.Length && rand >= pick; pick += spawnNumWeightPool[i], i++)
             {
                 num = i;
             }

@@ -49,7 +49,7 @@ public class PrefabSpawner: MonoBehaviour
 			float currRand = UnityEngine.Random.Range(0,totalSpawnNumChance);
 			float currChanceVal = 0;
 
-			for(int j = 0; j < spawnNumWeightPool.Length && currRand > currChanceVal; currChanceVal += spawnNumWeightPool[j],j++){
+			for(int j = 0; j < spawnNumWeightPool.Length && currRand >= currChanceVal; currChanceVal += spawnNumWeightPool[j],j++){
 				num = j;
 			}
 		}
