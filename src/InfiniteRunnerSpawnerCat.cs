@@ -297,6 +297,7 @@ public class InfiniteRunnerSpawnerCat : PrefabSpawner
             if (Debug.isDebugBuild) Debug.Log("Spawning tutorial board idx " + currTutBoardIdx);
             return currTutorial.boards[currTutBoardIdx];
         }
+        SetDoneTutorialBoard(currTutorial.tag);
         currTutorial = null;
         currTutBoardIdx = -1;
         return null;
