@@ -168,6 +168,7 @@ public class SimplePickup : MonoBehaviour
       }
       
       isPickedUp = true;
+      isEnabled = false;
 
       if(points != 0)
       {
