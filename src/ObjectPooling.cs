@@ -155,7 +155,7 @@ public class ObjectPooling : MonoBehaviour {
 				// appended to it.
 				if(temp != null)	temp.AddRange(ls);
 				else				prefabPool.Add(prefab, ls);
-				poolTypes++;
+				if(temp == null)	poolTypes++;
 			}
 		}
 		yield return null;
