@@ -35,8 +35,10 @@ public class TemplatePrefabReplacer : MonoBehaviour {
 		if (activateOnTime <= 0) {
 			SpawnGO();
 			
-			// Immediate spawns run Init here; delayed spawns run it from SpawnGO.
-			Init();
+			// Init runs here for an activateOnTime of 0; SpawnGO runs it for any other value.
+			if (activateOnTime == 0) {
+				Init();
+			}
 		}
 	}
 	
