@@ -50,11 +50,11 @@ public class RotaterController : MonoBehaviour
 				euler.z += Time.deltaTime * currSpeed * GlobalSettings.moveTimescale;
 			else
 				euler.z += Time.deltaTime * currSpeed;
-			// This keeps the angle within 360 when turning forward.
+			// This keeps the angle within 0 to 360 in either direction.
 			if(euler.z > 360)
 				euler.z -= 360;
 			if(euler.z < 0)
-				euler.z -= 360;
+				euler.z += 360;
 			transform.eulerAngles = euler;
 			if(lerpToZero)
 			{
