@@ -174,6 +174,7 @@ public class BoardSplineMover : MonoBehaviour {
 		} else {
 			if(currHasWPs) {
 				currFinishCoinPos = theLine.GetPoint3D01 (1f);
+				currFinishCoinPos.x *= -1f;
 				currFinishCoinPos.y *= -1f;
 				if(doOffset) {
 					currFinishCoinPos += offsetPos;
