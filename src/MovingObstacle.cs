@@ -33,8 +33,8 @@ public class MovingObstacle : MonoBehaviour {
 			targetToMove = gameObject;
 		}
 
-		if (GetComponent<Collider2D>() != null) {
-			// The check is on any Collider2D, but the width comes from the BoxCollider2D.
+		if (boxCol2d != null) {
+			// The width comes from the BoxCollider2D.
 			distanceToMove = boxCol2d.size.x;
 		}
 
@@ -50,7 +50,7 @@ public class MovingObstacle : MonoBehaviour {
 		}
 		else {
 			targetToMove.transform.Translate(direction * Time.deltaTime, space);
-			distanceToMove -= (Time.deltaTime * GlobalSettings.moveTimescale * direction.magnitude);
+			distanceToMove -= (Time.deltaTime * direction.magnitude);
 		}
 
 		if (cycle) {
@@ -61,7 +61,7 @@ public class MovingObstacle : MonoBehaviour {
 	protected Vector3 startPos;
 	protected BoxCollider2D boxCol2d;
 	protected void DoCycle() {
-		if (distanceToMove > 0f)
+		if (distanceToMove > 0f || boxCol2d == null)
 			return;
 
 		distanceToMove = boxCol2d.size.x;
