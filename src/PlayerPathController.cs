@@ -107,6 +107,7 @@ public class PlayerPathController : MonoBehaviour {
 		} else {
 			trailResetFlag = false;
 			trailRend.time = trailTime;
+			CancelInvoke( "ResetTrail" );
 		}
 	}
 
