@@ -94,7 +94,7 @@ public class InfiniteRunnerSpawnerCat : PrefabSpawner
         {
             float rand = Random.Range(0f, totalSpawnNumChance);			
             float pick = 0; 
-            for (int i = 0; i < spawnNumWeightPool.Length && rand > pick; pick += spawnNumWeightPool[i], i++)
+            for (int i = 0; i < spawnNumWeightPool.Length && rand >= pick; pick += spawnNumWeightPool[i], i++)
             {
                 num = i;
             }
@@ -194,7 +194,7 @@ public class InfiniteRunnerSpawnerCat : PrefabSpawner
             currBossPack = GetBossPack(currDifficulty);
             internalCount = 0;
 
-            currDifficulty++;
+            currDifficulty = Mathf.Min(currDifficulty + 1, allPools.Count - 1);
         }
 
         if (currBossPack != null)
@@ -297,6 +297,7 @@ public class InfiniteRunnerSpawnerCat : PrefabSpawner
             if (Debug.isDebugBuild) Debug.Log("Spawning tutorial board idx " + currTutBoardIdx);
             return currTutorial.boards[currTutBoardIdx];
         }
+        SetDoneTutorialBoard(currTutorial.tag);
         currTutorial = null;
         currTutBoardIdx = -1;
         return null;
