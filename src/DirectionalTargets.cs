@@ -50,12 +50,12 @@ public class DirectionalTargets : EnemyController {
 	{
 		if (state == BreathController.GameStates.HOLD)
 		{
-			// Once HOLD starts the target can no longer be killed, so later passes only swap
-			// sprites.
+			// Once HOLD starts the target can no longer be killed, and the disabled sprite is the
+			// one a later pass leaves in place.
 			canKill = false;
 			if (disableSprite != null)
 			{
-				oriSprite = disableSprite;
+				oriSprite = realOriSprite = disableSprite;
 			}
 			
 			if (spriteRenderer.GetComponent<FadeMeInOut>() != null)
@@ -256,6 +256,7 @@ public class DirectionalTargets : EnemyController {
 			oriSprite = realOriSprite;
 			return;
 		}
+		correctEntry = false;
 
 		Vector3 diff = other.transform.position - transform.position;
 		float rad = Mathf.Atan2(diff.y, diff.x);
