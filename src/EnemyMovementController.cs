@@ -210,7 +210,10 @@ public class EnemyMovementController: MonoBehaviour {
 
 		homingTimer = homingUpdateRate;
 
-		targetShort = target = Vector3.zero;
+		if (homingTarget != null) {
+			target = homingTarget.transform.position;
+		}
+		targetShort = target;
 		if (pathFind && seeker != null) {
 			seeker.StartPath(this.transform.position, target, SeekerCallback);
 		}
