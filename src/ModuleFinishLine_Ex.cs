@@ -30,8 +30,6 @@ public class ModuleFinishLine_Ex : ModuleFinishLine {
 
         ResettingStart();
 
-        // dropSpawn is cleared just above, so this branch cannot run here.
-        dropSpawn = false;
         // spawnTime is set above the current countdown, so UpdateSpawnNearEnd is free to spawn on
         // the very next tick.
         spawnTime = GetTimer() + 1f;
@@ -39,6 +37,7 @@ public class ModuleFinishLine_Ex : ModuleFinishLine {
         {
             boat.Reset(GetTimer(), true);
         }
+        dropSpawn = false;
 
         if (firstInhaleStatic)
             GlobalSettings.bgMoving = false;
@@ -137,7 +136,7 @@ public class ModuleFinishLine_Ex : ModuleFinishLine {
             claudeControl.StartExhale(GetTimer());
 
         // With a boss present, the finish line is parked at a fixed spot below.
-        if (BossGiantHead.HasBoss())
+        if (BossGiantHead.HasBoss() && finishLine != null)
             finishLine.transform.position = Vector3.down * 13f;
 
         SoundManager.PlayExhale();
