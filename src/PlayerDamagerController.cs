@@ -114,7 +114,7 @@ public class PlayerDamagerController : MonoBehaviour {
 	}
 
 	protected void OnTriggerExit2D( Collider2D other ) {
-		if( !isActive || other.tag != "Enemy") {
+		if( other.tag != "Enemy") {
 			return;
 		}
 		EnemyController[] ec = other.GetComponents< EnemyController >();
@@ -123,7 +123,7 @@ public class PlayerDamagerController : MonoBehaviour {
 			return;
 		}
 		foreach( EnemyController e in ec ) {
-			// Speed is restored on exit only while active, the same gate as entry.
+			// Speed is restored on any exit, also while inactive, so no enemy stays frozen.
 			e.SetSpeedScale( 1 );
 			if( enemyList.Contains( e ) ) {
 				enemyList.Remove( e );
