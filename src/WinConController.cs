@@ -81,6 +81,7 @@ public class WinConController : MonoBehaviour
 		wcc.currScore = 0;
 		wcc.currScoreDisp = 0;
 		wcc.currScoreMultiplier = 1f;
+		wcc.hasWon = false;
 	}
 
 	public static bool HasWin()
