@@ -123,7 +123,7 @@ public class EnemySpawnerController : MonoBehaviour {
 				startPos.y = (Random.Range(0f, 1f) < 0.5f) ? rect.height * 0.5f : -rect.height * 0.5f;
 			}
 
-			// OUTSIDE positions are offsets from the player, while INSIDE and TOP use the rect's
+			// OUTSIDE positions are offsets from the player, while the other cases use the rect's
 			// world coordinates directly.
 			startPos += PlayerController.GetPlayerPos();
 			break;
@@ -134,6 +134,18 @@ public class EnemySpawnerController : MonoBehaviour {
 		case SPAWNFROM.TOP:
 			startPos.y = rect.y + rect.height;
 			startPos.x = Random.Range(rect.x, rect.x + rect.width);
+			break;
+		case SPAWNFROM.BOTTOM:
+			startPos.y = rect.y;
+			startPos.x = Random.Range(rect.x, rect.x + rect.width);
+			break;
+		case SPAWNFROM.LEFT:
+			startPos.x = rect.x;
+			startPos.y = Random.Range(rect.y, rect.y + rect.height);
+			break;
+		case SPAWNFROM.RIGHT:
+			startPos.x = rect.x + rect.width;
+			startPos.y = Random.Range(rect.y, rect.y + rect.height);
 			break;
 		}
 
@@ -243,7 +255,8 @@ public class EnemySpawnerController : MonoBehaviour {
 			}
 		}
 
-		types[1] = otherTypes[val];
+		// A single prefab is both types.
+		types[1] = otherTypes.Length > 1 ? otherTypes[val] : types[0];
 
 		// With an odd count, the second type gets the extra one. For example, 7 splits into 3 and
 		// 4.
