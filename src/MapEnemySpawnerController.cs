@@ -68,7 +68,7 @@ public class MapEnemySpawnerController : MonoBehaviour {
 		}
 
 		foreach (MapEnemySpawnerController msec in enemySpawners) {
-			if (!msec.useSpawnedFlag || !msec.hasSpawned) {
+			if (!msec.useSpawnedFlag || !msec.hasSpawned || called) {
 				msec.TrySpawnEnemies(called);
 			}
 		}
