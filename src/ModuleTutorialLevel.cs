@@ -131,7 +131,7 @@ public class ModuleTutorialLevel : ModuleFinishLine {
     reverting = true; 
     // The missed coin scrolls on out of reach, as it does at the rise.
     finishLine.scrollingOut = true;
-    inhaleClouds.TriggerStart();
+    if( inhaleClouds != null ) { inhaleClouds.TriggerStart(); }
     boat.Reset( GetTimer(), false );
   }
 }
