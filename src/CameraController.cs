@@ -57,6 +57,8 @@ public class CameraController : MonoBehaviour
 	{
 		currShakeDirection = new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), 0);
 		currShakeDirection.Normalize();
+		if (timer <= 0f)
+			startPos = transform.position;
 		// A shake lasts 0.1 seconds.
 		timerStart = timer = .1f;
 	}
@@ -123,8 +125,8 @@ public class CameraController : MonoBehaviour
 		
 		timer -= Time.deltaTime;
 		
-		// One full sine period over the shake, offset from startPos, which was recorded in Awake,
-		// not from where the camera follows to.
+		// One full sine period over the shake, offset from startPos, where the camera was when the
+		// shake began.
 		float mult = this.shakeMagnitude * Mathf.Sin(Mathf.PI * 2 * timer/timerStart);
 		this.transform.position = startPos + (mult * currShakeDirection);
 
