@@ -106,6 +106,8 @@ public class EnemyController : MonoBehaviour
 	
 	public static void DoDelayedDmgEffectsAll()
 	{
+		if ( enemyList == null )
+			return;
 		foreach ( EnemyController tec in enemyList )
 		{
 			tec.DoDelayedDamageEffects();
