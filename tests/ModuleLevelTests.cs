@@ -22,8 +22,8 @@ public class ModuleLevelTests {
 	const string Boards = "0.5 gui 1 to 1; 6 press 540 1500; 9.5 release; 18 press 540 1500; 21.5 release; 30 press 540 1500; 33.5 release";
 
 	[Fact]
-	public void TheBoatFollowsTheFingerToTheTimedFinishEachBoardIsScoredAndTheLevelEndsAfterItsBoards() {
-		Player player = Play("Level_FinishLine", Boards);
+	public void TheBoatFollowsTheFingerToTheTimedFinishEachBoardIsScoredAndTheLevelEndsAfterItsBoardsAndTheMenuStartsAFreshGame() {
+		Player player = Play("Level_FinishLine", Boards + "; 42 gui Menu; 42.5 gui 1 to 1");
 		player.Run(10f);
 		Assert.Equal(ModuleFinishLine.TYPE.FOLLOW, ModuleFinishLine.gameType);
 		Assert.True(GameObject.FindWithTag("Ship").transform.position.y > 1f);
@@ -37,6 +37,18 @@ public class ModuleLevelTests {
 		player.Run(0.7f);
 		Assert.True(Ended());
 		Assert.Equal("4300", InfiniteRunTests.Shown("ScoreTop"));
+		Assert.True(WinConController.HasWin());
+		player.Run(1f);
+		Assert.Equal(0, WinConController.CurrScore());
+		Assert.False(WinConController.HasWin());
+	}
+
+	[Fact]
+	public void AScreenShakeWhileTheCameraFollowsTheShipKeepsItOnTheShip() {
+		Player player = Play("Level_FinishLine", "5 call CameraController.DoScreenShake");
+		CameraController.cameraController.follow = GameObject.FindWithTag("Ship").transform;
+		player.Run(5.2f);
+		Assert.True(Camera.main.transform.position.y < -5f);
 	}
 
 	[Fact]
@@ -104,6 +116,19 @@ public class ModuleLevelTests {
 		Assert.Equal(3, FullHearts());
 		player.Run(2.9f);
 		Assert.Equal(2, FullHearts());
+		// A called spawn repeats the spawners that already spawned.
+		MapEnemySpawnerController.S_TrySpawnEnemies(true);
+		Assert.Equal(4, Object.FindObjectsOfType<StormCloudController>().Length);
+	}
+
+	[Fact]
+	public void AStormCloudEnteredFromItsMarkedSideButLeftWronglyIsNotKilledByALaterWrongEntry() {
+		// The second cloud's marked side lies left of it, its out side right: in from the left, out downwards, in from below, out to the right.
+		Player player = Play("Level_StormCloud", "4.5 press 540 960; 7.5 release; 15 press 540 460; 18 release; 25.5 press 540 460; 26.5 move 810 1100; 26.6 move 540 460; 26.7 move 850 1055; 26.8 move 950 1110; 28.5 release");
+		player.Run(25.1f);
+		DirectionalTargets second = Object.FindObjectsOfType<StormCloudController>()[1].dtc;
+		player.Run(1.8f);
+		Assert.False(second.GetIsDead());
 	}
 
 	[Fact]
@@ -149,6 +174,27 @@ public class ModuleLevelTests {
 		player.Run(15f);
 		Assert.Equal(2, FullHearts());
 		Assert.Equal(990, PlayerController.GetLife());
+	}
+
+	[Fact]
+	public void JunkHomesInOnTheShipWhereverItSits() {
+		Player player = Play("Level_Tornado", "4.5 press 540 960; 7.5 release");
+		GameObject.FindWithTag("Player").transform.position = new Vector3(4f, 4f, 0f);
+		player.Run(13.4f);
+		Transform junk = All("Junk(Clone)").Single().transform;
+		Vector3 from = junk.position;
+		player.Run(1f);
+		Assert.True((junk.position - from).normalized.x > 0.8f);
+	}
+
+	[Fact]
+	public void AnEnemyFrozenInTheHitboxAtTheEndOfTheInhaleMovesOnOnceThePathIsReset() {
+		Player player = Play("Level_Enemies", "4.5 press 540 960; 7.5 release; 15 press 540 960; 18 release; 25.5 press 540 1700; 28.2 move 330 860; 28.5 release");
+		player.Run(28.4f);
+		Transform first = All("Enemy(Clone)").Select(e => e.transform).OrderBy(t => t.position.x).First();
+		Vector3 frozen = first.position;
+		player.Run(3f);
+		Assert.True(first.position.x > frozen.x + 0.2f);
 	}
 
 	[Fact]
