@@ -121,6 +121,14 @@ public class BoardElementTests {
 	}
 
 	[Fact]
+	public void WithTheHeadAndNoFinishLineTheBoardStillComesDownOnTheExhale() {
+		Player player = Play("Boss");
+		Object.FindObjectOfType<ModuleFinishLine_Ex>().finishLine = null;
+		player.Run(14f);
+		Assert.True(Object.FindObjectOfType<BoardSplineMover>().transform.position.y < 0f);
+	}
+
+	[Fact]
 	public void WithoutTimingsTheHeadSpitsItsOwnListFromItsMouthInTurnAndTheEndScreenTakesItAway() {
 		Player player = Play("Head");
 		player.Run(12.7f);
