@@ -59,6 +59,14 @@ public class TutorialLevelTests {
 	}
 
 	[Fact]
+	public void AMissedCoinWithoutInhaleCloudsStillBringsTheFlickedBoatBack() {
+		Player player = Play("0.5 tap " + Tap + "; 1 call TutorialLevelController.SkipTutorial; 10 press " + Tap + "; 12.5 move 700 1100; 12.6 move 800 1200; 12.7 release");
+		Object.FindObjectOfType<ModuleTutorialLevel>().inhaleClouds = null;
+		player.Run(14.2f);
+		Assert.Equal(Vector3.zero, GameObject.FindWithTag("Ship").transform.position);
+	}
+
+	[Fact]
 	public void RepeatTutorialAtTheRedoReplaysTheDemonstratedBreath() {
 		Player player = Play("0.5 tap " + Tap + "; 1 call TutorialLevelController.SkipTutorial; 10 press " + Tap + "; 12.7 release; 14.5 tap " + Tap
 			+ "; 15.5 call TutorialLevelController.RepeatTutorial");
