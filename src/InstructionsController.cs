@@ -81,6 +81,7 @@ public class InstructionsController : MonoBehaviour
         }
         ribs.GetComponent<FadeMeInOut>().FadeIn(0.5f);
         UI.SetActive(true);
+        hasStarted = true;
     }
 
     public void DeInit()

@@ -47,6 +47,8 @@ public class CalibrateTests {
 		Assert.NotNull(GameObject.Find("tutorialUI"));
 		player.Run(1.5f);
 		Assert.True(GameObject.Find("inhaleBreath").GetComponent<Animator>().GetBool("Play"));
+		// The lungs faded in with the first page and stay shown as the pages turn.
+		Assert.Equal(1f, GameObject.Find("LungsInner").GetComponent<SpriteRenderer>().color.a);
 		player.Run(8f);
 		Assert.Null(GameObject.Find("Instructions"));
 		Assert.True(Object.FindObjectOfType<CalibrateController>().canInteract);
