@@ -209,9 +209,8 @@ public class InterbreathScoreScreen : MonoBehaviour
 			this.startTimer = this.p3Time;
 			this.timer += this.p3Time;
 			this.bar1Frac = (float)this.gemScore / 3f;
-			// This gives 10 + gems/3 without the factor of 10 used in UpdateGemScore. The miles
-			// text can drop when this phase begins, for example from +20 to +11 for 3 gems.
-			this.currMiles = Mathf.FloorToInt(10f + (float)this.gemScore / 3f);
+			// The gem phase's full miles, 10 + 10*gems/3, for example +20 for 3 gems.
+			this.currMiles = Mathf.FloorToInt(10f + 10f * (float)this.gemScore / 3f);
 			this.coinBarBG.gameObject.SetActive(true);
 			this.coinBar.gameObject.SetActive(true);
 			this.coinBarBG.FadeInCoins(0.1f);
@@ -226,7 +225,7 @@ public class InterbreathScoreScreen : MonoBehaviour
 		if (num2 + this.bar1Frac > 1f)
 		{
 			this.bar1.SetFrac(1f);
-			this.bar2.SetFrac(num2 - this.bar1Frac);
+			this.bar2.SetFrac(num2 + this.bar1Frac - 1f);
 		}
 		else
 		{

@@ -24,6 +24,52 @@ public class GameClassTests {
 		return oc;
 	}
 
+	/// <summary>A coin bar of blank coins; its first coin is set before it wakes, as the scene file's would be.</summary>
+	static CoinBar Coins(string name) {
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		CoinBar bar = go.AddComponent<CoinBar>();
+		bar.firstCoin = new GameObject("Coin", typeof(SpriteRenderer), typeof(FadeMeInOut)).GetComponent<SpriteRenderer>();
+		bar.firstCoin.transform.SetParent(go.transform, false);
+		go.SetActive(true);
+		return bar;
+	}
+
+	static Lifebar Bar(string name) {
+		Lifebar bar = new GameObject(name).AddComponent<Lifebar>();
+		bar.bar = new GameObject(name + "Fill");
+		return bar;
+	}
+
+	/// <summary>The score screen between breaths, its parts set before it wakes (and hides itself).</summary>
+	static InterbreathScoreScreen ScoreScreen() {
+		GameObject go = new GameObject("ScoreScreen");
+		go.SetActive(false);
+		InterbreathScoreScreen screen = go.AddComponent<InterbreathScoreScreen>();
+		screen.scrollGO = new GameObject("Scroll"); screen.bgGO = new GameObject("BG"); screen.bgMask = new GameObject("Mask"); screen.XFill = new GameObject("XFill");
+		screen.bar1 = Bar("Bar1"); screen.bar2 = Bar("Bar2");
+		screen.milesText = new GameObject("Miles").AddComponent<Text>();
+		screen.coinBar = Coins("CoinBar"); screen.coinBarBG = Coins("CoinBarBG");
+		go.SetActive(true);
+		return screen;
+	}
+
+	[Fact]
+	public void TheScoreScreenCountsTheCoinMilesOnFromTheGemMilesAndSpillsWhatPassesTheFirstBarIntoTheSecond() {
+		Player player = Level();
+		InterbreathScoreScreen screen = ScoreScreen();
+		player.Run(0.1f);
+		// One gem fills a third of the first bar and reads +13 miles; 9 coins of 10 add up to 9 miles and 0.9 of a bar.
+		InterbreathScoreScreen.S_InitScoreScreen(3f, 1, 9, 10);
+		player.Run(1.6f);
+		Assert.Equal("+13 miles", screen.milesText.text);
+		player.Run(1.5f);
+		Assert.False(screen.gameObject.activeSelf);
+		Assert.Equal(1f, screen.bar1.bar.transform.localScale.x);
+		Assert.Equal("+21 miles", screen.milesText.text);
+		Assert.Equal(0.22f, screen.bar2.bar.transform.localScale.x, 2);
+	}
+
 	[Fact]
 	public void AnObstacleHitsTheBoatOnceThenTheBoatIsInvulnerableForASecond() {
 		Player player = Level();
