@@ -28,11 +28,11 @@ public class NumberRunner : MonoBehaviour
 		this.startnum = this.currNum;
 		this.targetNum = target;
 		this.timer = (this.startTimer = time);
-		// A zero duration would divide by zero in UpdateRunNumber. Because timer is also 0, the
-		// runner makes no move and the number stays where it was.
+		// A zero duration would divide by zero in UpdateRunNumber, so it runs over one short step
+		// instead and the number reaches the target on the next frame.
 		if (time == 0f)
 		{
-			this.startTimer = 0.001f;
+			this.timer = (this.startTimer = 0.001f);
 		}
 	}
 

@@ -71,6 +71,16 @@ public class GameClassTests {
 	}
 
 	[Fact]
+	public void ANumberRunWithNoTimeShowsItsTargetOnTheNextFrame() {
+		Player player = Level();
+		player.Run(0.1f);
+		NumberRunner top = GameObject.Find("ScoreTop").GetComponent<NumberRunner>();
+		top.RunNum(250, 0f);
+		player.Run(0.1f);
+		Assert.Equal("250", top.GetComponent<Text>().text);
+	}
+
+	[Fact]
 	public void AnObstacleHitsTheBoatOnceThenTheBoatIsInvulnerableForASecond() {
 		Player player = Level();
 		PlayerBoatMovement boat = Boat();
