@@ -172,7 +172,7 @@ public class OrbAbsorber : MonoBehaviour
       }
       if((transform.position - oldPos).magnitude > maxSpeed * Time.deltaTime)
       {
-         transform.position = Vector3.MoveTowards(transform.position, targetMove, maxSpeed * Time.deltaTime);
+         transform.position = Vector3.MoveTowards(oldPos, targetMove, maxSpeed * Time.deltaTime);
       }
    }
 

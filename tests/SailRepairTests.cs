@@ -123,8 +123,14 @@ public class SailRepairTests {
 		Assert.InRange(haul, 2, 3);
 		Until(p, () => BreathController.S_GetState() == States.WAITDROP);
 		Assert.Equal(4, Orbs(OrbController.STATE.READY, OrbController.STATE.SPAWNING).Length);
-		// A breath that misses: the orbs left are culled when it is released.
-		p.Do("press 540 300"); p.Run(3f); p.Do("release"); p.Run(1f);
+		// A breath that misses, the finger at the top: the orbs left are culled when it is released, and the glow glides back no faster than its top speed.
+		OrbAbsorber glow = UnityEngine.Object.FindObjectOfType<OrbAbsorber>();
+		p.Do("press 540 1850"); p.Run(3f);
+		Vector3 from = glow.transform.position;
+		p.Do("release"); p.Run(0.1f);
+		Assert.InRange(Vector3.Distance(from, glow.transform.position), 0f, 0.1f * glow.maxSpeed + 0.001f);
+		p.Run(0.9f);
+		Assert.Equal(glow.restPosition, glow.transform.position);
 		Assert.Empty(Orbs(OrbController.STATE.READY, OrbController.STATE.SPAWNING));
 		Assert.Equal(haul, WinConController.CurrScore());
 		Until(p, () => BreathController.S_GetState() == States.WAITDROP);
