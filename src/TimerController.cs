@@ -19,7 +19,7 @@ public class TimerController : MonoBehaviour {
         startTimer = val;
         if(reset)
         {
-            currTimer = 0f;
+            currTimer = prevTimer = 0f;
         }
     }
 
@@ -48,7 +48,7 @@ public class TimerController : MonoBehaviour {
         float min = Mathf.Floor(currTimer / 60);
 
         oneMin.GoToFrame(Mathf.FloorToInt(min % 10));
-        if(min >= 10 && tenMin != null)
+        if(tenMin != null)
         {
             // Capped at 9, so the shown minutes stop at 99.
             tenMin.GoToFrame(Mathf.Min(Mathf.FloorToInt(min * 0.1f), 9));

@@ -165,6 +165,18 @@ public class SailRepairTests {
 	}
 
 	[Fact]
+	public void ThePlayTimerShowsWholeSecondsAndAResetCountsAgainFromZero() {
+		Player p = Play("SailRepair");
+		// m m : s s; a digit not yet set shows its first frame, 0.
+		Func<string> clock = () => string.Concat(new[] { "Digit0", "Digit1", "Digit2", "Digit3" }.Select(d => GameObject.Find(d).GetComponent<SpriteRenderer>().sprite?.name ?? "0"));
+		p.Run(5.1f);
+		Assert.Equal("0005", clock());
+		UnityEngine.Object.FindObjectOfType<TimerController>().SetStartTimer(true, true);
+		p.Run(2.1f);
+		Assert.Equal("0002", clock());
+	}
+
+	[Fact]
 	public void OnEndYesReplaysAndOnEndNoGoesToLevelSelectAfterTheFirstRun() {
 		Player p = Play("SailRepair");
 		PlayerPrefs.SetInt("IsFirstTime", 0);
