@@ -309,8 +309,8 @@ public class EndGameScreen : MonoBehaviour {
 			
 			++subPhase;
 			// Stars appear evenly across the phase, for example every 2.5/3 seconds with three
-			// star slots.
-			subTimer += startTime / starSpriteGOs.Length;
+			// star slots; with no slots, the stars earned are counted across it.
+			subTimer += startTime / (starSpriteGOs.Length > 0 ? starSpriteGOs.Length : currStarRating);
 		}
 	}
 }

@@ -66,6 +66,8 @@ public class ModuleLevelTests {
 		PlayerPrefs.SetInt("level_Level_FinishLine_Rating", 3);
 		int stars = PlayerMetaData.GetStars();
 		player.Run(0.1f);
+		// A screen with no star slots still counts and stores the stars.
+		Object.FindObjectOfType<EndGameScreen>().starSpriteGOs = new SpriteRenderer[0];
 		// The level's thresholds are 1000, 3000 and 5000.
 		int[] ratings = new[] { 999, 1, 2000, 2000 }.Select(points => { WinConController.PingScore(points, false); return EndGameScreen.S_DoEndGameScreen(); }).ToArray();
 		Assert.Equal(new[] { 0, 1, 2, 3 }, ratings);
