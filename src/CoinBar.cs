@@ -81,6 +81,10 @@ public class CoinBar : MonoBehaviour {
 		{
 			headCoin.GetComponent<FadeMeInOut>().FadeIn(time);
 		}
+		else if(headCoin != null && currFrac > 0.0f)
+		{
+			headCoin.SetActive(true);
+		}
 		
 		if(bg != null)
 		{

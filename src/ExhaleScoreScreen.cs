@@ -152,7 +152,7 @@ public class ExhaleScoreScreen : MonoBehaviour {
 		this.scorebarMax = maxScore;
 		
 		//Analytics
-		SendAnalyticsViewOnStart.SendEvent("Level_" + Application.loadedLevelName, "Turn_" + turn , "Exhale_Score", Mathf.CeilToInt(((score + ringScore) * WinConController.Multiplier())));
+		SendAnalyticsViewOnStart.SendEvent("Level_" + Application.loadedLevelName, "Turn_" + turn , "Exhale_Score", Mathf.CeilToInt(((this.score + ringScore) * WinConController.Multiplier())));
 	}
 	
 	void OnDestroy()

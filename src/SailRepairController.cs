@@ -585,7 +585,7 @@ public class SailRepairController : BreathController {
     protected void PromptTap() {
         // The timer runs negative once the drop window has passed. After 1 s overdue, and only
         // after the first-tap prompt is gone, the finger tap animation plays.
-        if (timer <= -1f && firstTap1 == null) {
+        if (timer <= -1f && firstTap1 == null && fingerTap != null) {
             fingerTap.BoolPlayTrue();
         }
     }

@@ -25,7 +25,7 @@ public class ScalePulser : MonoBehaviour {
 			target = gameObject;	
 		}
 		
-		timer = pulseUpTime;
+		pulseUpTime = (pulseTime)/2.0f;
 		timer = (pulseTime)/2.0f;
 		
 		updateDelegate = PulseUp;

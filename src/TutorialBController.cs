@@ -610,7 +610,7 @@ public class TutorialBController : BreathController
 		if (timesPressed == 2)
 		{
 			oopsTryLonger.FadeOut(.3f);
-			holdAndBreath1.FadeIn(.5f);
+			lungsDiaphragm.FadeIn(.5f);
 		}
 	}
 
