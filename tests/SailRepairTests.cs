@@ -123,8 +123,14 @@ public class SailRepairTests {
 		Assert.InRange(haul, 2, 3);
 		Until(p, () => BreathController.S_GetState() == States.WAITDROP);
 		Assert.Equal(4, Orbs(OrbController.STATE.READY, OrbController.STATE.SPAWNING).Length);
-		// A breath that misses: the orbs left are culled when it is released.
-		p.Do("press 540 300"); p.Run(3f); p.Do("release"); p.Run(1f);
+		// A breath that misses, the finger at the top: the orbs left are culled when it is released, and the glow glides back no faster than its top speed.
+		OrbAbsorber glow = UnityEngine.Object.FindObjectOfType<OrbAbsorber>();
+		p.Do("press 540 1850"); p.Run(3f);
+		Vector3 from = glow.transform.position;
+		p.Do("release"); p.Run(0.1f);
+		Assert.InRange(Vector3.Distance(from, glow.transform.position), 0f, 0.1f * glow.maxSpeed + 0.001f);
+		p.Run(0.9f);
+		Assert.Equal(glow.restPosition, glow.transform.position);
 		Assert.Empty(Orbs(OrbController.STATE.READY, OrbController.STATE.SPAWNING));
 		Assert.Equal(haul, WinConController.CurrScore());
 		Until(p, () => BreathController.S_GetState() == States.WAITDROP);
@@ -156,6 +162,18 @@ public class SailRepairTests {
 		Assert.Equal(2 * orbs, WinConController.CurrScore());
 		Until(p, () => Text("MultiplierFx(Clone)") == "x1.5");
 		Until(p, () => Text("ExhaleScore") == Mathf.CeilToInt(orbs * 1.5f).ToString());
+	}
+
+	[Fact]
+	public void ThePlayTimerShowsWholeSecondsAndAResetCountsAgainFromZero() {
+		Player p = Play("SailRepair");
+		// m m : s s; a digit not yet set shows its first frame, 0.
+		Func<string> clock = () => string.Concat(new[] { "Digit0", "Digit1", "Digit2", "Digit3" }.Select(d => GameObject.Find(d).GetComponent<SpriteRenderer>().sprite?.name ?? "0"));
+		p.Run(5.1f);
+		Assert.Equal("0005", clock());
+		UnityEngine.Object.FindObjectOfType<TimerController>().SetStartTimer(true, true);
+		p.Run(2.1f);
+		Assert.Equal("0002", clock());
 	}
 
 	[Fact]
