@@ -28,7 +28,7 @@ public static partial class Scenes {
 
 		PlayerDamagerController pdc = Add<PlayerDamagerController>("PlayerDamager");
 		pdc.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
-		GameObject patherGo = new GameObject("PlayerPather", typeof(TrailRenderer), typeof(BoxCollider2D));
+		GameObject patherGo = new GameObject("PlayerPather", typeof(TrailRenderer), typeof(BoxCollider2D), typeof(Rigidbody2D));
 		PlayerPathController pather = patherGo.AddComponent<PlayerPathController>();
 		pather.pdc = pdc;
 

@@ -62,7 +62,9 @@ public class TutorialLevelTests {
 	public void AMissedCoinWithoutInhaleCloudsStillBringsTheFlickedBoatBack() {
 		Player player = Play("0.5 tap " + Tap + "; 1 call TutorialLevelController.SkipTutorial; 10 press " + Tap + "; 12.5 move 700 1100; 12.6 move 800 1200; 12.7 release");
 		Object.FindObjectOfType<ModuleTutorialLevel>().inhaleClouds = null;
-		player.Run(14.2f);
+		player.Run(12.7f);
+		Assert.Equal(2.6f, GameObject.Find("PlayerPather").transform.position.x, 1);
+		player.Run(1.5f);
 		Assert.Equal(Vector3.zero, GameObject.FindWithTag("Ship").transform.position);
 	}
 
