@@ -154,6 +154,7 @@ public class InfiniteRunTests {
 		Assert.Equal("Tutorial_1 Coins_A Coins_B Rocks_A Rocks_B Pack_1 Rocks_A Rocks_B Pack_1", Boards(player, 9));
 		// Level_Infinite's spawner by category, with one board a level and both packs after the element boards, the hardest.
 		player = Play(ShortBreaths(8));
+		Random.seed = 1; // picks that the boat outlives: some sink it on unshielded boards, and the run ends
 		InfiniteRunnerSpawnerCat s = Object.FindObjectOfType<InfiniteRunnerSpawnerCat>();
 		s.firstSpawnNum = s.subPools[0].spawnNum = s.subPools[1].spawnNum = 1;
 		foreach (InfiniteRunnerSpawnerCat.BossPack bp in s.bossPacks) bp.difficulty = 2;
