@@ -86,34 +86,34 @@ public class ScrollPanelFader : ScrollPanelBase
 		}
 		if (this.srList != null)
 		{
-			foreach (SpriteRenderer current in this.srList)
+			foreach (SpriteRenderer spriteRenderer in this.srList)
 			{
 				// Each component fades toward its own starting alpha, so one that started half
 				// transparent ends half transparent.
-				float num = this.startAlphas[current];
-				Color color = current.color;
-				color.a = Mathf.Lerp(0f, num, this.currFrac);
-				current.color = color;
+				float startAlpha = this.startAlphas[spriteRenderer];
+				Color color = spriteRenderer.color;
+				color.a = Mathf.Lerp(0f, startAlpha, this.currFrac);
+				spriteRenderer.color = color;
 			}
 		}
 		if (this.imgList != null)
 		{
-			foreach (Image current2 in this.imgList)
+			foreach (Image image in this.imgList)
 			{
-				float num2 = this.startAlphas[current2];
-				Color color2 = current2.color;
-				color2.a = Mathf.Lerp(0f, num2, this.currFrac);
-				current2.color = color2;
+				float startAlpha = this.startAlphas[image];
+				Color color = image.color;
+				color.a = Mathf.Lerp(0f, startAlpha, this.currFrac);
+				image.color = color;
 			}
 		}
 		if (this.txtList != null)
 		{
-			foreach (Text current3 in this.txtList)
+			foreach (Text text in this.txtList)
 			{
-				float num3 = this.startAlphas[current3];
-				Color color3 = current3.color;
-				color3.a = Mathf.Lerp(0f, num3, this.currFrac);
-				current3.color = color3;
+				float startAlpha = this.startAlphas[text];
+				Color color = text.color;
+				color.a = Mathf.Lerp(0f, startAlpha, this.currFrac);
+				text.color = color;
 			}
 		}
 	}
@@ -134,32 +134,32 @@ public class ScrollPanelFader : ScrollPanelBase
 		}
 		if (this.srList != null)
 		{
-			foreach (SpriteRenderer current in this.srList)
+			foreach (SpriteRenderer spriteRenderer in this.srList)
 			{
-				float num = this.startAlphas[current];
-				Color color = current.color;
-				color.a = Mathf.Lerp(num, 0f, this.currFrac);
-				current.color = color;
+				float startAlpha = this.startAlphas[spriteRenderer];
+				Color color = spriteRenderer.color;
+				color.a = Mathf.Lerp(startAlpha, 0f, this.currFrac);
+				spriteRenderer.color = color;
 			}
 		}
 		if (this.imgList != null)
 		{
-			foreach (Image current2 in this.imgList)
+			foreach (Image image in this.imgList)
 			{
-				float num2 = this.startAlphas[current2];
-				Color color2 = current2.color;
-				color2.a = Mathf.Lerp(num2, 0f, this.currFrac);
-				current2.color = color2;
+				float startAlpha = this.startAlphas[image];
+				Color color = image.color;
+				color.a = Mathf.Lerp(startAlpha, 0f, this.currFrac);
+				image.color = color;
 			}
 		}
 		if (this.txtList != null)
 		{
-			foreach (Text current3 in this.txtList)
+			foreach (Text text in this.txtList)
 			{
-				float num3 = this.startAlphas[current3];
-				Color color3 = current3.color;
-				color3.a = Mathf.Lerp(num3, 0f, this.currFrac);
-				current3.color = color3;
+				float startAlpha = this.startAlphas[text];
+				Color color = text.color;
+				color.a = Mathf.Lerp(startAlpha, 0f, this.currFrac);
+				text.color = color;
 			}
 		}
 	}
@@ -173,11 +173,10 @@ public class ScrollPanelFader : ScrollPanelBase
 		// GetComponentsInChildren already covers the whole subtree, including inactive objects.
 		// The recursion below revisits the same components, and the Contains checks stop them
 		// being added twice.
-		SpriteRenderer[] componentsInChildren = go.GetComponentsInChildren<SpriteRenderer>(true);
-		SpriteRenderer[] array = componentsInChildren;
-		for (int i = 0; i < array.Length; i++)
+		SpriteRenderer[] spriteRenderers = go.GetComponentsInChildren<SpriteRenderer>(true);
+		for (int i = 0; i < spriteRenderers.Length; i++)
 		{
-			SpriteRenderer spriteRenderer = array[i];
+			SpriteRenderer spriteRenderer = spriteRenderers[i];
 			if (this.srList == null)
 			{
 				this.srList = new List<SpriteRenderer>();
@@ -195,11 +194,10 @@ public class ScrollPanelFader : ScrollPanelBase
 			// prevents the duplicate key that Dictionary.Add would reject.
 			this.startAlphas.Add(spriteRenderer, spriteRenderer.color.a);
 		}
-		Text[] componentsInChildren2 = go.GetComponentsInChildren<Text>(true);
-		Text[] array2 = componentsInChildren2;
-		for (int j = 0; j < array2.Length; j++)
+		Text[] texts = go.GetComponentsInChildren<Text>(true);
+		for (int j = 0; j < texts.Length; j++)
 		{
-			Text text = array2[j];
+			Text text = texts[j];
 			if (this.txtList == null)
 			{
 				this.txtList = new List<Text>();
@@ -215,11 +213,10 @@ public class ScrollPanelFader : ScrollPanelBase
 			}
 			this.startAlphas.Add(text, text.color.a);
 		}
-		Image[] componentsInChildren3 = go.GetComponentsInChildren<Image>(true);
-		Image[] array3 = componentsInChildren3;
-		for (int k = 0; k < array3.Length; k++)
+		Image[] images = go.GetComponentsInChildren<Image>(true);
+		for (int k = 0; k < images.Length; k++)
 		{
-			Image image = array3[k];
+			Image image = images[k];
 			if (this.imgList == null)
 			{
 				this.imgList = new List<Image>();
