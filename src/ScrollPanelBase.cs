@@ -107,15 +107,15 @@ public class ScrollPanelBase : MonoBehaviour
 	{
 		// The lerp eases in, closing a fraction of the gap each frame. Steps smaller than minSpeed
 		// are replaced with a fixed step, so the panel reaches the target in finite time.
-		float num = Mathf.Lerp(this.currPos.x, this.scrollTo, this.lerpSpeed * Time.unscaledDeltaTime);
-		if (Mathf.Abs(num - this.currPos.x) < this.minSpeed)
+		float nextX = Mathf.Lerp(this.currPos.x, this.scrollTo, this.lerpSpeed * Time.unscaledDeltaTime);
+		if (Mathf.Abs(nextX - this.currPos.x) < this.minSpeed)
 		{
-			num = Mathf.MoveTowards(this.currPos.x, this.scrollTo, this.minSpeed);
+			nextX = Mathf.MoveTowards(this.currPos.x, this.scrollTo, this.minSpeed);
 		}
-		this.currPos.x = num;
+		this.currPos.x = nextX;
 		base.transform.localPosition = this.currPos;
 		// The panel becomes interactable only once it has fully arrived.
-		if (Mathf.Approximately(num, this.scrollTo))
+		if (Mathf.Approximately(nextX, this.scrollTo))
 		{
 			this.updateDelegate = null;
 			this.interactable = true;
@@ -124,14 +124,14 @@ public class ScrollPanelBase : MonoBehaviour
 
 	protected void UpdateScrollOut()
 	{
-		float num = Mathf.Lerp(this.currPos.x, this.scrollFrom, this.lerpSpeed * Time.unscaledDeltaTime);
-		if (Mathf.Abs(num - this.currPos.x) < this.minSpeed)
+		float nextX = Mathf.Lerp(this.currPos.x, this.scrollFrom, this.lerpSpeed * Time.unscaledDeltaTime);
+		if (Mathf.Abs(nextX - this.currPos.x) < this.minSpeed)
 		{
-			num = Mathf.MoveTowards(this.currPos.x, this.scrollFrom, this.minSpeed);
+			nextX = Mathf.MoveTowards(this.currPos.x, this.scrollFrom, this.minSpeed);
 		}
-		this.currPos.x = num;
+		this.currPos.x = nextX;
 		base.transform.localPosition = this.currPos;
-		if (Mathf.Approximately(num, this.scrollFrom))
+		if (Mathf.Approximately(nextX, this.scrollFrom))
 		{
 			this.updateDelegate = null;
 			// The objects are disabled only after the panel has fully left.
@@ -141,14 +141,14 @@ public class ScrollPanelBase : MonoBehaviour
 
 	protected void UpdateScrollOff()
 	{
-		float num = Mathf.Lerp(this.currPos.x, this.scrollOff, this.lerpSpeed * Time.unscaledDeltaTime);
-		if (Mathf.Abs(num - this.currPos.x) < this.minSpeed)
+		float nextX = Mathf.Lerp(this.currPos.x, this.scrollOff, this.lerpSpeed * Time.unscaledDeltaTime);
+		if (Mathf.Abs(nextX - this.currPos.x) < this.minSpeed)
 		{
-			num = Mathf.MoveTowards(this.currPos.x, this.scrollOff, this.minSpeed);
+			nextX = Mathf.MoveTowards(this.currPos.x, this.scrollOff, this.minSpeed);
 		}
-		this.currPos.x = num;
+		this.currPos.x = nextX;
 		base.transform.localPosition = this.currPos;
-		if (Mathf.Approximately(num, this.scrollOff))
+		if (Mathf.Approximately(nextX, this.scrollOff))
 		{
 			this.updateDelegate = null;
 		}
@@ -160,15 +160,14 @@ public class ScrollPanelBase : MonoBehaviour
 		{
 			return;
 		}
-		GameObject[] array = this.disableOnOut;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < this.disableOnOut.Length; i++)
 		{
-			GameObject gameObject = array[i];
+			GameObject target = this.disableOnOut[i];
 			// Calling SetActive only when the state differs avoids extra enable and disable
 			// events.
-			if (gameObject.activeSelf != val)
+			if (target.activeSelf != val)
 			{
-				gameObject.SetActive(val);
+				target.SetActive(val);
 			}
 		}
 	}
