@@ -252,8 +252,8 @@ public class SidePanel : MonoBehaviour
 		if(hasNotification){
             var prefTime = PlayerPrefs.GetString("ReminderTime");
             var nowTime = DateTime.Now.ToUniversalTime();
-            var timeDiff = nowTime > DateTime.Parse(prefTime)?true:false;
-            if(timeDiff){
+            var reminderPassed = nowTime > DateTime.Parse(prefTime);
+            if(reminderPassed){
                 scheduleReminder(7);
             }
 		}
@@ -463,13 +463,13 @@ public class SidePanel : MonoBehaviour
                 var sessionString = PlayerPrefs.GetString("SessionData") + PlayerPrefs.GetFloat("currentGameTime").ToString() + ","+PlayerPrefs.GetString("currentGameDate")+"|";
                 webView.EvaluatingJavaScript("loadSessionString('" + sessionString + "')");
             } else {
-                var sessionStringd = PlayerPrefs.GetFloat("currentGameTime").ToString() + ","+PlayerPrefs.GetString("currentGameDate")+"|";
-                webView.EvaluatingJavaScript("loadSessionString('" + sessionStringd + "')");
+                var sessionString = PlayerPrefs.GetFloat("currentGameTime").ToString() + ","+PlayerPrefs.GetString("currentGameDate")+"|";
+                webView.EvaluatingJavaScript("loadSessionString('" + sessionString + "')");
             }
-            var expanderNotHidden = PlayerPrefs.HasKey("SlideUpHidden");
+            var expanderHidden = PlayerPrefs.HasKey("SlideUpHidden");
             // The key exists only after the user dismissed the expander, so its presence means
             // hide it.
-            if (expanderNotHidden) {
+            if (expanderHidden) {
                 _webView.EvaluatingJavaScript("hideGotIt()");
             }
             var notificationsAlreadyOn = PlayerPrefs.HasKey("Notifications");
@@ -590,9 +590,9 @@ public class SidePanel : MonoBehaviour
 							var prevsString = PlayerPrefs.GetString("AllPrevGad7");
 							// Records end with '|', so the last record is at Length-2; the second
 							// comma field starts with the date, taken up to the first space.
-							var splits = prevsString.Split('|');
-							var split2 = splits[splits.Length-2].Split(',');
-                            var dateFromLast = (split2[1].Trim().Split(' '))[0];
+							var records = prevsString.Split('|');
+							var lastRecordFields = records[records.Length-2].Split(',');
+                            var dateFromLast = (lastRecordFields[1].Trim().Split(' '))[0];
                             Debug.Log("Date to parse is "+dateFromLast);
                             var parsed = DateTime.ParseExact(dateFromLast, "M'/'d'/'yyyy", null);
                            var current = DateTime.Now.ToUniversalTime();
@@ -601,11 +601,11 @@ public class SidePanel : MonoBehaviour
                            // Days left until a week after the last questionnaire. For example,
                            // filled in 3 days ago gives 4; 7 or more days ago gives 0 or less and
                            // nothing is scheduled.
-                           var allFinal = (7-diff);
-                            Debug.Log("Difference is "+allFinal);
-                            if(allFinal <= 14 && allFinal > 0){
-                                Debug.Log("We should schedule it for "+allFinal+" days time");
-                                scheduleReminder((allFinal));
+                           var daysLeft = (7-diff);
+                            Debug.Log("Difference is "+daysLeft);
+                            if(daysLeft <= 14 && daysLeft > 0){
+                                Debug.Log("We should schedule it for "+daysLeft+" days time");
+                                scheduleReminder(daysLeft);
 							}else{
 								Debug.Log("Difference is too great");
 							}
@@ -616,10 +616,10 @@ public class SidePanel : MonoBehaviour
 
         }
 		/// <summary>
-		/// Books a single OneSignal push dateFrom days after now (UTC) and records its id and send
+		/// Books a single OneSignal push daysFromNow days after now (UTC) and records its id and send
 		/// time; ReminderTime is read back in Start to renew it.
 		/// </summary>
-		protected void scheduleReminder(int dateFrom){
+		protected void scheduleReminder(int daysFromNow){
 			OneSignal.GetIdsAvailable((string userId, string pushToken) =>{
 				if (pushToken != null)
 				{
@@ -635,7 +635,7 @@ public class SidePanel : MonoBehaviour
 
 				// The "U" format is the full date and time in UTC, and Start parses this same
 				// string back out of ReminderTime.
-				var time = webCurrent.AddDays(dateFrom).ToString("U"); 
+				var time = webCurrent.AddDays(daysFromNow).ToString("U"); 
 					notification["send_after"] = time;
 
 					OneSignal.PostNotification(notification, (responseSuccess) => {
