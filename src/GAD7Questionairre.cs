@@ -79,7 +79,6 @@ public class GAD7Questionairre : MonoBehaviour
     {
         //get existing 
         string prev = PlayerPrefs.GetString(gad7AllPreStr, string.Empty);
-        long localTime = System.DateTime.UtcNow.ToFileTimeUtc();
         string dateStr = "M/d/yyyy hh:mm:ss tt"; // Can be any valid format string.
         string time = System.DateTime.UtcNow.ToString(dateStr);
         prev += score + "," + time + "|";
@@ -616,7 +615,7 @@ public class GAD7Questionairre : MonoBehaviour
             {
                 canStart = false;
 
-                updateDelegate = UpdateLoopDialog2;
+                updateDelegate = UpdateLoopComeBackDialog;
                 if (PlayerPrefs.HasKey(gad7PreStr))
                 {
 
@@ -677,7 +676,7 @@ public class GAD7Questionairre : MonoBehaviour
         dialogLoopTimer += 5;
     }
 
-    protected void UpdateLoopDialog2()
+    protected void UpdateLoopComeBackDialog()
     {
         dialogLoopTimer -= Time.deltaTime;
         if (dialogLoopTimer > 0)
