@@ -154,17 +154,17 @@ public class SurveyStuffAndMailchimp : MonoBehaviour {
 	// Validaton of player submission of email
 	protected static bool Validate(string email)
 	{
-		bool yep = false;
+		bool valid = false;
 		if(email != null)
 		{
 			int foundAt = email.IndexOf("@");
 			// Only needs an at sign after at least one character, so "a@" passes and "@a" fails.
 			if(foundAt > 0)
 			{
-				yep = true;
+				valid = true;
 			}
 		}
-		return yep;
+		return valid;
 	}
 
 	// Clears the instance
@@ -346,23 +346,23 @@ public class SurveyStuffAndMailchimp : MonoBehaviour {
 		{
 			go.SetActive(true);
 		}
-    	FadeMeInOut[] ks = go.GetComponentsInChildren<FadeMeInOut>(true);
-		if(ks != null) for(int i = 0; i < ks.Length; i++)
+    	FadeMeInOut[] fades = go.GetComponentsInChildren<FadeMeInOut>(true);
+		if(fades != null) for(int i = 0; i < fades.Length; i++)
 		{
 			if(fadeIn)
 			{
-				ks[i].FadeIn();
+				fades[i].FadeIn();
 			}
-			else if(ks[i].GetIsIn())
+			else if(fades[i].GetIsIn())
 			{
 				// Only pages that are faded in are faded out, and buttons are turned on or off to
 				// match the fade direction.
-				ks[i].FadeOut(0.3f);
+				fades[i].FadeOut(0.3f);
 			}
-			Button b = ks[i].GetComponent<Button>();
-			if(b != null)
+			Button button = fades[i].GetComponent<Button>();
+			if(button != null)
 			{
-				b.interactable = fadeIn;
+				button.interactable = fadeIn;
 			}
 		}
 	}
