@@ -198,12 +198,12 @@ public class MailingListForm : MonoBehaviour
                     else
                     {
                         //check the reason and respond accordingly
-                        XmlNodeList nl = doc.GetElementsByTagName("code");
+                        XmlNodeList codeNodes = doc.GetElementsByTagName("code");
                         int code = 0;
-                        if (nl.Count > 0)
+                        if (codeNodes.Count > 0)
                         {
                             // int.Parse throws if the first "code" element is not an integer.
-                            code = int.Parse(nl[0].InnerText);
+                            code = int.Parse(codeNodes[0].InnerText);
                         }
 
                         switch (code)
@@ -252,9 +252,8 @@ public class MailingListForm : MonoBehaviour
         }
     }
 
-    protected bool Validate(string add)
+    protected bool Validate(string email)
     {
-        string email = add;
         bool valid = false;
         // Only requires an "@" after the first character, for example "a@b" passes and "@b" fails.
         if (email != null && email.IndexOf("@") > 0)
