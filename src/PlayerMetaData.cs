@@ -37,10 +37,9 @@ public class PlayerMetaData {
 
 	
 	protected static string GenerateUserID() {
-		string s= "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
+		string alphabet = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
 		// Builds 15 characters, each picked at random from the 36 uppercase letters and digits.
-		string result = new string(Enumerable.Repeat(s, 15).Select((string stri) => { return stri[UnityEngine.Random.Range(0, stri.Length)];}).ToArray());
-		return result;
+		return new string(Enumerable.Repeat(alphabet, 15).Select((string letters) => { return letters[UnityEngine.Random.Range(0, letters.Length)];}).ToArray());
 	}
 
 	public static void Init() {
@@ -52,8 +51,8 @@ public class PlayerMetaData {
 
 	public static bool IsFirstTime() {
 		// A missing key counts as first time, so the default 1 means a fresh install reports true.
-		int isAFristTime = PlayerPrefs.GetInt("IsFirstTime", 1);
-		return isAFristTime == 1;
+		int isFirstTime = PlayerPrefs.GetInt("IsFirstTime", 1);
+		return isFirstTime == 1;
 	}
 
 	public static bool VersionMatch() {
