@@ -77,8 +77,8 @@ public class FeedbackFormCacher : MonoBehaviour {
 
 	protected void InitQAFromCache() {
 		string qString, aString;
-		List<string> sampleQL = new List<string> ();
-		List<string> sampleAL = new List<string> ();
+		List<string> cachedQuestions = new List<string> ();
+		List<string> cachedAnswers = new List<string> ();
 		// Reads keys from index 0 and stops at the first gap or after 30 pairs.
 		int count = 30;//max count = same value in app root (EGG game)
 		for(int i = 0; i < count; i++) {
@@ -88,15 +88,15 @@ public class FeedbackFormCacher : MonoBehaviour {
 			if(qString == string.Empty || aString == string.Empty)
 				break;
 
-			sampleQL.Add (qString);
-			sampleAL.Add (aString);
+			cachedQuestions.Add (qString);
+			cachedAnswers.Add (aString);
 		}
 		
-		questions = sampleQL.ToArray();
-		answers = sampleAL.ToArray ();
+		questions = cachedQuestions.ToArray();
+		answers = cachedAnswers.ToArray ();
 
 		// Automatic sending on start happens only when cached pairs exist.
-		if(sampleAL.Count > 0) {
+		if(cachedAnswers.Count > 0) {
 			updateDelegate = UpdateTestConnectionAndSendFeedback;
 			updateDelegate += UpdateSendFeedbackWhenDoneTest;
 		}
