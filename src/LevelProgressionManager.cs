@@ -31,9 +31,9 @@ public class LevelProgressionManager
 	// retrieves rating
 	public static int GetLevelRating(string levelId)
 	{
-		int hi = PlayerPrefs.GetInt(levelPrestring + levelId + levelPostRating, 0);
+		int rating = PlayerPrefs.GetInt(levelPrestring + levelId + levelPostRating, 0);
 
-		return  hi;
+		return rating;
 	}
 	
 	// saves rating to PlayerPref
