@@ -360,10 +360,10 @@ public class GAD7Questionairre : MonoBehaviour
 		if(surveyPages.Length > currSurveyPage)
 		{
 			SetChildrenFade(true, surveyPages[currSurveyPage]);
-			SurveyEntry se = surveyPages[currSurveyPage].GetComponent<SurveyEntry>();
-			if(se != null)
+			SurveyEntry entry = surveyPages[currSurveyPage].GetComponent<SurveyEntry>();
+			if(entry != null)
 			{
-				se.Reset();
+				entry.Reset();
 			}
 		}
 
