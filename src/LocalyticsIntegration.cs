@@ -39,14 +39,14 @@ public class LocalyticsIntegration : MonoBehaviour
         LocalyticsAnalytics.Instance().Upload();
     }
 
-    public void SendEvent(string eventName, string[] theStr)
+    public void SendEvent(string eventName, string[] attributes)
     {
-        if (theStr == null)
+        if (attributes == null)
         {
             return;
         }
 
-        LocalyticsAnalytics.Instance().TagEvent(eventName, theStr);
+        LocalyticsAnalytics.Instance().TagEvent(eventName, attributes);
         LocalyticsAnalytics.Instance().Upload();
     }
 
