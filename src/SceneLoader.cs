@@ -19,9 +19,9 @@ public class SceneLoader : MonoBehaviour {
 	protected static Texture2D crossFadeTex = null;
 	
 	//single static access to load screen
-	public static void LoadScene (string str, bool useLoadingScreen = true) {
+	public static void LoadScene (string sceneName, bool useLoadingScreen = true) {
 		
-		if (str == string.Empty) {
+		if (sceneName == string.Empty) {
 			return;	
 		}
 		
@@ -31,21 +31,21 @@ public class SceneLoader : MonoBehaviour {
 			
 			ResetLoadingScreenParams();
 			
-			Application.LoadLevel(str);
+			Application.LoadLevel(sceneName);
 			return;
 			
 		} 
 		else {
-			sl.P_LoadScene(str, useLoadingScreen);	
+			sl.P_LoadScene(sceneName, useLoadingScreen);	
 		}
 		
 	}
 	
 	//single static access to load screen
-	public static void LoadScene (int val, bool useLoadingScreen = true) {
+	public static void LoadScene (int sceneIndex, bool useLoadingScreen = true) {
 		
 		// Negative indices are ignored; -1 also marks "no pending index" in the static fields.
-		if (val < 0) {
+		if (sceneIndex < 0) {
 			return;	
 		}
 		
@@ -53,12 +53,12 @@ public class SceneLoader : MonoBehaviour {
 			
 			ResetLoadingScreenParams();
 			
-			Application.LoadLevel(val);
+			Application.LoadLevel(sceneIndex);
 			return;
 			
 		} 
 		else {
-			sl.P_LoadScene(val, useLoadingScreen);	
+			sl.P_LoadScene(sceneIndex, useLoadingScreen);	
 		}
 		
 	}
@@ -68,14 +68,14 @@ public class SceneLoader : MonoBehaviour {
 		loadingScreen_scene2LoadIdx = -1;
 	}
 	
-	protected virtual void P_LoadScene (string str, bool useLoadingScreen) {
+	protected virtual void P_LoadScene (string sceneName, bool useLoadingScreen) {
 		
 		//if using loading screen
 		if (useLoadingScreen && loadingScreenScene != string.Empty) {
 			
 			// The loading screen's own SceneLoader reads this static in Awake and loads it on its
 			// first Update.
-			loadingScreen_scene2Load = str;
+			loadingScreen_scene2Load = sceneName;
 			Application.LoadLevel(loadingScreenScene);
 			
 		} 
@@ -84,19 +84,19 @@ public class SceneLoader : MonoBehaviour {
 			
 			ResetLoadingScreenParams();
 			
-			Application.LoadLevel(str);
+			Application.LoadLevel(sceneName);
 			
 		}
 		
 	}
 	
 	
-	protected virtual void P_LoadScene (int val, bool useLoadingScreen) {
+	protected virtual void P_LoadScene (int sceneIndex, bool useLoadingScreen) {
 		
 		//if using loading screen
 		if (useLoadingScreen && loadingScreenScene != string.Empty) {
 			
-			loadingScreen_scene2LoadIdx = val;
+			loadingScreen_scene2LoadIdx = sceneIndex;
 			Application.LoadLevel(loadingScreenScene);
 			
 		} 
@@ -105,7 +105,7 @@ public class SceneLoader : MonoBehaviour {
 			
 			ResetLoadingScreenParams();
 			
-			Application.LoadLevel(val);
+			Application.LoadLevel(sceneIndex);
 			
 		}
 		
