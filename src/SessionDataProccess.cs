@@ -66,14 +66,14 @@ public class SessionDataProccess : MonoBehaviour
 	
 	public static string GetLifetimeData()
 	{
-		SessionDataManager.LifetimeData dat = SessionDataManager.GetLifetimeData();
+		SessionDataManager.LifetimeData lifetime = SessionDataManager.GetLifetimeData();
 		
 		
 		string str = string.Empty;
 		
 		str = "Lifetime Data\n\n";
 		
-		str += "Breaths Taken: " + dat.breathsTaken;
+		str += "Breaths Taken: " + lifetime.breathsTaken;
 		
 		return str;
 	}
