@@ -57,7 +57,7 @@ public class UnityAnalyticsIntegration : MonoBehaviour {
     {
         CheckHasStarted();
 
-        Dictionary<string, object> v = new Dictionary<string, object>() { { key, val } };
+        Dictionary<string, object> data = new Dictionary<string, object>() { { key, val } };
     }
 
 	void OnDestroy()
