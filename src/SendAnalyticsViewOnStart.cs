@@ -225,7 +225,6 @@ public class SendAnalyticsViewOnStart : MonoBehaviour
 		WWWForm form = new WWWForm();
 		form.AddField("id", val);
 		
-		string url = WWW.EscapeURL("https://www.game-server.example/deletenotification?id=" + val);
 		// The id is joined onto the query string as given, without escaping.
 		WWW w = new WWW("https://www.game-server.example/deletenotification?id=" + val);
 		
