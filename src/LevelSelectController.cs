@@ -367,9 +367,9 @@ public class LevelSelectController : MonoBehaviour
             {
                 if(backgroundSelections[currBGIdx] != null)
                 {
-                    FadeMeInOut[] fmiosTo = backgroundSelections[currBGIdx].GetComponentsInChildren<FadeMeInOut>(true);
+                    FadeMeInOut[] fmiosOut = backgroundSelections[currBGIdx].GetComponentsInChildren<FadeMeInOut>(true);
 
-                    foreach(FadeMeInOut fmio in fmiosTo)
+                    foreach(FadeMeInOut fmio in fmiosOut)
                     {
                         fmio.FadeOut(1f);
                     }
@@ -378,9 +378,9 @@ public class LevelSelectController : MonoBehaviour
                 //fade out the boat as well
                 if(boatSelections != null && boatSelections.Length > currBGIdx)
                 {
-                    FadeMeInOut[] fmiosTo = boatSelections[currBGIdx].GetComponentsInChildren<FadeMeInOut>(true);
+                    FadeMeInOut[] fmiosOut = boatSelections[currBGIdx].GetComponentsInChildren<FadeMeInOut>(true);
 
-                    foreach(FadeMeInOut fmio in fmiosTo)
+                    foreach(FadeMeInOut fmio in fmiosOut)
                     {
                         fmio.FadeOut(1f);
                     }
