@@ -79,23 +79,23 @@ public class InfiniteRunnerSpawner : PrefabSpawner
     // Select Random prefab to spawn, then pos the prefab in random Vector3 pos.
     // If objPooling true, create prefab object fron pool, else Instantiate.
     // You can repeat the same procedure for the number of prefab per spawn operation.
-    public override GameObject[] SpawnObstacles(int num = -1)
+    public override GameObject[] SpawnObstacles(int spawnNum = -1)
     {
         if (prefabs == null || prefabs.Length == 0) return null;
         // Picks a count by weight: walks the cumulative weights until they pass the random value,
-        // so num ends as the index before that point.
-        if (num == -1)
+        // so spawnNum ends as the index before that point.
+        if (spawnNum == -1)
         {
             float rand = Random.Range(0f, totalSpawnNumChance);			
             float pick = 0; 
             for (int i = 0; i < spawnNumWeightPool.Length && rand >= pick; pick += spawnNumWeightPool[i], i++)
             {
-                num = i;
+                spawnNum = i;
             }
         }
-        GameObject[] returnObjs = new GameObject[num];
-        // Fills the array from the end backwards because num is decremented before each use.
-        while (num-- > 0)
+        GameObject[] returnObjs = new GameObject[spawnNum];
+        // Fills the array from the end backwards because spawnNum is decremented before each use.
+        while (spawnNum-- > 0)
         {
             GameObject go = GetPrefabFromList();
             // One missing board discards the whole batch, including any objects already spawned.
@@ -132,7 +132,7 @@ public class InfiniteRunnerSpawner : PrefabSpawner
                 newObj.transform.position = GetSpawnPos(col.bounds.size);
             }
 			
-            returnObjs[num] = newObj;
+            returnObjs[spawnNum] = newObj;
         }
         return returnObjs;
     }

@@ -87,20 +87,20 @@ public class InfiniteRunnerSpawnerCat : PrefabSpawner
     // Select Random prefab to spawn, then pos the prefab in random Vector3 pos.
     // If objPooling true, create prefab object fron pool, else Instantiate.
     // You can repeat the same procedure for the number of prefab per spawn operation.
-    public override GameObject[] SpawnObstacles(int num = -1)
+    public override GameObject[] SpawnObstacles(int spawnNum = -1)
     {
         if (prefabs == null || prefabs.Length == 0) return null;
-        if (num == -1)
+        if (spawnNum == -1)
         {
             float rand = Random.Range(0f, totalSpawnNumChance);			
             float pick = 0; 
             for (int i = 0; i < spawnNumWeightPool.Length && rand >= pick; pick += spawnNumWeightPool[i], i++)
             {
-                num = i;
+                spawnNum = i;
             }
         }
-        GameObject[] returnObjs = new GameObject[num];
-        while (num-- > 0)
+        GameObject[] returnObjs = new GameObject[spawnNum];
+        while (spawnNum-- > 0)
         {
             GameObject go = GetPrefabFromList();
             if (go == null) return null;
@@ -134,7 +134,7 @@ public class InfiniteRunnerSpawnerCat : PrefabSpawner
                 newObj.transform.position = GetSpawnPos(col.bounds.size);
             }
 			
-            returnObjs[num] = newObj;
+            returnObjs[spawnNum] = newObj;
         }
         return returnObjs;
     }

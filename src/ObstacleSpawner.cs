@@ -15,23 +15,23 @@ public class ObstacleSpawner : MonoBehaviour
 	
 	public bool doCheckFlipMovingObstacle = false;
 	
-	public void SpawnObstacles(int num = -1)
+	public void SpawnObstacles(int spawnNum = -1)
 	{
 		if(prefabs == null || prefabs.Length == 0)
 			return;
 		
-		if(num == -1)
+		if(spawnNum == -1)
 		{
 			// This is a weighted pick of the obstacle count. Example: with weights {1,2,1} the
-			// total is 4, and a roll of 2.5 passes 1 then 3, giving num = 1. A roll of 0 leaves
-			// num at -1, so nothing spawns.
+			// total is 4, and a roll of 2.5 passes 1 then 3, giving spawnNum = 1. A roll of 0 leaves
+			// spawnNum at -1, so nothing spawns.
 			float chance = Random.Range(0, totalSpawnNumChance);
 			float total = 0;
 			for(int i = 0; i < blockSpawnNumWeightPool.Length && chance > total; total += blockSpawnNumWeightPool[i], i++)
-				num = i;
+				spawnNum = i;
 		}
 		
-		while(num-- > 0)
+		while(spawnNum-- > 0)
 		{
 			GameObject prefab = prefabs[Random.Range(0, prefabs.Length)];
 			Collider2D prefabCol = prefab.GetComponent<Collider2D>();

@@ -37,24 +37,24 @@ public class PrefabSpawner: MonoBehaviour
 	protected GlobalSettings.DelegateVoid updateDelegate;
 
 	//you have a random chance to spawn a number of different objects (ie 2+) -- index, the index is the number of objs to spawn, the chance is the bounds
-	public virtual GameObject[] SpawnObstacles(int num = -1)
+	public virtual GameObject[] SpawnObstacles(int spawnNum = -1)
 	{
 		if(prefabs == null ||  prefabs.Length == 0){return null;}
 
 		//determine spawn num for each spawn area
-		if(num == -1){
-			// Walks the running weight total; num becomes the index whose band contains the roll.
-			// E.g. weights {1,2} with a roll of 1.5 give num 1. With no weights, num stays -1 and
+		if(spawnNum == -1){
+			// Walks the running weight total; spawnNum becomes the index whose band contains the roll.
+			// E.g. weights {1,2} with a roll of 1.5 give spawnNum 1. With no weights, spawnNum stays -1 and
 			// the array allocation below fails.
 			float currRand = UnityEngine.Random.Range(0,totalSpawnNumChance);
 			float currChanceVal = 0;
 
 			for(int j = 0; j < spawnNumWeightPool.Length && currRand >= currChanceVal; currChanceVal += spawnNumWeightPool[j],j++){
-				num = j;
+				spawnNum = j;
 			}
 		}
 
-		GameObject[] ret = new GameObject[num];
+		GameObject[] ret = new GameObject[spawnNum];
 
 		GameObject go;
 		Collider2D c;
@@ -73,9 +73,9 @@ public class PrefabSpawner: MonoBehaviour
 			}
 		}
 		//spawn atleast 1 + an extra num
-		while (num-- > 0) {
-			// For prefab index 2 or higher, only one object is spawned whatever num was.
-			if(currSpawn >= 2){ num = 0;}
+		while (spawnNum-- > 0) {
+			// For prefab index 2 or higher, only one object is spawned whatever spawnNum was.
+			if(currSpawn >= 2){ spawnNum = 0;}
 
 			go = prefabs[currSpawn];
 					
@@ -104,8 +104,8 @@ public class PrefabSpawner: MonoBehaviour
 				spawn.transform.position = GetSpawnPos (c.bounds.size);
 			}
 
-			// ret is filled from the end downward, because num was already decremented.
-			ret[num] = spawn;
+			// ret is filled from the end downward, because spawnNum was already decremented.
+			ret[spawnNum] = spawn;
 		}
 
 		return ret;

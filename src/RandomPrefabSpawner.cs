@@ -67,8 +67,8 @@ public class RandomPrefabSpawner : MonoBehaviour
 				Vector3 euler = Vector3.zero;
 				// The integer Random.Range excludes its maximum, so the defaults 1 and 2 always
 				// give exactly 1.
-				int num = Random.Range(spawnNumMin, spawnNumMax);
-				while(num-- > 0)
+				int spawnNum = Random.Range(spawnNumMin, spawnNumMax);
+				while(spawnNum-- > 0)
 				{
 					euler.z = Random.Range(spawnRotMin, spawnRotMax);
 					prefab = prefabs[Random.Range(0, prefabs.Length)];
