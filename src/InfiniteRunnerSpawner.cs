@@ -207,22 +207,22 @@ public class InfiniteRunnerSpawner : PrefabSpawner
         {
             currDifficulty = allPools.Count - 1;
         }
-        List<GameObject> list = allPools[currDifficulty];
+        List<GameObject> pool = allPools[currDifficulty];
         // Refills an empty pool so boards repeat after each full pass.
-        if (list.Count == 0)
+        if (pool.Count == 0)
         {
             if (currDifficulty == 0)
             {
-                list.AddRange(prefabs);
+                pool.AddRange(prefabs);
             }
             else
             {
-                list.AddRange(subPools[currDifficulty - 1].pool);
+                pool.AddRange(subPools[currDifficulty - 1].pool);
             }
         }
         // Takes boards in list order, not at random.
-        retGo = list[0];
-        list.Remove(retGo);
+        retGo = pool[0];
+        pool.Remove(retGo);
         internalCount++;
         
         return retGo;
@@ -239,16 +239,16 @@ public class InfiniteRunnerSpawner : PrefabSpawner
     protected BossPack GetBossPack(int difficulty)
     {
         if (bossPacks == null) return null;
-        List<BossPack> list = new List<BossPack>();
+        List<BossPack> packs = new List<BossPack>();
         for (int i = 0; i < bossPacks.Length; i++)
         {
-            if (bossPacks[i].difficulty == difficulty) list.Add(bossPacks[i]);
+            if (bossPacks[i].difficulty == difficulty) packs.Add(bossPacks[i]);
         }
-        if (list.Count == 0) return null;
+        if (packs.Count == 0) return null;
         // Restarts the board index whenever a pack is found; when several packs share a
         // difficulty, one is chosen at random.
         bpIdx = 0;
-        return list[Random.Range(0, list.Count)];
+        return packs[Random.Range(0, packs.Count)];
     }
 
     protected GameObject GetBoardFromBossPack()

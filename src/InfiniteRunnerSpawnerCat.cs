@@ -211,24 +211,24 @@ public class InfiniteRunnerSpawnerCat : PrefabSpawner
         {
             currDifficulty = allPools.Count - 1;
         }
-        List<GameObject> list = allPools[currDifficulty];
-        if (list.Count == 0)
+        List<GameObject> pool = allPools[currDifficulty];
+        if (pool.Count == 0)
         {
             if (currDifficulty == 0)
             {
-                list.AddRange(prefabs);
+                pool.AddRange(prefabs);
             }
             else
             {
-                list.AddRange(subPools[currDifficulty - 1].pool);
+                pool.AddRange(subPools[currDifficulty - 1].pool);
             }
         }
         // Picks at random here, unlike the base spawner, which takes boards in list order.
-        retGo = list[Random.Range(0, list.Count)];
+        retGo = pool[Random.Range(0, pool.Count)];
         BoardData bd = retGo.GetComponent<BoardData>();
         if (bd == null)
         {
-            list.Remove(retGo);
+            pool.Remove(retGo);
             internalCount++;
         }
         else
@@ -238,7 +238,7 @@ public class InfiniteRunnerSpawnerCat : PrefabSpawner
             BoardData.CATEGORY tag = GetUndoneTuts(bd);
             if (tag == BoardData.CATEGORY.NONE)
             {
-                list.Remove(retGo);
+                pool.Remove(retGo);
                 internalCount++;
             }
             else
@@ -262,7 +262,7 @@ public class InfiniteRunnerSpawnerCat : PrefabSpawner
                 if (go == null)
                 {
                     SetDoneTutorialBoard(tag);
-                    list.Remove(retGo);
+                    pool.Remove(retGo);
                     internalCount++;
                 }
                 else
@@ -311,14 +311,14 @@ public class InfiniteRunnerSpawnerCat : PrefabSpawner
     protected BossPack GetBossPack(int difficulty)
     {
         if (bossPacks == null) return null;
-        List<BossPack> list = new List<BossPack>();
+        List<BossPack> packs = new List<BossPack>();
         for (int i = 0; i < bossPacks.Length; i++)
         {
-            if (bossPacks[i].difficulty == difficulty) list.Add(bossPacks[i]);
+            if (bossPacks[i].difficulty == difficulty) packs.Add(bossPacks[i]);
         }
-        if (list.Count == 0) return null;
+        if (packs.Count == 0) return null;
         bpIdx = 0;
-        return list[Random.Range(0, list.Count)];
+        return packs[Random.Range(0, packs.Count)];
     }
     
     protected GameObject GetBoardFromBossPack()
