@@ -176,12 +176,12 @@ public class PlayerBoatMovement : MonoBehaviour {
 
 	/// <summary>
 	/// Stops the boat and brings it back to its start position over time seconds (at once for 0).
-	/// The flag also restores it fully: health and status.
+	/// With fullReset it is also restored fully: health and status.
 	/// </summary>
-	public void Reset( float time, bool flag ) {
+	public void Reset( float time, bool fullReset ) {
 		StopMovement();
 
-		if( flag ) {
+		if( fullReset ) {
 			ResetHealth();
 			ResetStatus();
 		}
