@@ -218,7 +218,7 @@ public class BossGiantHead : MonoBehaviour
 			
 			float totalSpawnTimes = BreathController.S_GetTimer();
 			
-			spawnIntervals = totalSpawnTimes/(float)spitGOs.Length;
+			spawnIntervals = totalSpawnTimes/spitGOs.Length;
 			timer = 0f;
 			nextIdx = 0;
 		}
@@ -387,10 +387,10 @@ public class BossGiantHead : MonoBehaviour
 		if ( movementTimer >= 360f )
 			movementTimer -= 360f;
 		
-		// movementTimer stays below 360, so f stays within 0 to 359.
-		int f = Mathf.FloorToInt(movementTimer);
+		// movementTimer stays below 360, so degree stays within 0 to 359.
+		int degree = Mathf.FloorToInt(movementTimer);
 		
-		float aa = 45f*sines[f];
-		transform.localEulerAngles = oriRot + Vector3.forward*aa;
+		float tilt = 45f*sines[degree];
+		transform.localEulerAngles = oriRot + Vector3.forward*tilt;
 	}
 }
