@@ -63,7 +63,7 @@ public class BossSpawnTimings : MonoBehaviour
 		currFrac = 0f;
 		nextFrac = 99f;
 		
-		Vector3 tempVect = Vector3.zero;
+		Vector3 nextPos = Vector3.zero;
 		
 		//get next timings
 		for ( int i=0;i<spitGOs.Length;i++ )
@@ -71,12 +71,12 @@ public class BossSpawnTimings : MonoBehaviour
 			if ( spitGOs[i].gameObject != null && nextFrac > spitGOs[i].timing )
 			{
 				nextFrac = spitGOs[i].timing;
-				tempVect = spitGOs[i].gameObject.transform.localPosition;
+				nextPos = spitGOs[i].gameObject.transform.localPosition;
 			}
 		}
 		
 		if ( moveToTarget != null )
-			moveToTarget.MoveTo( tempVect , nextFrac*time);
+			moveToTarget.MoveTo( nextPos , nextFrac*time);
 		
 		// A first timing of 1 or more sends no spit request.
 		if ( nextFrac < 1f && bgh != null )
@@ -129,7 +129,7 @@ public class BossSpawnTimings : MonoBehaviour
 		nextFrac = 99f;
 		
 		GameObject go;
-		Vector3 tempVect = Vector3.zero;
+		Vector3 nextPos = Vector3.zero;
 		
 		
 		for ( int i=0;i<spitGOs.Length;i++ )
@@ -154,7 +154,7 @@ public class BossSpawnTimings : MonoBehaviour
 					if ( nextFrac > spitGOs[i].timing )
 					{
 						nextFrac = spitGOs[i].timing;
-						tempVect = spitGOs[i].gameObject.transform.localPosition;
+						nextPos = spitGOs[i].gameObject.transform.localPosition;
 					}
 				}
 			}
@@ -165,22 +165,22 @@ public class BossSpawnTimings : MonoBehaviour
 		{
 			// Seconds until the next spawn. Example: nextFrac 0.5, currFrac 0.3 and a 4 s timer
 			// give 0.8 s.
-			float tempTimer = ((nextFrac-currFrac)*startTimer);
+			float timeToNext = ((nextFrac-currFrac)*startTimer);
 			
 			if ( moveToTarget != null )
-				moveToTarget.MoveTo( tempVect , tempTimer );
+				moveToTarget.MoveTo( nextPos , timeToNext );
 			
 			if ( bgh != null )
 			{
-				bgh.SpitInTime( tempTimer );
+				bgh.SpitInTime( timeToNext );
 			}
 		}else
 		{
 			// With nothing left, the mover drifts down for the rest of the timer.
-			float tempTimer = ((1f-currFrac)*startTimer);
+			float timeLeft = ((1f-currFrac)*startTimer);
 			
 			if ( moveToTarget != null )
-				moveToTarget.MoveTo( Vector3.down*5.5f , tempTimer );
+				moveToTarget.MoveTo( Vector3.down*5.5f , timeLeft );
 		}
 	}
 	
