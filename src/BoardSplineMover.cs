@@ -40,8 +40,7 @@ public class BoardSplineMover : MonoBehaviour {
 		}
 		// Average speed equals the spline's vertical span divided by the calibrated inhale time,
 		// so a span of 12 over a 4 second inhale gives 3 units per second.
-		float retVal = GetYDistance()/BreathingCalculator.GetCalibratedInhale();
-		return (retVal);
+		return GetYDistance()/BreathingCalculator.GetCalibratedInhale();
 	}
 	public static float GetYDistance(){
 		if(theLine == null) {
@@ -95,13 +94,13 @@ public class BoardSplineMover : MonoBehaviour {
 			}
 		}
 	}
-	public void StartBoardMove(float ct, float st){
+	public void StartBoardMove(float timeLeft, float totalTime){
 		// Starts the fraction partway along so the board finishes together with the timer, for
-		// example ct 1 of st 4 gives 0.75.
-		currFrac = 1f - ct/st;
+		// example timeLeft 1 of totalTime 4 gives 0.75.
+		currFrac = 1f - timeLeft/totalTime;
 		targetMove = theLine.GetPoint3D01 (currFrac);
-		timer = ct;
-		startTime = st;
+		timer = timeLeft;
+		startTime = totalTime;
 		initMove = false;
 		// The move sets off here, also for a board held while the game waited for the press.
 		if(rb2d != null) {
@@ -210,12 +209,12 @@ public class BoardSplineMover : MonoBehaviour {
 					rb2d.velocity = Vector2.down * avgYSpd;
 				}
 			} else {
-				Vector3 rSpl = Vector3.Lerp (startMove, targetMove, 1f - timer/startTime);
-				deltaMoved = rSpl - transform.position;
+				Vector3 entryPos = Vector3.Lerp (startMove, targetMove, 1f - timer/startTime);
+				deltaMoved = entryPos - transform.position;
 				if(rb2d != null) {
-					rb2d.MovePosition (rSpl);
+					rb2d.MovePosition (entryPos);
 				} else {
-					transform.position = rSpl;
+					transform.position = entryPos;
 				}
 			}
 		} else if(endMove) {
@@ -247,8 +246,8 @@ public class BoardSplineMover : MonoBehaviour {
 		}
 		timer -= Time.fixedDeltaTime;
 		// Only deltaMoved is updated here; the transform itself is not moved along the spline.
-		Vector3 rSpl = theLine.GetPoint3D01 (1f - timer/startTime);
-		deltaMoved = rSpl - transform.position;
+		Vector3 splinePos = theLine.GetPoint3D01 (1f - timer/startTime);
+		deltaMoved = splinePos - transform.position;
 	}
 
 	protected void InitTrack () {
@@ -269,22 +268,22 @@ public class BoardSplineMover : MonoBehaviour {
 		if (waypoints.Length == 0) {
 			return;
 		}
-		Vector3[] nwps;
-		int oInc = 0;
+		Vector3[] points;
+		int firstWPIdx = 0;
 		if(!doOffset) {
-			nwps = new Vector3[waypoints.Length];
+			points = new Vector3[waypoints.Length];
 		} else {
 			// With offset on, the offset point is put first so the spline starts from it.
-			nwps = new Vector3[waypoints.Length+1];
-			nwps[0] = offsetPos;
-			oInc = 1;
+			points = new Vector3[waypoints.Length+1];
+			points[0] = offsetPos;
+			firstWPIdx = 1;
 		}
 		for (int i = 0; i < waypoints.Length; i++) {
 			// Points are taken relative to the first waypoint and flipped, so the spline runs
 			// opposite to the authored layout.
-			nwps [i+oInc] = waypoints [0].position - waypoints [i].position;
+			points [i+firstWPIdx] = waypoints [0].position - waypoints [i].position;
 		}
 		
-		theLine.MakeSpline(nwps);
+		theLine.MakeSpline(points);
 	}
 }
