@@ -108,8 +108,8 @@ public class PointsTunnel : MonoBehaviour {
 
 	//if the PBM leaves without touching the end bit, give the collected points without the multiplier
 	protected void DoNoTouchEndPoints(){
-		float time = pickedUpCount * pointsPerPellet;
-		boat.PingPoints (Mathf.CeilToInt (time), 0);
+		float points = pickedUpCount * pointsPerPellet;
+		boat.PingPoints (Mathf.CeilToInt (points), 0);
 
 		GoInactive();
 		DoFadeAway();
@@ -141,25 +141,25 @@ public class PointsTunnel : MonoBehaviour {
 
 		pickedUpCount++;
 
-		SimplePickup pc = null;
+		SimplePickup pickedUp = null;
 		// Every pellet still on the list is pulsed. Only the last picked-up pellet found is
 		// removed, so the callback assumes one pickup per call.
 		foreach(SimplePickup pickup in middlePts)
 		{
 			if(pickup.IsPickedUp())
 			{
-				pc = pickup;
+				pickedUp = pickup;
 			}else{
-				ScalePulser curr = pickup.GetComponent<ScalePulser>();
-				if(curr != null){
-					curr.Pulse();
+				ScalePulser pulser = pickup.GetComponent<ScalePulser>();
+				if(pulser != null){
+					pulser.Pulse();
 				}
 			}
 		}
 
-		if(pc != null)
+		if(pickedUp != null)
 		{
-			middlePts.Remove(pc);
+			middlePts.Remove(pickedUp);
 		}
 		if(end != null){
 			ScalePulser currPuls = end.GetComponent<ScalePulser>();
