@@ -195,8 +195,8 @@ public class SimplePickup : MonoBehaviour
       if(pickupParticle != null)
       {
          // Assumes the pool always returns an object for this prefab.
-         GameObject temp = ObjectPooling.S_GetObjFromPool(pickupParticle);
-         temp.transform.position = transform.position;
+         GameObject particle = ObjectPooling.S_GetObjFromPool(pickupParticle);
+         particle.transform.position = transform.position;
       }
 
       if(objPooling)
