@@ -185,9 +185,9 @@ public class PlayerPathController : MonoBehaviour {
 	// get world position from screen position
 	protected UnityEngine.Vector3 CalcTargetMove( Vector2 screenPos ) {
         // The camera's z is replaced by this object's z so the trail stays on its own plane.
-        Vector3 sensorPos = UnityEngine.Camera.main.ScreenToWorldPoint(new UnityEngine.Vector3(screenPos.x, screenPos.y, Camera.main.nearClipPlane));
-        sensorPos.z = transform.position.z;
-		return sensorPos;
+        Vector3 worldPos = UnityEngine.Camera.main.ScreenToWorldPoint(new UnityEngine.Vector3(screenPos.x, screenPos.y, Camera.main.nearClipPlane));
+        worldPos.z = transform.position.z;
+		return worldPos;
 	}
 
 	protected void UpdateMovement() {
