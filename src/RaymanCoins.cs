@@ -36,12 +36,12 @@ public class RaymanCoins : SimplePickup
 
       // prevCoin is cleared before the recursive call so the chain can't come back around to this
       // coin.
-      RaymanCoins temp = prevCoin;
+      RaymanCoins oldPrev = prevCoin;
       prevCoin = null;
 
-      if(temp != null && doAll)
+      if(oldPrev != null && doAll)
       {
-         temp.TurnToSilver(false);
+         oldPrev.TurnToSilver(false);
       }
    }
 
@@ -59,9 +59,9 @@ public class RaymanCoins : SimplePickup
       prevCoin = null;
    }
 
-   public void SetPrevCoin(RaymanCoins cn)
+   public void SetPrevCoin(RaymanCoins coin)
    {
-      prevCoin = cn;
+      prevCoin = coin;
    }
 
    /// <summary>
