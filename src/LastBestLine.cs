@@ -122,10 +122,10 @@ public class LastBestLine : MonoBehaviour
     {
         if (particles == null) return;
 
-        Vector3 pos = particles.transform.localPosition;
+        Vector3 localPos = particles.transform.localPosition;
         // Centres the burst horizontally, matching the marker's x of 0.
-        pos.x = 0;
-        particles.transform.localPosition = pos;
+        localPos.x = 0;
+        particles.transform.localPosition = localPos;
 
         particles.Emit(60);
         
