@@ -73,9 +73,9 @@ public class Boat360Sprites : MonoBehaviour {
 		targetSR.sprite = boatSprites[spIdx];
 		currIdx = spIdx;
 		if(waveSource != null) {
-			Vector3 temp = waveSource.transform.eulerAngles;
-			temp.z = angle + 180;
-			waveSource.transform.eulerAngles = temp;
+			Vector3 euler = waveSource.transform.eulerAngles;
+			euler.z = angle + 180;
+			waveSource.transform.eulerAngles = euler;
 		}
 	}
 
@@ -86,8 +86,8 @@ public class Boat360Sprites : MonoBehaviour {
 		// Shadow width peaks sideways: with side scale 1.5, heading 0 gives 1.5 and heading 90
 		// gives 1.
 		float targetScale = 1 + Mathf.Abs(Mathf.Cos(angle * Mathf.Deg2Rad) * flatScale);
-		Vector3 temp = boatShadow.transform.localScale;
-		temp.x = targetScale;
-		boatShadow.transform.localScale = temp;
+		Vector3 scale = boatShadow.transform.localScale;
+		scale.x = targetScale;
+		boatShadow.transform.localScale = scale;
 	}
 }
