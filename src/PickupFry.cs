@@ -39,7 +39,7 @@ public class PickupFry : SimplePickup {
         hasPickedUp = true;
         isPickedUp = true;
 
-        if (points != 0f)
+        if (points != 0)
             pbm.PingPoints(points, 0f, false);
         if (addMultiplier != 0f)
             pbm.PingMultiplier(addMultiplier);

@@ -11,7 +11,7 @@ public class PickupLife : SimplePickup {
 
         isPickedUp = true;
 
-        if (points != 0f)
+        if (points != 0)
             pbm.PingPoints(points, 0f, false);
         if (addMultiplier != 0f)
             pbm.PingMultiplier(addMultiplier);
