@@ -48,8 +48,8 @@ public class DistanceCounter : MonoBehaviour {
 		updateDelegate = null;
 	}
 
-	public void AddDistanceTravelled (float val) {
-		currDistTravelled += val;
+	public void AddDistanceTravelled (float distance) {
+		currDistTravelled += distance;
 		scoreText.text = Mathf.RoundToInt (currDistTravelled).ToString ();
 	}
 

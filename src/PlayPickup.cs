@@ -22,16 +22,16 @@ public class PlayPickup : MonoBehaviour {
 			}
 		}
 	}
-	public void FadeOutAll (float val = 0.5f) {
+	public void FadeOutAll (float time = 0.5f) {
 		if (fmio != null) {
-			fmio.FadeOut (val);
+			fmio.FadeOut (time);
 		}
 		if (fmioOuter != null) {
-			fmioOuter.FadeOut (val);
+			fmioOuter.FadeOut (time);
 		}
 		if(allFMIO != null) {
 			foreach(FadeMeInOut f in allFMIO) {
-				f.FadeOut (val);
+				f.FadeOut (time);
 			}
 		}
 	}

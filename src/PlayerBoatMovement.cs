@@ -345,11 +345,11 @@ public class PlayerBoatMovement : MonoBehaviour {
 	/// <summary>
 	/// A sunk boat gains nothing; it comes back only through ResetHealth or Reset.
 	/// </summary>
-	public void AddHealth( int val ) {
+	public void AddHealth( int amount ) {
 		if( health <= 0 ) {
 			return;
 		}
-		SetHealth( health + val );
+		SetHealth( health + amount );
 	}
 
 	protected void SetHealth( int val ) {
@@ -449,7 +449,7 @@ public class PlayerBoatMovement : MonoBehaviour {
 		WinConController.PingScore( points, !WinConController.IsUseScoreBuffer(), false );
 	}
 
-	public void PingMultiplier( float val ) {
-		WinConController.IncreaseScoreMultiplier( val );
+	public void PingMultiplier( float amount ) {
+		WinConController.IncreaseScoreMultiplier( amount );
 	}
 }
