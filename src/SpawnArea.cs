@@ -11,16 +11,16 @@ public class SpawnArea : MonoBehaviour {
     
     public Vector3 GetRandomPoint()
     {
-        Vector2 ret;
+        Vector2 discPoint;
         if(area == null)
         {
-            ret = UnityEngine.Random.insideUnitCircle * radius;
+            discPoint = UnityEngine.Random.insideUnitCircle * radius;
         }
         else
         {
-            ret = UnityEngine.Random.insideUnitCircle * area.radius;
+            discPoint = UnityEngine.Random.insideUnitCircle * area.radius;
         }
         // Random point on a flat disc around this object, raised 1 unit on Y.
-        return new Vector3(ret.x, 1f, ret.y) + transform.position;
+        return new Vector3(discPoint.x, 1f, discPoint.y) + transform.position;
     }
 }
