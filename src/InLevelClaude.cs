@@ -277,8 +277,7 @@ public class InLevelClaude : MonoBehaviour
         if (timer < 0) timer = 0;
 
         // Covers the first half of theLine: a 2 s timer with 1 s left gives 0.5 × 0.5 = 0.25.
-        float frac = 0.5f * (1 - timer / startTime);
-        currFracPos = frac;
+        currFracPos = 0.5f * (1 - timer / startTime);
 
         targetMove = theLine.GetPoint3D01(currFracPos);
 
@@ -305,8 +304,7 @@ public class InLevelClaude : MonoBehaviour
 
         // Covers the second half: fractions run from 0.5 to 1, then Reset puts the cloud back at
         // 0.
-        float frac = 0.5f + 0.5f * (1 - timer / startTime);
-        currFracPos = frac;
+        currFracPos = 0.5f + 0.5f * (1 - timer / startTime);
 
         targetMove = theLine.GetPoint3D01(currFracPos);
 
