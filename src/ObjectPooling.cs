@@ -74,36 +74,36 @@ public class ObjectPooling : MonoBehaviour {
 
 		if(prefabPool == null)	prefabPool = new Dictionary<GameObject, List<GameObject>>();
 		GameObject go = null;
-		List<GameObject> ls = null;
-		prefabPool.TryGetValue(prefab, out ls);
+		List<GameObject> pool = null;
+		prefabPool.TryGetValue(prefab, out pool);
 		// The first request for a prefab creates its list holding the new instance, which the
 		// caller gets straight away.
-		if(ls == null)
+		if(pool == null)
 		{
-			ls = new List<GameObject>();
+			pool = new List<GameObject>();
 			go = GameObject.Instantiate(prefab) as GameObject;
 			
-			ls.Add(go);
-			prefabPool.Add(prefab, ls);
+			pool.Add(go);
+			prefabPool.Add(prefab, pool);
 			poolTypes++;
 			return go;
 		}
-		for(int i = 0; i < ls.Count; i++)
+		for(int i = 0; i < pool.Count; i++)
 		{
-			if(ls[i] != null && !ls[i].activeSelf)
+			if(pool[i] != null && !pool[i].activeSelf)
 			{
-				ls[i].SetActive(true);
+				pool[i].SetActive(true);
 				// The scale is reset to the prefab's scale and the object is unparented, undoing
 				// changes from its previous use.
-				ls[i].transform.localScale = prefab.transform.localScale;
-				ls[i].transform.parent = null;
-				return ls[i];
+				pool[i].transform.localScale = prefab.transform.localScale;
+				pool[i].transform.parent = null;
+				return pool[i];
 			}
 		}
 		if(go == null)
 		{
 			go = GameObject.Instantiate(prefab) as GameObject;
-			ls.Add(go);
+			pool.Add(go);
 			go.SetActive(true);
 		}
 		return go;
@@ -134,7 +134,7 @@ public class ObjectPooling : MonoBehaviour {
 			Vector3 pos = new Vector3(-500f, -500f, -500f);
 			for(int i = 0; i < prePoolObjects.Length; i++)
 			{
-				List<GameObject> ls = new List<GameObject>();
+				List<GameObject> batch = new List<GameObject>();
 				GameObject prefab = prePoolObjects[i].prefab;
 				int count = prePoolObjects[i].number;
 				while(count > 0)
@@ -143,19 +143,19 @@ public class ObjectPooling : MonoBehaviour {
 					GameObject go = GameObject.Instantiate(prefab, pos, Quaternion.identity) as GameObject;
 					go.SetActive(false);
 					go.transform.parent = transform;
-					ls.Add(go);
+					batch.Add(go);
 					// One instance per frame spreads the instantiation cost across frames. The
 					// pool for each prefab is registered only after its batch completes.
 					yield return null;
 				}
 				
-				List<GameObject> temp = null;
-				prefabPool.TryGetValue(prefab, out temp);
+				List<GameObject> existingPool = null;
+				prefabPool.TryGetValue(prefab, out existingPool);
 				// If requests already made a list for this prefab, the prewarmed objects are
 				// appended to it.
-				if(temp != null)	temp.AddRange(ls);
-				else				prefabPool.Add(prefab, ls);
-				if(temp == null)	poolTypes++;
+				if(existingPool != null)	existingPool.AddRange(batch);
+				else				prefabPool.Add(prefab, batch);
+				if(existingPool == null)	poolTypes++;
 			}
 		}
 		yield return null;
