@@ -75,13 +75,13 @@ public class ShieldBubble : MonoBehaviour
          return;
       }
 
-      PlayerBoatMovement temp = other.GetComponent<PlayerBoatMovement>();
+      PlayerBoatMovement boat = other.GetComponent<PlayerBoatMovement>();
 
-      if(temp != null)
+      if(boat != null)
       {
-         pbm = temp;
+         pbm = boat;
 
-			temp.SetBoatInvul(true);
+			boat.SetBoatInvul(true);
 
          if(sprite != null)
          {
