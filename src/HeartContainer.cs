@@ -31,10 +31,10 @@ public class HeartContainer : MonoBehaviour {
 			pos = firstHeart.transform.position;
 			pos.x += i * intervalX;
 			pos.y += i * intervalY;
-			GameObject goCache = GameObject.Instantiate(firstHeart.gameObject, pos, firstHeart.transform.rotation) as GameObject;
+			GameObject heart = GameObject.Instantiate(firstHeart.gameObject, pos, firstHeart.transform.rotation) as GameObject;
 			
-			currList.Add(goCache.GetComponent<SpriteRenderer>());
-			goCache.transform.parent = transform;
+			currList.Add(heart.GetComponent<SpriteRenderer>());
+			heart.transform.parent = transform;
 		}
 	}
 	
@@ -66,10 +66,10 @@ public class HeartContainer : MonoBehaviour {
 				pos = firstHeart.transform.position;
 				pos.x += i * intervalX;
 				pos.y += i * intervalY;
-				GameObject goCache = GameObject.Instantiate(firstHeart.gameObject, pos, firstHeart.transform.rotation) as GameObject;
+				GameObject heart = GameObject.Instantiate(firstHeart.gameObject, pos, firstHeart.transform.rotation) as GameObject;
 				
-				currList.Add(goCache.GetComponent<SpriteRenderer>());
-				goCache.transform.parent = transform;
+				currList.Add(heart.GetComponent<SpriteRenderer>());
+				heart.transform.parent = transform;
 			}
 		}
 		
