@@ -67,9 +67,9 @@ public class WaterWaveController : MonoBehaviour {
 
     if( waveParticle != null ) {
       for( int i=0; i<waveNum; ++i ) {
-        GameObject goWP = Instantiate( waveParticle );
-        goWP.transform.parent = transform;
-        WaveController wc = goWP.GetComponent<WaveController>();
+        GameObject wave = Instantiate( waveParticle );
+        wave.transform.parent = transform;
+        WaveController wc = wave.GetComponent<WaveController>();
         // Each spawned wave asks this tile for positions, so waves follow the tile as it scrolls.
         wc.getPosDelegate = GetSpawnAreaRange;
       }
