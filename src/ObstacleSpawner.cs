@@ -154,9 +154,9 @@ public class ObstacleSpawner : MonoBehaviour
 		BoxCollider2D checkCol = go.GetComponent<BoxCollider2D>();
 		if(checkCol != null)
 		{
-			Vector2 offset2 = checkCol.offset;
-			offset2.x *= -1;
-			checkCol.offset = offset2;
+			Vector2 offset = checkCol.offset;
+			offset.x *= -1;
+			checkCol.offset = offset;
 		}
 		
 		Vector3 dir = comp.direction;
