@@ -430,10 +430,10 @@ public class InLevelClaude : MonoBehaviour
         Vector3 newPos = Vector3.Lerp(claude.transform.position, targetMove, moveLerpSpd * Time.deltaTime);
         // Below this per-frame step the lerp would only creep toward the target, so MoveTowards
         // keeps a minimum speed instead.
-        float tempMinSpd = minSpeed * Time.deltaTime;
+        float minStep = minSpeed * Time.deltaTime;
 
-        if ((newPos - claude.transform.position).sqrMagnitude < tempMinSpd * tempMinSpd)
-            claude.transform.position = Vector3.MoveTowards(claude.transform.position, targetMove, tempMinSpd);
+        if ((newPos - claude.transform.position).sqrMagnitude < minStep * minStep)
+            claude.transform.position = Vector3.MoveTowards(claude.transform.position, targetMove, minStep);
         else
             claude.transform.position = newPos;
 
@@ -463,10 +463,10 @@ public class InLevelClaude : MonoBehaviour
         Vector3 newPos = Vector3.Lerp(claude.transform.position, target, 0.5f * moveLerpSpd 
                                                     * Time.deltaTime
                                                     * GlobalSettings.moveTimescale);
-        float tempMinSpd = minSpeed * Time.deltaTime;
+        float minStep = minSpeed * Time.deltaTime;
 
-        if ((newPos - claude.transform.position).sqrMagnitude < tempMinSpd * tempMinSpd)
-            claude.transform.position = Vector3.MoveTowards(claude.transform.position, target, tempMinSpd);
+        if ((newPos - claude.transform.position).sqrMagnitude < minStep * minStep)
+            claude.transform.position = Vector3.MoveTowards(claude.transform.position, target, minStep);
         else
             claude.transform.position = newPos;
     }
