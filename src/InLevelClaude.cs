@@ -277,8 +277,7 @@ public class InLevelClaude : MonoBehaviour
         if (timer < 0) timer = 0;
 
         // Covers the first half of theLine: a 2 s timer with 1 s left gives 0.5 × 0.5 = 0.25.
-        float frac = 0.5f * (1 - timer / startTime);
-        currFracPos = frac;
+        currFracPos = 0.5f * (1 - timer / startTime);
 
         targetMove = theLine.GetPoint3D01(currFracPos);
 
@@ -305,8 +304,7 @@ public class InLevelClaude : MonoBehaviour
 
         // Covers the second half: fractions run from 0.5 to 1, then Reset puts the cloud back at
         // 0.
-        float frac = 0.5f + 0.5f * (1 - timer / startTime);
-        currFracPos = frac;
+        currFracPos = 0.5f + 0.5f * (1 - timer / startTime);
 
         targetMove = theLine.GetPoint3D01(currFracPos);
 
@@ -432,10 +430,10 @@ public class InLevelClaude : MonoBehaviour
         Vector3 newPos = Vector3.Lerp(claude.transform.position, targetMove, moveLerpSpd * Time.deltaTime);
         // Below this per-frame step the lerp would only creep toward the target, so MoveTowards
         // keeps a minimum speed instead.
-        float tempMinSpd = minSpeed * Time.deltaTime;
+        float minStep = minSpeed * Time.deltaTime;
 
-        if ((newPos - claude.transform.position).sqrMagnitude < tempMinSpd * tempMinSpd)
-            claude.transform.position = Vector3.MoveTowards(claude.transform.position, targetMove, tempMinSpd);
+        if ((newPos - claude.transform.position).sqrMagnitude < minStep * minStep)
+            claude.transform.position = Vector3.MoveTowards(claude.transform.position, targetMove, minStep);
         else
             claude.transform.position = newPos;
 
@@ -465,10 +463,10 @@ public class InLevelClaude : MonoBehaviour
         Vector3 newPos = Vector3.Lerp(claude.transform.position, target, 0.5f * moveLerpSpd 
                                                     * Time.deltaTime
                                                     * GlobalSettings.moveTimescale);
-        float tempMinSpd = minSpeed * Time.deltaTime;
+        float minStep = minSpeed * Time.deltaTime;
 
-        if ((newPos - claude.transform.position).sqrMagnitude < tempMinSpd * tempMinSpd)
-            claude.transform.position = Vector3.MoveTowards(claude.transform.position, target, tempMinSpd);
+        if ((newPos - claude.transform.position).sqrMagnitude < minStep * minStep)
+            claude.transform.position = Vector3.MoveTowards(claude.transform.position, target, minStep);
         else
             claude.transform.position = newPos;
     }

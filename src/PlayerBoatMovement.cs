@@ -176,12 +176,12 @@ public class PlayerBoatMovement : MonoBehaviour {
 
 	/// <summary>
 	/// Stops the boat and brings it back to its start position over time seconds (at once for 0).
-	/// The flag also restores it fully: health and status.
+	/// With fullReset it is also restored fully: health and status.
 	/// </summary>
-	public void Reset( float time, bool flag ) {
+	public void Reset( float time, bool fullReset ) {
 		StopMovement();
 
-		if( flag ) {
+		if( fullReset ) {
 			ResetHealth();
 			ResetStatus();
 		}
@@ -345,11 +345,11 @@ public class PlayerBoatMovement : MonoBehaviour {
 	/// <summary>
 	/// A sunk boat gains nothing; it comes back only through ResetHealth or Reset.
 	/// </summary>
-	public void AddHealth( int val ) {
+	public void AddHealth( int amount ) {
 		if( health <= 0 ) {
 			return;
 		}
-		SetHealth( health + val );
+		SetHealth( health + amount );
 	}
 
 	protected void SetHealth( int val ) {
@@ -449,7 +449,7 @@ public class PlayerBoatMovement : MonoBehaviour {
 		WinConController.PingScore( points, !WinConController.IsUseScoreBuffer(), false );
 	}
 
-	public void PingMultiplier( float val ) {
-		WinConController.IncreaseScoreMultiplier( val );
+	public void PingMultiplier( float amount ) {
+		WinConController.IncreaseScoreMultiplier( amount );
 	}
 }
