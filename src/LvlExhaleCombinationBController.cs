@@ -66,78 +66,74 @@ public class LvlExhaleCombinationBController : LvlCombinationBController {
 		this.release2Delegate = new BreathController.DelegateVoid (this.UpdateLowHold);
 		this.releaseFail2Delegate = new BreathController.DelegateVoid (this.UpdateWaitDrop);
 
-		int a = 0;
+		int stateIterator = 0;
 
-		// Indices follow the game-state order; state 8 has no start delegate and its end check is
+		// Indices follow the game-state order; END has no start delegate and its end check is
 		// null, so the state machine must not rely on it ending by itself.
-		a = 2;
-		this.stateStartDelegates [a] = new BreathController.DelegateVoid (this.SetEnemyHoldTrue);
-		a = 3;
-		this.stateStartDelegates [a] = new BreathController.DelegateVoid (this.OnRiseStart);
-		this.stateStartDelegates [a] += new BreathController.DelegateVoid (this.SetEnemyHoldFalse);
-		a = 4;
-		this.stateStartDelegates [a] = new BreathController.DelegateVoid (this.OnHoldStart);
-		a = 5;
+		stateIterator = (int)GameStates.START;
+		this.stateStartDelegates [stateIterator] = new BreathController.DelegateVoid (this.SetEnemyHoldTrue);
+		stateIterator = (int)GameStates.RISE;
+		this.stateStartDelegates [stateIterator] = new BreathController.DelegateVoid (this.OnRiseStart);
+		this.stateStartDelegates [stateIterator] += new BreathController.DelegateVoid (this.SetEnemyHoldFalse);
+		stateIterator = (int)GameStates.HOLD;
+		this.stateStartDelegates [stateIterator] = new BreathController.DelegateVoid (this.OnHoldStart);
+		stateIterator = (int)GameStates.WAITDROP;
 		// CheckEndGame runs before OnWaitDropStart, so a finished game is caught before the next
 		// breath is prepared.
-		this.stateStartDelegates [a] = new BreathController.DelegateVoid (this.SetEnemyHoldTrue);
-		this.stateStartDelegates [a] += new BreathController.DelegateVoid (this.CheckEndGame);
-		this.stateStartDelegates [a] += new BreathController.DelegateVoid (this.OnWaitDropStart);
-		a = 6;
-		this.stateStartDelegates [a] = new BreathController.DelegateVoid (this.OnDropStart);
-		this.stateStartDelegates [a] += new BreathController.DelegateVoid (this.TryVibrate);
-		a = 7;
+		this.stateStartDelegates [stateIterator] = new BreathController.DelegateVoid (this.SetEnemyHoldTrue);
+		this.stateStartDelegates [stateIterator] += new BreathController.DelegateVoid (this.CheckEndGame);
+		this.stateStartDelegates [stateIterator] += new BreathController.DelegateVoid (this.OnWaitDropStart);
+		stateIterator = (int)GameStates.DROP;
+		this.stateStartDelegates [stateIterator] = new BreathController.DelegateVoid (this.OnDropStart);
+		this.stateStartDelegates [stateIterator] += new BreathController.DelegateVoid (this.TryVibrate);
+		stateIterator = (int)GameStates.LOWHOLD;
 		// The breath is scored before OnLowHoldStart so anything that reads breathRating or
 		// timesPressed at low hold sees this breath.
-		this.stateStartDelegates [a] = new BreathController.DelegateVoid (this.PostInputCalculationsExhale);
-		this.stateStartDelegates [a] += new BreathController.DelegateVoid (this.OnLowHoldStart);
-		this.stateStartDelegates [a] += new BreathController.DelegateVoid (this.SetEnemyHoldFalse);
-		a = 8;
-		a = 1;
+		this.stateStartDelegates [stateIterator] = new BreathController.DelegateVoid (this.PostInputCalculationsExhale);
+		this.stateStartDelegates [stateIterator] += new BreathController.DelegateVoid (this.OnLowHoldStart);
+		this.stateStartDelegates [stateIterator] += new BreathController.DelegateVoid (this.SetEnemyHoldFalse);
 
 
-		a = 1;
-		this.stateCheckEndDelegates [a] = new BreathController.DelegateBool (this.CheckTimer);
-		a = 2;
-		this.stateCheckEndDelegates [a] = new BreathController.DelegateBool (this.CheckTimerAndDeath);
-		a = 3;
-		this.stateCheckEndDelegates [a] = new BreathController.DelegateBool (this.CheckTimer);
-		a = 4;
-		this.stateCheckEndDelegates [a] = new BreathController.DelegateBool (this.CheckTimer);
-		a = 5;
+		stateIterator = (int)GameStates.COUNTDOWN;
+		this.stateCheckEndDelegates [stateIterator] = new BreathController.DelegateBool (this.CheckTimer);
+		stateIterator = (int)GameStates.START;
+		this.stateCheckEndDelegates [stateIterator] = new BreathController.DelegateBool (this.CheckTimerAndDeath);
+		stateIterator = (int)GameStates.RISE;
+		this.stateCheckEndDelegates [stateIterator] = new BreathController.DelegateBool (this.CheckTimer);
+		stateIterator = (int)GameStates.HOLD;
+		this.stateCheckEndDelegates [stateIterator] = new BreathController.DelegateBool (this.CheckTimer);
+		stateIterator = (int)GameStates.WAITDROP;
 		// Without autoBreath, WAITDROP and DROP last until the player presses and releases; with
 		// it, they end on their timers, DROP also ending on death.
 		if (!autoBreath) {
-			this.stateCheckEndDelegates [a] = new BreathController.DelegateBool (this.WaitPlayerInput);
+			this.stateCheckEndDelegates [stateIterator] = new BreathController.DelegateBool (this.WaitPlayerInput);
 		} else {
-			this.stateCheckEndDelegates [a] = new BreathController.DelegateBool (this.CheckTimer);
+			this.stateCheckEndDelegates [stateIterator] = new BreathController.DelegateBool (this.CheckTimer);
 		}
-		a = 6;
+		stateIterator = (int)GameStates.DROP;
 		if (!autoBreath) {
-			this.stateCheckEndDelegates [a] = new BreathController.DelegateBool (this.WaitPlayerInput);
+			this.stateCheckEndDelegates [stateIterator] = new BreathController.DelegateBool (this.WaitPlayerInput);
 		} else {
-			this.stateCheckEndDelegates [a] = new BreathController.DelegateBool (this.CheckTimerAndDeath);
+			this.stateCheckEndDelegates [stateIterator] = new BreathController.DelegateBool (this.CheckTimerAndDeath);
 		}
-		a = 7;
-		this.stateCheckEndDelegates [a] = new BreathController.DelegateBool (this.CheckTimerAndDeath);
-		a = 8;
-		this.stateCheckEndDelegates [a] = null;
+		stateIterator = (int)GameStates.LOWHOLD;
+		this.stateCheckEndDelegates [stateIterator] = new BreathController.DelegateBool (this.CheckTimerAndDeath);
+		stateIterator = (int)GameStates.END;
+		this.stateCheckEndDelegates [stateIterator] = null;
 
-		a = 1;
-		this.stateUpdateDelegates [a] = new BreathController.DelegateVoid (this.DoCountdownText);
-		a = 2;
-		a = 3;
-		this.stateUpdateDelegates [a] = new BreathController.DelegateVoid (this.MoveTimescaleNormal);
-		a = 4;
-		this.stateUpdateDelegates [a] = new BreathController.DelegateVoid (this.MoveTimescaleNormal);
-		a = 5;
-		a = 6;
+		stateIterator = (int)GameStates.COUNTDOWN;
+		this.stateUpdateDelegates [stateIterator] = new BreathController.DelegateVoid (this.DoCountdownText);
+		stateIterator = (int)GameStates.RISE;
+		this.stateUpdateDelegates [stateIterator] = new BreathController.DelegateVoid (this.MoveTimescaleNormal);
+		stateIterator = (int)GameStates.HOLD;
+		this.stateUpdateDelegates [stateIterator] = new BreathController.DelegateVoid (this.MoveTimescaleNormal);
+		stateIterator = (int)GameStates.DROP;
 		// DROP and LOWHOLD move at slow timescale, the other timed states at normal.
-		this.stateUpdateDelegates [a] = new BreathController.DelegateVoid (this.MoveTimescaleSlow);
-		a = 7;
-		this.stateUpdateDelegates [a] = new BreathController.DelegateVoid (this.MoveTimescaleSlow);
-		a = 8;
-		this.stateUpdateDelegates [a] = new BreathController.DelegateVoid (this.MoveTimescaleNormal);
+		this.stateUpdateDelegates [stateIterator] = new BreathController.DelegateVoid (this.MoveTimescaleSlow);
+		stateIterator = (int)GameStates.LOWHOLD;
+		this.stateUpdateDelegates [stateIterator] = new BreathController.DelegateVoid (this.MoveTimescaleSlow);
+		stateIterator = (int)GameStates.END;
+		this.stateUpdateDelegates [stateIterator] = new BreathController.DelegateVoid (this.MoveTimescaleNormal);
 	}
 
 	/// <summary>
