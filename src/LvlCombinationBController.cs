@@ -195,8 +195,8 @@ public class LvlCombinationBController : BreathController
 		{
 			SendAnalyticsViewOnStart.SendScreen(Application.loadedLevelName + " Begins");
 		
-			int gcount = SessionDataManager.PingStartGame();
-			SendAnalyticsViewOnStart.SendEvent("In-Game", "GameStartCounter", gcount);
+			int gamesStarted = SessionDataManager.PingStartGame();
+			SendAnalyticsViewOnStart.SendEvent("In-Game", "GameStartCounter", gamesStarted);
 		}
 
 		inhaleDuration = BreathingCalculator.GetInhaleDuration();
@@ -266,103 +266,103 @@ public class LvlCombinationBController : BreathController
 
 		int stateIterator = (int)GameStates.START;
 
-		stateStartDelegates[(int)stateIterator] = SetEnemyHoldTrue;
-		stateStartDelegates[(int)stateIterator] += OnStartPhase;
-		stateStartDelegates[(int)stateIterator] += CheckEndGame;
+		stateStartDelegates[stateIterator] = SetEnemyHoldTrue;
+		stateStartDelegates[stateIterator] += OnStartPhase;
+		stateStartDelegates[stateIterator] += CheckEndGame;
 
 		stateIterator = (int)GameStates.RISE;
 
-		stateStartDelegates[(int)stateIterator] = OnRiseStart;
-		stateStartDelegates[(int)stateIterator] += SetEnemyHoldFalse;
+		stateStartDelegates[stateIterator] = OnRiseStart;
+		stateStartDelegates[stateIterator] += SetEnemyHoldFalse;
 
 		stateIterator = (int)GameStates.HOLD;
 
-		stateStartDelegates[(int)stateIterator] = OnHoldStart;
-		stateStartDelegates[(int)stateIterator] += PostInputCalculations;
+		stateStartDelegates[stateIterator] = OnHoldStart;
+		stateStartDelegates[stateIterator] += PostInputCalculations;
 
 		stateIterator = (int)GameStates.DROP;
 
-		stateStartDelegates[(int)stateIterator] = OnDropStart;
-		stateStartDelegates[(int)stateIterator] += TryVibrate;
+		stateStartDelegates[stateIterator] = OnDropStart;
+		stateStartDelegates[stateIterator] += TryVibrate;
 
 		stateIterator = (int)GameStates.LOWHOLD;
 
-		stateStartDelegates[(int)stateIterator] = CheckDie;
-		stateStartDelegates[(int)stateIterator] += OnLowHoldStart;
-		stateStartDelegates[(int)stateIterator] += SetEnemyHoldFalse;
+		stateStartDelegates[stateIterator] = CheckDie;
+		stateStartDelegates[stateIterator] += OnLowHoldStart;
+		stateStartDelegates[stateIterator] += SetEnemyHoldFalse;
 			
 		//--------state end delegates
 
 		stateIterator = (int)GameStates.COUNTDOWN;
 
-		stateCheckEndDelegates[(int)stateIterator] = CheckTimer;
-		stateUpdateDelegates[(int)stateIterator] = DoCountdownText;
+		stateCheckEndDelegates[stateIterator] = CheckTimer;
+		stateUpdateDelegates[stateIterator] = DoCountdownText;
 
 		stateIterator = (int)GameStates.START;
 
 		if (!autoBreath)
 		{
-			stateCheckEndDelegates[(int)stateIterator] = WaitPlayerInput;
+			stateCheckEndDelegates[stateIterator] = WaitPlayerInput;
 		}
 		else
 		{
-			stateCheckEndDelegates[(int)stateIterator] = CheckTimer;
+			stateCheckEndDelegates[stateIterator] = CheckTimer;
 		}
 
 		stateIterator = (int)GameStates.RISE;
 
 		if (!autoBreath)
 		{
-			stateCheckEndDelegates[(int)stateIterator] = WaitPlayerInput;
+			stateCheckEndDelegates[stateIterator] = WaitPlayerInput;
 		}
 		else
 		{
-			stateCheckEndDelegates[(int)stateIterator] = CheckTimer;
+			stateCheckEndDelegates[stateIterator] = CheckTimer;
 		}
 
 		stateIterator = (int)GameStates.HOLD;
 
-		stateCheckEndDelegates[(int)stateIterator] = CheckTimer;
+		stateCheckEndDelegates[stateIterator] = CheckTimer;
 
 		stateIterator = (int)GameStates.WAITDROP;
 
-		stateCheckEndDelegates[(int)stateIterator] = CheckTimer;
+		stateCheckEndDelegates[stateIterator] = CheckTimer;
 
 		stateIterator = (int)GameStates.DROP;
 
-		stateCheckEndDelegates[(int)stateIterator] = CheckTimer;
+		stateCheckEndDelegates[stateIterator] = CheckTimer;
 
 		stateIterator = (int)GameStates.LOWHOLD;
 
-		stateCheckEndDelegates[(int)stateIterator] = CheckTimer;
+		stateCheckEndDelegates[stateIterator] = CheckTimer;
 
 		stateIterator = (int)GameStates.END;
 
-		stateCheckEndDelegates[(int)stateIterator] = null;
+		stateCheckEndDelegates[stateIterator] = null;
 
 		//----------state update delegates
 		stateIterator = (int)GameStates.RISE;
-		stateUpdateDelegates[(int)stateIterator] = MoveTimescaleSlow;
+		stateUpdateDelegates[stateIterator] = MoveTimescaleSlow;
 
 		stateIterator = (int)GameStates.HOLD;
 
-		stateUpdateDelegates[(int)stateIterator] = MoveTimescaleSlow;
+		stateUpdateDelegates[stateIterator] = MoveTimescaleSlow;
 
 		stateIterator = (int)GameStates.WAITDROP;
 
-		stateUpdateDelegates[(int)stateIterator] = MoveTimescaleNormal;
+		stateUpdateDelegates[stateIterator] = MoveTimescaleNormal;
 
 		stateIterator = (int)GameStates.DROP;
 
-		stateUpdateDelegates[(int)stateIterator] = MoveTimescaleNormal;
+		stateUpdateDelegates[stateIterator] = MoveTimescaleNormal;
 
 		stateIterator = (int)GameStates.LOWHOLD;
 
-		stateUpdateDelegates[(int)stateIterator] = MoveTimescaleNormal;
+		stateUpdateDelegates[stateIterator] = MoveTimescaleNormal;
 
 		stateIterator = (int)GameStates.END;
 
-		stateUpdateDelegates[(int)stateIterator] = MoveTimescaleNormal;
+		stateUpdateDelegates[stateIterator] = MoveTimescaleNormal;
 	}
 
 	void Start()
