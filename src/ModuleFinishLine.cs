@@ -71,7 +71,7 @@ public class ModuleFinishLine : ModuleBase {
     protected int maxScore = 0;
     protected GameObject spawnedPickup;
     protected bool hasReachedFinish = false;
-	protected float tempTimer = 0f;
+	protected float phaseTime = 0f;
 
     public bool spawnFlag = false;
     /// <summary>
@@ -483,9 +483,9 @@ public class ModuleFinishLine : ModuleBase {
 	protected void InitExhaleScrollSpd()
 	{
 		scrollSpdLerpStart = scrollSpdCurr = GlobalSettings.bgScrollSpeed;
-		tempTimer = GetTimer();
+		phaseTime = GetTimer();
 		// Guards against a zero timer, which would otherwise be a divisor later on.
-		if (tempTimer == 0f) tempTimer = 0.1f;
+		if (phaseTime == 0f) phaseTime = 0.1f;
 	}
 
 	protected void UpdateExhaleScrollingSpd()
@@ -496,13 +496,13 @@ public class ModuleFinishLine : ModuleBase {
 
 	protected void InitLowHoldScrollSpd()
 	{
-		tempTimer = GetTimer();
+		phaseTime = GetTimer();
         spawnTime = 0.2f;
 
 		scrollSpdLerpStart = GlobalSettings.bgScrollSpeed = scrollSpdCurr;
 		// The rate at which the speed changes over the remaining timer. With a start of 4, a
 		// current speed of 8 and a timer of 2, it is 2 per second.
-		float sSpd = Mathf.Abs(scrollSpdStart - GlobalSettings.bgScrollSpeed) / tempTimer; // m/s
+		float sSpd = Mathf.Abs(scrollSpdStart - GlobalSettings.bgScrollSpeed) / phaseTime; // m/s
 
 		// 19.2 is the same distance used in CalcSpawnTime. With a start speed of 4, vEnd is 19.2 -
 		// 2 = 17.2.
@@ -514,12 +514,12 @@ public class ModuleFinishLine : ModuleBase {
         spawnTime = tSol;
 		// If the solved time goes past the phase, the spawn is clamped to the phase and the rate
 		// is solved again so the distance still fits.
-		if (spawnTime > tempTimer)
+		if (spawnTime > phaseTime)
 		{
-			spawnTime = tempTimer;
-			tSol = tempTimer;
+			spawnTime = phaseTime;
+			tSol = phaseTime;
 			sSpd = -SolveForX(tSol * tSol, -2f * scrollSpdStart * tSol + 2f * vEnd, 0f);
-			scrollSpdLerpStart = GlobalSettings.bgScrollSpeed = scrollSpdStart + sSpd * tempTimer;
+			scrollSpdLerpStart = GlobalSettings.bgScrollSpeed = scrollSpdStart + sSpd * phaseTime;
 		}
 	}
 
@@ -563,10 +563,10 @@ public class ModuleFinishLine : ModuleBase {
 
 	protected void UpdateLowHoldScrollingSpd()
 	{
-		float temp = Mathf.Max(0f, GetTimer());
+		float timeLeft = Mathf.Max(0f, GetTimer());
 		// The lerp goes from the starting speed toward scrollSpdStart as the timer counts down to
 		// 0.
-		scrollSpdCurr = Mathf.Lerp(scrollSpdLerpStart, scrollSpdStart, 1f - temp / tempTimer);
+		scrollSpdCurr = Mathf.Lerp(scrollSpdLerpStart, scrollSpdStart, 1f - timeLeft / phaseTime);
 		GlobalSettings.bgScrollSpeed = scrollSpdCurr;
 	}
 
@@ -625,10 +625,10 @@ public class ModuleFinishLine : ModuleBase {
         if (SimplePickup.GetListCount() > 0)
         {
             SimplePickup[] pToDespawn = SimplePickup.GetList();
-            GameObject badPartetiestTemp = boat.explosionBad;
+            GameObject explosionBad = boat.explosionBad;
             foreach (SimplePickup p in pToDespawn)
             {
-                Instantiate(badPartetiestTemp, p.transform.position, badPartetiestTemp.transform.rotation);
+                Instantiate(explosionBad, p.transform.position, explosionBad.transform.rotation);
                 p.DoDespawn();
             }
         }

@@ -234,12 +234,12 @@ public class ModuleFinishLine_Ex : ModuleFinishLine {
 
     protected void ScrollSpeedToNormal()
     {
-        float temp = Mathf.Max(0f, GetTimer());
-        float inter = 1f - temp / GetStartTimer();
+        float timeLeft = Mathf.Max(0f, GetTimer());
+        float elapsedFrac = 1f - timeLeft / GetStartTimer();
 
         // A squared easing: the speed changes slowly at first and faster toward the end of the
         // phase.
-        scrollSpdCurr = Mathf.Lerp(scrollSpdLerpStart, scrollSpdBase, inter * inter);
+        scrollSpdCurr = Mathf.Lerp(scrollSpdLerpStart, scrollSpdBase, elapsedFrac * elapsedFrac);
         GlobalSettings.bgScrollSpeed = scrollSpdCurr;
     }
 
