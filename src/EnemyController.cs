@@ -470,7 +470,7 @@ public class EnemyController : MonoBehaviour
 		
 		if ( usePathfinding || homing )
 		{
-			Vector3 baru = transform.eulerAngles;
+			Vector3 rot = transform.eulerAngles;
 			Vector3 dirChange = (targetShort - transform.position).normalized;
 			
 			// Turns at most rotRate degrees per second, converted to radians, so heading changes
@@ -478,9 +478,9 @@ public class EnemyController : MonoBehaviour
 			direction = Vector3.RotateTowards( direction, dirChange.normalized, rotRate*(0.0174532925f)*Time.deltaTime*GlobalSettings.moveTimescale, 999f);
 			direction = direction.normalized;
 			
-			baru.z = Mathf.Atan2( direction.y, direction.x)*(180f/Mathf.PI);
+			rot.z = Mathf.Atan2( direction.y, direction.x)*(180f/Mathf.PI);
 			if ( rotateWhenMove )
-				transform.eulerAngles = baru;
+				transform.eulerAngles = rot;
 		}
 		
 		transform.position	+= direction*speed*speedScale*Time.deltaTime*GlobalSettings.moveTimescale;
@@ -575,10 +575,10 @@ public class EnemyController : MonoBehaviour
 	
 	protected void DoUpdateZPos()
 	{
-		Vector3 a = transform.position;
+		Vector3 pos = transform.position;
 		// Depth follows height: y = 10 gives z = 1, so lower enemies are nearer the camera and
 		// draw in front.
-		a.z = a.y*0.3f -2;
-		transform.position = a;
+		pos.z = pos.y*0.3f -2;
+		transform.position = pos;
 	}
 }

@@ -181,12 +181,12 @@ public class EnemyMovementController: MonoBehaviour {
 
 		if (usePathfinding || homing) {
 			Vector3 temp = this.transform.eulerAngles;
-			Vector3 oldDir = (targetShort - this.transform.position).normalized;
+			Vector3 toTarget = (targetShort - this.transform.position).normalized;
 
 			// The turn is limited to rotRate degrees per second (scaled by time), so the heading
 			// bends gradually rather than snapping. For example, at 60 with a deltaTime of 0.02
 			// that is 1.2° per step.
-			direction = Vector3.RotateTowards(direction, oldDir.normalized, 
+			direction = Vector3.RotateTowards(direction, toTarget.normalized, 
 				rotRate * Time.deltaTime * GlobalSettings.moveTimescale * Mathf.Deg2Rad, 
 				999f).normalized;
 				
