@@ -26,14 +26,14 @@ public class StormCloudController : MonoBehaviour {
 	public static int DTCNum() {
 		if (stcList == null) 
 			return 0;
-		int num = 0;
+		int count = 0;
 		foreach (StormCloudController stc in stcList) {
 			if (stc.dtc == null || !stc.dtc.enabled)
 				continue;
 			if (!stc.dtc.GetIsDead())
-				++num;
+				++count;
 		}
-		return num;
+		return count;
 	}
 
 	public static bool HasDTC() {

@@ -76,9 +76,9 @@ public class StormCloudMovement : EnemyMovementController {
 			maxLeft *= 0.5f;
 
 			// maxLeft is always 0 here, so this branch adds nothing but still uses a random draw.
-			float temp = -2 * maxLeft / halfDur;
-			accelX += temp;
-			speedX += -temp * halfDur;
+			float leftAccel = -2 * maxLeft / halfDur;
+			accelX += leftAccel;
+			speedX += -leftAccel * halfDur;
 		}
 
 		//curve down left
@@ -90,9 +90,9 @@ public class StormCloudMovement : EnemyMovementController {
 
 		// A constant acceleration with a matching start speed bends the path sideways while
 		// keeping the endpoint. With halfDur 1, accel is −8 and the start speed gains +8.
-		float temp2 = -2 * maxRight / halfDur;
-		accelX += temp2;
-		speedX += -temp2 * halfDur;
+		float rightAccel = -2 * maxRight / halfDur;
+		accelX += rightAccel;
+		speedX += -rightAccel * halfDur;
 
 		Debug.Log("rand " + randAmt);
 		movementDelegate = DoCurveMovement;
