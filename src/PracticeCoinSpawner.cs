@@ -21,7 +21,7 @@ public class PracticeCoinSpawner : PrefabSpawner {
 		// Builds one slot per breath in a minute, at least one, and spreads coinsPerMin coins
 		// across them. No slot gets a second coin until every slot has one. E.g. 4 breaths and 6
 		// coins give two slots with 2 and two with 1.
-		float bpm = BreathingCalculator.GetBPM(3.3333f);
+		float bpm = BreathingCalculator.GetBPM(BreathingCalculator.cycleFactorDef);
 		int numBreaths = Mathf.RoundToInt(bpm);
 		if(numBreaths <= 0){
 			numBreaths = 1;}
@@ -77,8 +77,8 @@ public class PracticeCoinSpawner : PrefabSpawner {
 		this.chosenNum = chosenNum;
 		spawnNumQueue.RemoveAt(0);
 
-		GameObject[] obs = SpawnObstacles(chosenNum);
-		foreach(GameObject go in obs)
+		GameObject[] coins = SpawnObstacles(chosenNum);
+		foreach(GameObject go in coins)
 		{
 			TemplatePrefabReplacer tpr = go.GetComponent< TemplatePrefabReplacer>();
 			go.transform.parent = this.transform;
@@ -101,17 +101,17 @@ public class PracticeCoinSpawner : PrefabSpawner {
 	override protected Vector3 GetSpawnPos(Vector3 size)
 	{		
 		Vector3 pos = spawnAreas[0].offset;
-		Vector2 siz = spawnAreas[0].size;
+		Vector2 areaSize = spawnAreas[0].size;
 		pos.x *= transform.lossyScale.x;
 		pos.y *= transform.lossyScale.y;
 		pos += spawnAreas[0].transform.position;
-		siz.x *= transform.lossyScale.x;
-		siz.y *= transform.lossyScale.y;
+		areaSize.x *= transform.lossyScale.x;
+		areaSize.y *= transform.lossyScale.y;
 		
 
 		Vector3 returnPos = spawnAreas[0].transform.position;
-		returnPos.x = pos.x - 0.5f*siz.x +  Random.Range(size.x*0.5f,siz.x-size.x*0.5f);
-		returnPos.y = pos.y - 0.5f*siz.y + Random.Range(size.y*0.5f,siz.y-size.y*0.5f);
+		returnPos.x = pos.x - 0.5f*areaSize.x +  Random.Range(size.x*0.5f,areaSize.x-size.x*0.5f);
+		returnPos.y = pos.y - 0.5f*areaSize.y + Random.Range(size.y*0.5f,areaSize.y-size.y*0.5f);
 		return returnPos;
 	}
 }
