@@ -59,16 +59,16 @@ public class PlayerDamagerController : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		if( isActive ) {
-			float timeScale = Time.deltaTime;
+			float damage = Time.deltaTime;
 			// Dead enemies are gathered first and removed after the loop, because enemyList cannot
 			// change while it is being enumerated.
 			foreach( EnemyController ec in enemyList ) {
 				if( ec != null ) {
 					// Quick laser mode routes the same per-frame amount through DelayedDamage.
 					if( !EnemyController.s_quickLaserMode ) {
-						ec.Damage( timeScale );
+						ec.Damage( damage );
 					} else {
-						ec.DelayedDamage( timeScale );
+						ec.DelayedDamage( damage );
 					}
 					if( dmgEnemyCallback != null ) {
 						dmgEnemyCallback( ec, Time.deltaTime );
@@ -94,14 +94,14 @@ public class PlayerDamagerController : MonoBehaviour {
 		}
 		// uses tag as its filter
 		// multiple collision can happen over upgrades
-		EnemyController[] ec = other.GetComponents< EnemyController >();
-		if( ec == null || ec.Length == 0 ) {
+		EnemyController[] enemies = other.GetComponents< EnemyController >();
+		if( enemies == null || enemies.Length == 0 ) {
 			Debug.Log( "EnemyController is NULL" );
 			return;
 		}
 		// One collider may carry several EnemyController components; each is frozen and listed
 		// once.
-		foreach( EnemyController e in ec ) {
+		foreach( EnemyController e in enemies ) {
 			e.SetSpeedScale( 0 );
 			if( !enemyList.Contains( e ) ) {
 				enemyList.Add( e );
@@ -117,12 +117,12 @@ public class PlayerDamagerController : MonoBehaviour {
 		if( other.tag != "Enemy") {
 			return;
 		}
-		EnemyController[] ec = other.GetComponents< EnemyController >();
-		if( ec == null || ec.Length == 0 ) {
+		EnemyController[] enemies = other.GetComponents< EnemyController >();
+		if( enemies == null || enemies.Length == 0 ) {
 			Debug.Log( "EnemyController is NULL" );
 			return;
 		}
-		foreach( EnemyController e in ec ) {
+		foreach( EnemyController e in enemies ) {
 			// Speed is restored on any exit, also while inactive, so no enemy stays frozen.
 			e.SetSpeedScale( 1 );
 			if( enemyList.Contains( e ) ) {
