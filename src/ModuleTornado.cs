@@ -192,9 +192,9 @@ public class ModuleTornado : ModuleBase {
 					}
 					else {
 						//spawn junk
-						GameObject[] go = junkSpawner.SpawnEnemiesStandard(1);
-						if (go[0] != null) {
-							TimerTargetController ttc = go[0].GetComponent<TimerTargetController>();
+						GameObject[] junk = junkSpawner.SpawnEnemiesStandard(1);
+						if (junk[0] != null) {
+							TimerTargetController ttc = junk[0].GetComponent<TimerTargetController>();
 							// Null components are still queued so that UpdateActivateTimers keeps
 							// its timing; they are dropped when they come up.
 							timerTargets.Add(ttc);
@@ -243,9 +243,9 @@ public class ModuleTornado : ModuleBase {
 			}
 			else {
 				//spawn junk
-				GameObject[] go = junkSpawner.SpawnEnemiesStandard(1);
-				if (go[0] != null) {
-					TimerTargetController ttc = go[0].GetComponent<TimerTargetController>();
+				GameObject[] junk = junkSpawner.SpawnEnemiesStandard(1);
+				if (junk[0] != null) {
+					TimerTargetController ttc = junk[0].GetComponent<TimerTargetController>();
 					timerTargets.Add(ttc);
 					if (ttc != null) {
 						ttc.enabled = false;
