@@ -139,7 +139,7 @@ public class MapEnemySpawnerController : MonoBehaviour {
 
 			ec.Init(GlobalSettings.enemyLife, 
 				GlobalSettings.enemySpeed, 
-				(Vector3)(moveDirection),
+				moveDirection,
 				null, enemyTarget);
 		}
 		return ret;
