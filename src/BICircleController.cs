@@ -67,11 +67,11 @@ public class BICircleController : MonoBehaviour {
 			tempV.z = 0;
 			updateDelegate = new GlobalSettings.DelegateVoid(UpdateSecondHalf);
 
-			Vector3 temp2 = secondHalf.eulerAngles;
+			Vector3 secondRot = secondHalf.eulerAngles;
 			// Carries the overshoot into the second half so no rotation is lost on the handover
 			// frame.
-			temp2.z += remainDegree;
-			secondHalf.eulerAngles = temp2;
+			secondRot.z += remainDegree;
+			secondHalf.eulerAngles = secondRot;
 		}
 		firstHalf.eulerAngles = tempV;
 	}
