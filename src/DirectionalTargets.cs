@@ -121,14 +121,14 @@ public class DirectionalTargets : EnemyController {
 	/// </summary>
 	public void CheckAvoidInAngle(float fromRad, float toRad)
 	{
-		bool wrapDaRad = false;
+		bool arcWraps = false;
 		if (toRad > (Mathf.PI * 2.0f))
 		{
-			wrapDaRad = true;
+			arcWraps = true;
 		}
 
 		float angOff = inAngle;
-		if (wrapDaRad && angOff < fromRad)
+		if (arcWraps && angOff < fromRad)
 		{
 			angOff += Mathf.PI * 2.0f;
 		}
@@ -141,7 +141,7 @@ public class DirectionalTargets : EnemyController {
 		float maxAngle = (Mathf.PI * 2.0f) - (toRad - fromRad);
 		float randAngle = Random.Range(0.0f, maxAngle);
 		
-		if (wrapDaRad && randAngle < fromRad)
+		if (arcWraps && randAngle < fromRad)
 		{
 			randAngle += Mathf.PI * 2.0f;
 		}
