@@ -75,8 +75,8 @@ public class EnemyController : MonoBehaviour
 	{
 		if ( enemyList == null )
 			return;
-		foreach ( EnemyController tec in enemyList )
-			tec.OnState(state);
+		foreach ( EnemyController enemy in enemyList )
+			enemy.OnState(state);
 	}
 	
 	public static int GetEnemyNum()
@@ -98,9 +98,9 @@ public class EnemyController : MonoBehaviour
 		if ( enemyList == null )
 			return;
 		
-		foreach ( EnemyController tec in enemyList )
+		foreach ( EnemyController enemy in enemyList )
 		{
-			tec.Die();
+			enemy.Die();
 		}
 	}
 	
@@ -108,9 +108,9 @@ public class EnemyController : MonoBehaviour
 	{
 		if ( enemyList == null )
 			return;
-		foreach ( EnemyController tec in enemyList )
+		foreach ( EnemyController enemy in enemyList )
 		{
-			tec.DoDelayedDamageEffects();
+			enemy.DoDelayedDamageEffects();
 		}
 	}
 	
@@ -123,11 +123,11 @@ public class EnemyController : MonoBehaviour
 		if ( deadEnemies == null || deadEnemies.Count == 0 )
 			return false;
 		
-		EnemyController tec = deadEnemies[0];
-		tec.Die();
+		EnemyController enemy = deadEnemies[0];
+		enemy.Die();
 		
-		if ( deadEnemies.Contains(tec) )
-			deadEnemies.Remove(tec);
+		if ( deadEnemies.Contains(enemy) )
+			deadEnemies.Remove(enemy);
 		
 		return true;
 	}
