@@ -148,9 +148,9 @@ public class EnemyMovementController: MonoBehaviour {
 			direction.z = 0;
 			direction.Normalize();
 
-			Vector3 temp = this.transform.eulerAngles;
-			temp.z = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
-			this.transform.eulerAngles = temp;
+			Vector3 rot = this.transform.eulerAngles;
+			rot.z = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
+			this.transform.eulerAngles = rot;
 
 		}
 		this.transform.position += direction * this.speed * this.speedScale * Time.deltaTime * GlobalSettings.moveTimescale;
@@ -180,7 +180,7 @@ public class EnemyMovementController: MonoBehaviour {
 		}
 
 		if (usePathfinding || homing) {
-			Vector3 temp = this.transform.eulerAngles;
+			Vector3 rot = this.transform.eulerAngles;
 			Vector3 toTarget = (targetShort - this.transform.position).normalized;
 
 			// The turn is limited to rotRate degrees per second (scaled by time), so the heading
@@ -190,12 +190,12 @@ public class EnemyMovementController: MonoBehaviour {
 				rotRate * Time.deltaTime * GlobalSettings.moveTimescale * Mathf.Deg2Rad, 
 				999f).normalized;
 				
-			temp.z = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
+			rot.z = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
 
 			// The heading is always computed, but the transform only rotates when this flag is
 			// set.
 			if (rotateWhenMove) {
-				this.transform.eulerAngles = temp;
+				this.transform.eulerAngles = rot;
 			}
 		}
 		this.transform.position += direction * this.speed * this.speedScale * Time.deltaTime * GlobalSettings.moveTimescale;

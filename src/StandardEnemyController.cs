@@ -60,9 +60,9 @@ public class StandardEnemyController : EnemyController {
 			direction.z = 0;
 			direction.Normalize();
 
-			Vector3 temp = this.transform.eulerAngles;
-			temp.z = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
-			this.transform.eulerAngles = temp;
+			Vector3 rot = this.transform.eulerAngles;
+			rot.z = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
+			this.transform.eulerAngles = rot;
 
 		}
 		this.transform.position += this.direction * this.speed * this.speedScale * Time.deltaTime * GlobalSettings.moveTimescale;

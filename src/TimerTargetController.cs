@@ -77,9 +77,9 @@ public class TimerTargetController : EnemyController {
 		if (barrelSR == null || !spinMe) {
 			return;
 		}
-		Vector3 temp = barrelSR.transform.eulerAngles;
-		temp.z += rotRate * Time.deltaTime * GlobalSettings.moveTimescale;
-		barrelSR.transform.eulerAngles = temp;
+		Vector3 rot = barrelSR.transform.eulerAngles;
+		rot.z += rotRate * Time.deltaTime * GlobalSettings.moveTimescale;
+		barrelSR.transform.eulerAngles = rot;
 	}
 
 	protected void UpdateRings() {
@@ -229,13 +229,13 @@ public class TimerTargetController : EnemyController {
 		}
 		GameObject go = (GameObject)GameObject.Instantiate(explosionHit, pos, Quaternion.identity);
 		if (emc != null && go != null) {
-			Vector3 temp = go.transform.eulerAngles;
+			Vector3 rot = go.transform.eulerAngles;
 			Vector3 dir = emc.GetDirection();
 
-			temp.z = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
+			rot.z = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
 
-			Debug.Log ("ROT.z " + temp.z);
-			go.transform.eulerAngles = temp;
+			Debug.Log ("ROT.z " + rot.z);
+			go.transform.eulerAngles = rot;
 		}
 	}
 
