@@ -28,15 +28,15 @@ public class TornadoSegment : MonoBehaviour {
 		target = followTarget;
 		this.offset = offset;
 
-		SpriteRenderer tempSR = followTarget.GetComponent<SpriteRenderer>();
-		if (tempSR == null) {
-			tempSR = followTarget.GetComponentInChildren<SpriteRenderer>();
+		SpriteRenderer followSR = followTarget.GetComponent<SpriteRenderer>();
+		if (followSR == null) {
+			followSR = followTarget.GetComponentInChildren<SpriteRenderer>();
 		}
 
-		targetSR = tempSR;
-		if (sr != null && tempSR != null) {
-			sr.sortingLayerID = tempSR.sortingLayerID;
-			sr.sortingOrder = tempSR.sortingOrder;
+		targetSR = followSR;
+		if (sr != null && followSR != null) {
+			sr.sortingLayerID = followSR.sortingLayerID;
+			sr.sortingOrder = followSR.sortingOrder;
 		}
 
 		if (sameParent) {
