@@ -27,9 +27,9 @@ public class ExplosionController : MonoBehaviour {
 		// Restores the inspector duration captured in Awake, since Update counted the previous
 		// value below zero.
 		timer = startTimer;
-		Animator a = GetComponent<Animator>();
-		if(a != null)
-			a.SetTrigger("Boom");
+		Animator animator = GetComponent<Animator>();
+		if(animator != null)
+			animator.SetTrigger("Boom");
 		
 		//randomly flip the sprite when re-spawning from object pooling 
 		if(randomFlip){
@@ -62,9 +62,9 @@ public class ExplosionController : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		Animator a = GetComponent<Animator>();
-		if(a != null)
-			a.SetTrigger("Boom");
+		Animator animator = GetComponent<Animator>();
+		if(animator != null)
+			animator.SetTrigger("Boom");
 
 		if(randomFlip){
 			if (Random.Range(0f, 1f) > 0.5f){
