@@ -20,10 +20,10 @@ public class BICircleController : MonoBehaviour {
 		}
 		// Both halves start at 180 degrees, so together they cover the full circle before the
 		// countdown begins.
-		Vector3 tempV = firstHalf.eulerAngles;
-		tempV.z = 180;
-		firstHalf.eulerAngles = tempV;
-		secondHalf.eulerAngles = tempV;
+		Vector3 halfRot = firstHalf.eulerAngles;
+		halfRot.z = 180;
+		firstHalf.eulerAngles = halfRot;
+		secondHalf.eulerAngles = halfRot;
 
 		if(firstFmio != null) { firstFmio.Reset(); }
 		if(secondFmio != null) { secondFmio.Reset(); }
@@ -58,13 +58,13 @@ public class BICircleController : MonoBehaviour {
 	}
 
 	protected void UpdateFirstHalf() {
-		Vector3 tempV = firstHalf.eulerAngles;
-		tempV.z -= Time.deltaTime * rotSpeed;
+		Vector3 firstRot = firstHalf.eulerAngles;
+		firstRot.z -= Time.deltaTime * rotSpeed;
 		// Euler z wraps into 0 to 360, so only an overshoot within this frame is ever seen as
 		// negative.
-		if(tempV.z < 0) {
-			float remainDegree = tempV.z;
-			tempV.z = 0;
+		if(firstRot.z < 0) {
+			float remainDegree = firstRot.z;
+			firstRot.z = 0;
 			updateDelegate = new GlobalSettings.DelegateVoid(UpdateSecondHalf);
 
 			Vector3 secondRot = secondHalf.eulerAngles;
@@ -73,21 +73,21 @@ public class BICircleController : MonoBehaviour {
 			secondRot.z += remainDegree;
 			secondHalf.eulerAngles = secondRot;
 		}
-		firstHalf.eulerAngles = tempV;
+		firstHalf.eulerAngles = firstRot;
 	}
 
 	protected void UpdateSecondHalf() {
-		Vector3 tempV = secondHalf.eulerAngles;
-		tempV.z -= Time.deltaTime * rotSpeed;
-		if(tempV.z < 0) {
-			tempV.z = 0;
+		Vector3 secondRot = secondHalf.eulerAngles;
+		secondRot.z -= Time.deltaTime * rotSpeed;
+		if(secondRot.z < 0) {
+			secondRot.z = 0;
 			// Clearing the delegate stops Update calls until StartRotate runs again.
 			updateDelegate = null;
 
 			if(firstFmio != null) { firstFmio.FadeOut(0.2f); }
 			if(secondFmio != null) { secondFmio.FadeOut(0.2f); }
 		}
-		secondHalf.eulerAngles = tempV;
+		secondHalf.eulerAngles = secondRot;
 	}
 
 	protected bool CheckValid() {
