@@ -25,27 +25,27 @@ public class MapEnemySpawnerController : MonoBehaviour {
 	protected bool armed;
 
 	public static int GetSpawnNum() {
-		int ret = 0;
+		int total = 0;
 		// This throws if called before any spawner has awakened, because the list is still null.
 		foreach (MapEnemySpawnerController msec in enemySpawners) {
-			ret += msec.number;
+			total += msec.number;
 		}
-		return ret;
+		return total;
 	}
 
 	public static GameObject[] S_SpawnEnemiesStandard(int num) {
 		MapEnemySpawnerController msec;
-		GameObject[] goArr = new GameObject[num];
+		GameObject[] spawned = new GameObject[num];
 		// Every slot is filled by a randomly chosen spawner. Slots stay null where that spawner
 		// has no prefabs.
 		while (num-- > 0) {
 			msec = enemySpawners[Random.Range(0, enemySpawners.Count)];
-			GameObject[] arr = msec.SpawnEnemiesStandard(1);
-			if (arr != null && arr.Length > 0) {
-				goArr[num] = arr[0];
+			GameObject[] fromSpawner = msec.SpawnEnemiesStandard(1);
+			if (fromSpawner != null && fromSpawner.Length > 0) {
+				spawned[num] = fromSpawner[0];
 			}
 		}
-		return goArr;
+		return spawned;
 	}
 
 	// Calls at the start of a new map
@@ -126,7 +126,7 @@ public class MapEnemySpawnerController : MonoBehaviour {
 			return null;
 		}
 
-		GameObject[] ret = new GameObject[num];
+		GameObject[] spawned = new GameObject[num];
 		// This is set before the loop, so even when num is zero the spawner counts as spawned.
 		hasSpawned = true;
 		for (int i = 0; i < num; i++) {			
@@ -135,14 +135,14 @@ public class MapEnemySpawnerController : MonoBehaviour {
 			go.transform.position = GetStartPos();
 						
 			EnemyController ec = go.GetComponent<EnemyController>();
-			ret[i] = go;
+			spawned[i] = go;
 
 			ec.Init(GlobalSettings.enemyLife, 
 				GlobalSettings.enemySpeed, 
 				moveDirection,
 				null, enemyTarget);
 		}
-		return ret;
+		return spawned;
 	}
 
 	protected void OnTriggerStay2D(Collider2D other) {
