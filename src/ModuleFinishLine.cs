@@ -525,11 +525,11 @@ public class ModuleFinishLine : ModuleBase {
 
     protected void CalcSpawnTime(bool exhale = false)
     {
-        float initV = 1f;
+        float holdTime = 1f;
         if (exhale)
-            initV = parentBController.inhaleDuration * parentBController.holdTimeFraction;
+            holdTime = parentBController.inhaleDuration * parentBController.holdTimeFraction;
         else
-            initV = parentBController.GetPressTime() * parentBController.lowHoldTimeFraction;
+            holdTime = parentBController.GetPressTime() * parentBController.lowHoldTimeFraction;
 
         // Time for the board to scroll 19.2 units. At a speed of 6, that is 3.2 s.
         spawnTime = (19.2f) / GlobalSettings.bgScrollSpeed;
@@ -537,9 +537,9 @@ public class ModuleFinishLine : ModuleBase {
         dropSpawn = false;
         // If the hold is shorter than the travel time, the spawn is brought forward into the drop
         // phase by the length of the hold.
-        if (initV < spawnTime)
+        if (holdTime < spawnTime)
         {
-            spawnTime -= initV;
+            spawnTime -= holdTime;
             dropSpawn = true;
             spawnFlag = false;
             if (spawnTime > GetTimer())
