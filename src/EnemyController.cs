@@ -475,7 +475,7 @@ public class EnemyController : MonoBehaviour
 			
 			// Turns at most rotRate degrees per second, converted to radians, so heading changes
 			// are gradual.
-			direction = Vector3.RotateTowards( direction, dirChange.normalized, rotRate*(0.0174532925f)*Time.deltaTime*GlobalSettings.moveTimescale, 999f);
+			direction = Vector3.RotateTowards( direction, dirChange.normalized, rotRate*Mathf.Deg2Rad*Time.deltaTime*GlobalSettings.moveTimescale, 999f);
 			direction = direction.normalized;
 			
 			rot.z = Mathf.Atan2( direction.y, direction.x)*(180f/Mathf.PI);
