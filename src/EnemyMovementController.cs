@@ -148,9 +148,9 @@ public class EnemyMovementController: MonoBehaviour {
 			direction.z = 0;
 			direction.Normalize();
 
-			Vector3 temp = this.transform.eulerAngles;
-			temp.z = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
-			this.transform.eulerAngles = temp;
+			Vector3 rot = this.transform.eulerAngles;
+			rot.z = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
+			this.transform.eulerAngles = rot;
 
 		}
 		this.transform.position += direction * this.speed * this.speedScale * Time.deltaTime * GlobalSettings.moveTimescale;
@@ -180,22 +180,22 @@ public class EnemyMovementController: MonoBehaviour {
 		}
 
 		if (usePathfinding || homing) {
-			Vector3 temp = this.transform.eulerAngles;
-			Vector3 oldDir = (targetShort - this.transform.position).normalized;
+			Vector3 rot = this.transform.eulerAngles;
+			Vector3 toTarget = (targetShort - this.transform.position).normalized;
 
 			// The turn is limited to rotRate degrees per second (scaled by time), so the heading
 			// bends gradually rather than snapping. For example, at 60 with a deltaTime of 0.02
 			// that is 1.2° per step.
-			direction = Vector3.RotateTowards(direction, oldDir.normalized, 
+			direction = Vector3.RotateTowards(direction, toTarget.normalized, 
 				rotRate * Time.deltaTime * GlobalSettings.moveTimescale * Mathf.Deg2Rad, 
 				999f).normalized;
 				
-			temp.z = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
+			rot.z = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
 
 			// The heading is always computed, but the transform only rotates when this flag is
 			// set.
 			if (rotateWhenMove) {
-				this.transform.eulerAngles = temp;
+				this.transform.eulerAngles = rot;
 			}
 		}
 		this.transform.position += direction * this.speed * this.speedScale * Time.deltaTime * GlobalSettings.moveTimescale;
