@@ -315,9 +315,9 @@ public class CalibrateController : BreathController
             // Gives UpdateEnded a 1 second delay before the eyes fade in.
             animTimer = 1;
             FadeMeInOut[] endFadeOuts = endFadeouts.GetComponentsInChildren<FadeMeInOut>();
-            foreach (FadeMeInOut elm in endFadeOuts)
+            foreach (FadeMeInOut fader in endFadeOuts)
             {
-                elm.FadeOut(0.3f);
+                fader.FadeOut(0.3f);
             }
             calibrateConfirmUI.DisplayMe(BreathingCalculator.GetCalibratedInhale());
         }
@@ -351,7 +351,7 @@ public class CalibrateController : BreathController
             // Frames divided by seconds gives the playback rate. With 30 frames and timer = 3, the
             // speed is 10 frames per second, so the lungs fill exactly in time. This divides by
             // timer, so it relies on the base class having set it above zero.
-            float speed = ((float)(lungs.GetFrames()) * 1f) / timer;
+            float speed = lungs.GetFrames() / timer;
             lungs.Play(true, false, speed);
         }
         if(!animFlag)
@@ -375,10 +375,10 @@ public class CalibrateController : BreathController
             breatheIn.GetComponent<Animator>().speed = 1.333f;
             breatheIn.FadeIn(0.5f);
             throbber.StartRotate(180f, false, false);
-            FadeMeInOut[] ele = throbber.GetComponentsInChildren<FadeMeInOut>();
-            foreach (FadeMeInOut elm in ele)
+            FadeMeInOut[] throbberElements = throbber.GetComponentsInChildren<FadeMeInOut>();
+            foreach (FadeMeInOut element in throbberElements)
             {
-                elm.FadeIn(0.5f);
+                element.FadeIn(0.5f);
             }
         }
     }
@@ -396,7 +396,7 @@ public class CalibrateController : BreathController
         Debug.Log("Calibrated time " + totalCalibratedTime + " " + pressTime);
         // timesCalibrated is at least 1 here because OnStartPhase incremented it, so the division
         // is never by zero.
-        BreathingCalculator.SetCalibratedTime(totalCalibratedTime / (float)timesCalibrated);
+        BreathingCalculator.SetCalibratedTime(totalCalibratedTime / timesCalibrated);
         
         if (animFlag)
         {
@@ -416,10 +416,10 @@ public class CalibrateController : BreathController
             throbberMid.FadeOut(0.5f);
 
             throbber.lerpToZero = true;
-            FadeMeInOut[] elm = throbber.GetComponentsInChildren<FadeMeInOut>();
-            foreach (FadeMeInOut elms in elm)
+            FadeMeInOut[] throbberElements = throbber.GetComponentsInChildren<FadeMeInOut>();
+            foreach (FadeMeInOut element in throbberElements)
             {
-                elms.FadeOut(0.5f);
+                element.FadeOut(0.5f);
             }
         }
     }
@@ -431,7 +431,7 @@ public class CalibrateController : BreathController
         {
             // Plays backward from the frame the lungs reached, so a short inhale deflates over the
             // full drop time without jumping to the last frame first.
-            float speed = ((float)(lungs.CurrentFrame()) * 1f) / timer;
+            float speed = lungs.CurrentFrame() / timer;
             lungs.Play(false, true, speed);
         }
         if (exhaleBreath != null) exhaleBreath.TriggerStart();
@@ -446,7 +446,7 @@ public class CalibrateController : BreathController
             // have no pip.
             if (pips.Length > timesCalibrated - 1)
             {
-                float speed = ((float)(pips[timesCalibrated - 1].GetFrames()) * 1f) / timer;
+                float speed = pips[timesCalibrated - 1].GetFrames() / timer;
                 pips[timesCalibrated - 1].Play(true, false, speed);
             }
         }
