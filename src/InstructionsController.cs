@@ -122,7 +122,7 @@ public class InstructionsController : MonoBehaviour
             exhalePlaying = false;
         }
 
-        float speed = ((float)(lungs.GetFrames()) * 1f) / timer;
+        float speed = lungs.GetFrames() / timer;
         if (lungs != null)
         {
             switch (page)
@@ -136,7 +136,7 @@ public class InstructionsController : MonoBehaviour
                     {
                         // The inhale page fills the lungs over 3 s, which matches the 3 s point in
                         // Update where the inhale animations end.
-                        speed = ((float)(lungs.GetFrames()) * 1f) / 3f;
+                        speed = lungs.GetFrames() / 3f;
                         lungs.Play(true, false, speed);
                         inhalePlaying = true;
                         windPipe.SetTrigger("Start");
@@ -151,7 +151,7 @@ public class InstructionsController : MonoBehaviour
                     if (!exhalePlaying)
                     {
                         // The exhale page plays in reverse over 4 s.
-                        speed = ((float)(lungs.GetFrames()) * 1f) / 4f;
+                        speed = lungs.GetFrames() / 4f;
                         lungs.Play(true, true, speed);
                         exhalePlaying = true;
                         exhaleBreath.SetTrigger("Start");
