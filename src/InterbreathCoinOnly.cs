@@ -71,10 +71,10 @@ public class InterbreathCoinOnly : MonoBehaviour
 		// 99 stays 99.
 		if (maxScore > 100)
 		{
-			int num = 100;
-			maxScore /= num;
-			coinScore /= num;
-			gemScore /= num;
+			int divisor = 100;
+			maxScore /= divisor;
+			coinScore /= divisor;
+			gemScore /= divisor;
 		}
 		// A zero total time would make every phase zero long, so it is replaced with 0.1 seconds.
 		if (totalTime == 0f)
@@ -178,25 +178,25 @@ public class InterbreathCoinOnly : MonoBehaviour
 			this.currPhase = InterbreathCoinOnly.PHASES.SHOWPERFECT;
 			this.startTimer = this.p4Time;
 			this.timer += this.p4Time;
-			int num = 0;
+			int perfectTextNum = 0;
 			// The tiers are index 0 when the total reaches the max, 1 at 80 percent or more, and 2
 			// at 60 percent or more. Below 60 percent nothing is triggered.
 			if (this.coinScore + this.gemScore >= this.maxCoinScore)
 			{
-				num = 1;
+				perfectTextNum = 1;
 			}
-			else if ((float)(this.coinScore + this.gemScore) >= (float)this.maxCoinScore * 0.8f)
+			else if (this.coinScore + this.gemScore >= this.maxCoinScore * 0.8f)
 			{
-				num = 2;
+				perfectTextNum = 2;
 			}
-			else if ((float)(this.coinScore + this.gemScore) >= (float)this.maxCoinScore * 0.6f)
+			else if (this.coinScore + this.gemScore >= this.maxCoinScore * 0.6f)
 			{
-				num = 3;
+				perfectTextNum = 3;
 			}
 			// The bounds check means a shorter feedback array simply skips the tiers it lacks.
-			if (num > 0 && num <= this.perfectFeedbackText.Length)
+			if (perfectTextNum > 0 && perfectTextNum <= this.perfectFeedbackText.Length)
 			{
-				this.perfectFeedbackText[num - 1].TriggerStart();
+				this.perfectFeedbackText[perfectTextNum - 1].TriggerStart();
 			}
 		}
 		this.timer -= Time.deltaTime;
