@@ -89,9 +89,9 @@ public class InterbreathScoreScreen : MonoBehaviour
 		// is 25, so maxScore becomes 10 and coinScore 100 becomes 4. The gem score is not scaled.
 		if (maxScore > 10)
 		{
-			int num = maxScore / 10;
-			maxScore /= num;
-			coinScore /= num;
+			int divisor = maxScore / 10;
+			maxScore /= divisor;
+			coinScore /= divisor;
 		}
 		if (totalTime == 0f)
 		{
@@ -185,11 +185,11 @@ public class InterbreathScoreScreen : MonoBehaviour
 			this.startTimer = this.p2Time;
 			this.timer += this.p2Time;
 		}
-		float num = Mathf.Min(1f, 1f - this.timer / this.startTimer);
+		float progress = Mathf.Min(1f, 1f - this.timer / this.startTimer);
 		// Three gems fill bar1 completely. At the end of the phase the text reads 10 + 10*gems/3,
 		// so 3 gems give +20 miles.
-		this.bar1.SetFrac(num * (float)this.gemScore / 3f);
-		this.milesText.text = "+" + Mathf.FloorToInt(10f + 10f * num * (float)this.gemScore / 3f) + " miles";
+		this.bar1.SetFrac(progress * this.gemScore / 3f);
+		this.milesText.text = "+" + Mathf.FloorToInt(10f + 10f * progress * this.gemScore / 3f) + " miles";
 		this.timer -= Time.deltaTime;
 		if (this.timer <= 0f)
 		{
@@ -208,9 +208,9 @@ public class InterbreathScoreScreen : MonoBehaviour
 			this.currPhase = InterbreathScoreScreen.PHASES.COINSCORE;
 			this.startTimer = this.p3Time;
 			this.timer += this.p3Time;
-			this.bar1Frac = (float)this.gemScore / 3f;
+			this.bar1Frac = this.gemScore / 3f;
 			// The gem phase's full miles, 10 + 10*gems/3, for example +20 for 3 gems.
-			this.currMiles = Mathf.FloorToInt(10f + 10f * (float)this.gemScore / 3f);
+			this.currMiles = Mathf.FloorToInt(10f + 10f * this.gemScore / 3f);
 			this.coinBarBG.gameObject.SetActive(true);
 			this.coinBar.gameObject.SetActive(true);
 			this.coinBarBG.FadeInCoins(0.1f);
@@ -219,19 +219,19 @@ public class InterbreathScoreScreen : MonoBehaviour
 			// the full p3Time.
 			this.coinBar.RunFrac(1f, this.timer);
 		}
-		float num = Mathf.Min(1f, 1f - this.timer / this.startTimer);
-		float num2 = num * (float)this.coinScore / (float)this.maxCoinScore;
+		float progress = Mathf.Min(1f, 1f - this.timer / this.startTimer);
+		float coinFrac = progress * this.coinScore / this.maxCoinScore;
 		// Coin progress that goes past bar1 spills into bar2, with bar1 held full.
-		if (num2 + this.bar1Frac > 1f)
+		if (coinFrac + this.bar1Frac > 1f)
 		{
 			this.bar1.SetFrac(1f);
-			this.bar2.SetFrac(num2 + this.bar1Frac - 1f);
+			this.bar2.SetFrac(coinFrac + this.bar1Frac - 1f);
 		}
 		else
 		{
-			this.bar1.SetFrac(this.bar1Frac + num2);
+			this.bar1.SetFrac(this.bar1Frac + coinFrac);
 		}
-		this.milesText.text = "+" + Mathf.FloorToInt((float)this.currMiles + 10f * num2) + " miles";
+		this.milesText.text = "+" + Mathf.FloorToInt(this.currMiles + 10f * coinFrac) + " miles";
 		this.timer -= Time.deltaTime;
 		if (this.timer <= 0f)
 		{
@@ -249,7 +249,7 @@ public class InterbreathScoreScreen : MonoBehaviour
 					Object.Instantiate(this.inkFX, this.XFill.transform.position, this.inkFX.transform.rotation);
 				}
 			}
-			else if (num2 + this.bar1Frac < 1f)
+			else if (coinFrac + this.bar1Frac < 1f)
 			{
 				if (this.bar1End != null && this.inkFX != null)
 				{
