@@ -253,7 +253,7 @@ public class LvlCatBController : BreathController {
         int dInd;
 
         //START STATE
-        dInd = 2;
+        dInd = (int)GameStates.START;
         // The indices must match the GameStates slots that the base class uses for START, RISE,
         // HOLD, DROP and LOWHOLD.
         stateStartDelegates[dInd] = OnStartPhase;
@@ -261,7 +261,7 @@ public class LvlCatBController : BreathController {
         stateUpdateDelegates[dInd] = null;
 
         //RISE STATE
-        dInd = 3;
+        dInd = (int)GameStates.RISE;
         stateStartDelegates[dInd] = OnRisePhase;
         // Press time is reset on entering rise, so IncrementPressTime measures this breath only.
         stateStartDelegates[dInd] += ResetPressTime;
@@ -274,19 +274,19 @@ public class LvlCatBController : BreathController {
         stateUpdateDelegates[dInd] += PromptRelease;
 
         //HOLD STATE
-        dInd = 4;
+        dInd = (int)GameStates.HOLD;
         stateStartDelegates[dInd] = OnHoldPhase;
         stateCheckEndDelegates[dInd] = CheckTimer;
         stateUpdateDelegates[dInd] = null;
 
         //DROP STATE
-        dInd = 6;
+        dInd = (int)GameStates.DROP;
         stateStartDelegates[dInd] = OnDropPhase;
         stateCheckEndDelegates[dInd] = CheckTimer;
         stateUpdateDelegates[dInd] = null;
 
         //LOW HOLD STATE
-        dInd = 7;
+        dInd = (int)GameStates.LOWHOLD;
         stateStartDelegates[dInd] = OnLowHoldPhase;
         stateCheckEndDelegates[dInd] = CheckTimer;
         stateUpdateDelegates[dInd] = UpdatePlayerFade;
@@ -427,10 +427,10 @@ public class LvlCatBController : BreathController {
             // obstacleSpawnInterval of scaled time.
             if (obstacleSpawnCounter <= 0 && timesPressed > 3) {
                 obstacleSpawnCounter = obstacleSpawnInterval;
-                foreach (ObstacleSpawner obs in obstacleSpawners) {
+                foreach (ObstacleSpawner spawner in obstacleSpawners) {
                     // Every spawner gets the same call, so obstacles come from all of them at
                     // once.
-                    obs.SpawnObstacles(-1);
+                    spawner.SpawnObstacles(-1);
                 }
             }
         }
