@@ -100,13 +100,13 @@ public class NewEndScreen : EndGameScreen
 		{
 			this.elements.SetActive(true);
 		}
-		float num = Mathf.Round(LastBestLine.GetLastBest(string.Empty));
-		float num2 = Mathf.Round(DistanceCounter.GetDistanceTravelled());
+		float best = Mathf.Round(LastBestLine.GetLastBest(string.Empty));
+		float travelled = Mathf.Round(DistanceCounter.GetDistanceTravelled());
 		// The shown best is never below this run's distance, even if the stored best has not been
 		// updated yet.
-		num = Mathf.Max(num, num2);
-		this.dist.SetText(num2 + "m");
-		this.top.SetText("Best: " + num + "m");
+		best = Mathf.Max(best, travelled);
+		this.dist.SetText(travelled + "m");
+		this.top.SetText("Best: " + best + "m");
 		this.coins.SetText(this.currScore + "x");
 		this.tip.SetText(this.GetProtip());
 		if (this.finishLine != null)
