@@ -29,7 +29,7 @@ public class NewNewFirstLoad : MonoBehaviour
     protected int currPhase = -1;
 
     protected float timer;
-    protected float timer2;
+    protected float checkTimer;
     protected GlobalSettings.DelegateVoid updateDelegate;
 
     protected bool canTap;
@@ -89,11 +89,11 @@ public class NewNewFirstLoad : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // timer2 only runs down while a check is registered, and it runs before the check so that
+        // checkTimer only runs down while a check is registered, and it runs before the check so that
         // each check sees this frame's elapsed time.
         if (checkUpdates != null)
         {
-            timer2 -= Time.deltaTime;
+            checkTimer -= Time.deltaTime;
             checkUpdates();
         }
         if (updateDelegate != null)
@@ -164,7 +164,7 @@ public class NewNewFirstLoad : MonoBehaviour
             case 4:
                 BIBG.FadeIn(0.5f);
                 // The same 3 s both delays the inhale and feeds the countdown window.
-                timer2 = waitTime = 3f;
+                checkTimer = waitTime = 3f;
                 checkUpdates += UpdateCountdown;
                 break;
             case 5: //--- INHALE ---
@@ -247,7 +247,7 @@ public class NewNewFirstLoad : MonoBehaviour
                 playerBoat.Reset(3f, true);
                 playerBoat.health = 1;
                 cloudGuy.BoolPlayFalse("Talk");
-                timer2 = waitTime = 3f;
+                checkTimer = waitTime = 3f;
                 checkUpdates += UpdateCountdown;
                 break;
             case 1:
@@ -272,16 +272,16 @@ public class NewNewFirstLoad : MonoBehaviour
                 SoundManager.StopInhale();
                 break;
             case 3:
-                // During the practice exhale, timer2 covers the 2.6667 s exhale plus the 1.3333 s
+                // During the practice exhale, checkTimer covers the 2.6667 s exhale plus the 1.3333 s
                 // low hold (4 s in total). This means CheckDies keeps watching for a sinking until
                 // the low hold ends, while the phase timer still advances after the exhale alone.
-                timer2 = waitTime = 2.6667f;
+                checkTimer = waitTime = 2.6667f;
                 finishCoin.Reposition(1f);
                 // The finish coin moves only during the exhale. SpawnTutLevel leaves it still.
                 finishCoin.move = true;
                 finishCoin.StartBreathTimer(waitTime);
                 inLvlClaude.StartExhale(waitTime);
-                timer2 += 1.3333f;
+                checkTimer += 1.3333f;
                 breathIndicator.StartDrop(waitTime);
                 playerBoat.StartMove(ModuleFinishLine.TYPE.FLICK, false);
                 tutorialFinger.gameObject.SetActive(true);
@@ -376,10 +376,10 @@ public class NewNewFirstLoad : MonoBehaviour
             return;
         }
 
-        // The text shows the rounded phase timer, not timer2. In segment 0 both start at 3, so the
-        // display counts down "3, 2, 1". The text is cleared once timer2 reaches zero.
+        // The text shows the rounded phase timer, not checkTimer. In segment 0 both start at 3, so the
+        // display counts down "3, 2, 1". The text is cleared once checkTimer reaches zero.
         countdownText.text = Mathf.RoundToInt(timer).ToString();
-        if (timer2 <= 0)
+        if (checkTimer <= 0)
         {
             countdownText.text = string.Empty;
             checkUpdates = null;
@@ -405,12 +405,12 @@ public class NewNewFirstLoad : MonoBehaviour
     {
         // When the watch window ends, the finger is hidden and the check is removed. From then on
         // the boat's health is no longer checked during this pass.
-        if(timer2 <= 0 && tutorialFinger.activeSelf)
+        if(checkTimer <= 0 && tutorialFinger.activeSelf)
         {
             tutorialFinger.SetActive(false);
         }
 
-        if(timer2 <= 0)
+        if(checkTimer <= 0)
         {
             checkUpdates = null;
             return;
