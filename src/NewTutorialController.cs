@@ -41,7 +41,7 @@ public class NewTutorialController : BreathController
 		// Beats per minute from the mean press time. Each press is scaled by (1 + hold + drop +
 		// low hold) / drop to get a full cycle. Example: 6 s over 2 presses with fractions 0.4, 1,
 		// 0.6 gives 3 * 3 = 9 s per breath, so 60 / 9 ≈ 6.7. With no presses the divisor is zero.
-		return 60f/(totalTime/(float)timesPressed * (1f + holdTimeFraction + dropTimeFraction + lowHoldTimeFraction)/dropTimeFraction);
+		return 60f/(totalTime/timesPressed * (1f + holdTimeFraction + dropTimeFraction + lowHoldTimeFraction)/dropTimeFraction);
 	}
 
 
@@ -145,77 +145,77 @@ public class NewTutorialController : BreathController
 		int index;
 
 		
-		index = 2;
+		index = (int)GameStates.START;
 		// Slots 2 to 8 follow the GameStates order; the press and pan states map to WAITDROP and
 		// DROP above.
 		stateStartDelegates[index] = OnStartPhase;
 		
-		index = 3;
+		index = (int)GameStates.RISE;
 		stateStartDelegates[index] = OnRiseStart;
 		
-		index = 4;
+		index = (int)GameStates.HOLD;
 		stateStartDelegates[index] = OnHoldStart;
 		
-		index = 5;
-		// Uses += here while the other slots use =, so anything already in slot 5 stays and the
+		index = (int)GameStates.WAITDROP;
+		// Uses += here while the other slots use =, so anything already in this slot stays and the
 		// wait prompt is added after it.
 		stateStartDelegates[index] += OnWaitDropStart;
 		
-		index = 6;
+		index = (int)GameStates.DROP;
 		stateStartDelegates[index] = OnDropStart;
 		stateStartDelegates[index] += TryVibrate;
 		
 		
-		index = 7;
+		index = (int)GameStates.LOWHOLD;
 		stateStartDelegates[index] = PostInputCalculationsExhale;
 		stateStartDelegates[index] += OnLowHoldStart;
 		
-		index = 8;
+		index = (int)GameStates.CHECKEVENTS;
 		
 		/// STATE CHECK END
 		
-		index = 2;
+		index = (int)GameStates.START;
 		stateCheckEndDelegates[index] = CheckTimer;
 		
-		index = 3;
+		index = (int)GameStates.RISE;
 		stateCheckEndDelegates[index] = CheckTimer;
 		
-		index = 4;
+		index = (int)GameStates.HOLD;
 		stateCheckEndDelegates[index] = CheckTimer;
 		
-		index = 5;
+		index = (int)GameStates.WAITDROP;
 		stateCheckEndDelegates[index] = WaitPlayerInput;
 		
-		index = 6;
+		index = (int)GameStates.DROP;
 		stateCheckEndDelegates[index] = WaitPlayerInput;
 		
-		index = 7;
+		index = (int)GameStates.LOWHOLD;
 		stateCheckEndDelegates[index] = CheckTimer;
 		
-		index = 8;
+		index = (int)GameStates.CHECKEVENTS;
 		stateCheckEndDelegates[index] = null;
 		
 		
 		/// STATE UPDATE
 		
-		index = 2;
+		index = (int)GameStates.START;
 		
-		index = 3;
+		index = (int)GameStates.RISE;
 		stateUpdateDelegates[index] = MoveTimescaleNormal;
 		
-		index = 4;
+		index = (int)GameStates.HOLD;
 		stateUpdateDelegates[index] = MoveTimescaleNormal;
 		
-		index = 5;
+		index = (int)GameStates.WAITDROP;
 		
-		index = 6;
+		index = (int)GameStates.DROP;
 		stateUpdateDelegates[index] = UpdateBreathOutPrompt;
 		stateUpdateDelegates[index] += MoveTimescaleSlow;
 		
-		index = 7;
+		index = (int)GameStates.LOWHOLD;
 		stateUpdateDelegates[index] = MoveTimescaleSlow;
 		
-		index = 8;
+		index = (int)GameStates.CHECKEVENTS;
 		stateUpdateDelegates[index] = MoveTimescaleNormal;
 
 	}
