@@ -96,9 +96,9 @@ public class CoinBar : MonoBehaviour {
 	/// Index 0 is always firstCoin, which stays in the scene; only the pooled copies from index 1
 	/// up go back to the pool.
 	/// </summary>
-	public void ReInit(int num)
+	public void ReInit(int count)
 	{
-		coinNum = num;
+		coinNum = count;
 		
 		if(coins != null)
 		{
