@@ -223,8 +223,7 @@ public class CalibrateController : BreathController
 				"Calibrated_Breath_Inhale",
 				(long)BreathingCalculator.GetCalibratedInhale());
 
-        int i = (int)GameStates.START;
-        stateUpdateDelegates[i] += UpdateEnded;
+        stateUpdateDelegates[(int)GameStates.START] += UpdateEnded;
     }
 
 
