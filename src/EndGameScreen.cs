@@ -192,10 +192,10 @@ public class EndGameScreen : MonoBehaviour {
 						continue;
 					
 					fmio.FadeOut(timer);
-					FadeMeInOut[] fmios = fmio.GetComponentsInChildren<FadeMeInOut>();
-					foreach(FadeMeInOut fmio2 in fmios)
+					FadeMeInOut[] childFaders = fmio.GetComponentsInChildren<FadeMeInOut>();
+					foreach(FadeMeInOut childFader in childFaders)
 					{
-						fmio2.FadeOut(0.5f);
+						childFader.FadeOut(0.5f);
 					}
 				}
 			}
