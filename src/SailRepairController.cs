@@ -203,10 +203,10 @@ public class SailRepairController : BreathController {
         }
         //report analytics on game end
         SendAnalyticsViewOnStart.SendScreen("Popper Game Ended");
-        int endGameSelection = EndGameScreen.S_DoEndGameScreen();
+        int starRating = EndGameScreen.S_DoEndGameScreen();
         showFailPrompt = false;
-        // A selection of 0 switches later rounds to the alternate first-tap prompt, firstTap2.
-        if (endGameSelection == 0) {
+        // A star rating of 0 switches later rounds to the alternate first-tap prompt, firstTap2.
+        if (starRating == 0) {
             showFailPrompt = true;
         }
     }
@@ -221,7 +221,6 @@ public class SailRepairController : BreathController {
         // The indices are game states, and 0 and 1 are left as the base class set them. Each index
         // needs a start and a check-end delegate, plus an optional update delegate.
         int i = 2;
-        i = 2;
 		stateStartDelegates[i] = OnStartPhase;
 		stateCheckEndDelegates[i] = CheckTimer;
 		stateUpdateDelegates[i] = null;
