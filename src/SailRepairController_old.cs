@@ -271,11 +271,11 @@ public class SailRepairController_old : BreathController
 			timerController.SetStartTimer(false, false);
 		}
 		SendAnalyticsViewOnStart.SendScreen("Popper Game Ended");
-		int autoEnd = EndGameScreen.S_DoEndGameScreen();
+		int starRating = EndGameScreen.S_DoEndGameScreen();
 		showFailPrompt = false;
 		// A zero from the end screen leaves showFailPrompt set, so the next round shows firstTap2
 		// instead of firstTap1.
-		if(autoEnd == 0)
+		if(starRating == 0)
 		{
 			showFailPrompt = true;
 		}
