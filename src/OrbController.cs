@@ -226,8 +226,7 @@ public class OrbController : MonoBehaviour {
 
 		if ( spawnPointMe && pointMe != null )
 		{
-			GameObject go = (GameObject)Instantiate( pointMe, transform.position, Quaternion.identity );
-			pointMeGO = go;
+			pointMeGO = (GameObject)Instantiate( pointMe, transform.position, Quaternion.identity );
 		}
 	}
 	
