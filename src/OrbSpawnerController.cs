@@ -150,14 +150,14 @@ public class OrbSpawnerController : MonoBehaviour {
 		if ( orbSpawnerController == null || orbSpawnerController.spawningOrbs == null )
 			return 0;
 
-		int num = 0;
+		int readyCount = 0;
 		foreach ( OrbController orb in orbSpawnerController.spawningOrbs )
 		{
 			if ( orb.currState == OrbController.STATE.READY || orb.currState == OrbController.STATE.SPAWNING )
-				num++;
+				readyCount++;
 		}
 
-		return num;
+		return readyCount;
 	}
 
 	public int GetOrbNum()
