@@ -68,7 +68,7 @@ public class ScalePulser : MonoBehaviour {
 			timer = 0.0f;	
 		}
 		
-		target.transform.localScale = Vector3.Lerp(oriScale, pulseScale, 1.0f - ((float)(timer/pulseUpTime)));
+		target.transform.localScale = Vector3.Lerp(oriScale, pulseScale, 1.0f - (timer/pulseUpTime));
 		
 		
 		if (timer <= 0) {
