@@ -25,7 +25,7 @@ public class SoundManager : MonoBehaviour {
 	
 	protected float timer;
 	protected float easeTimer, easeTimeStart;
-	protected float easetVal;
+	protected float easeVolume;
 	
 	protected static float coinTimer = 2.0f;
 	protected int currCoinSound = 0;
@@ -324,7 +324,7 @@ public class SoundManager : MonoBehaviour {
 	/// </summary>
 	protected void EaseInBreath (float easeTo, float time) {
 		
-		easetVal = easeTo;
+		easeVolume = easeTo;
 		easeTimeStart = easeTimer = time;
 		
 		updateBreathSounds = UpdateEaseIn;
@@ -333,7 +333,7 @@ public class SoundManager : MonoBehaviour {
 	
 	protected void EaseOutBreath (float easeTo, float time) {
 		
-		easetVal = easeTo;
+		easeVolume = easeTo;
 		easeTimeStart = easeTimer = time;
 		
 		updateBreathSounds = UpdateEaseOut;
@@ -362,7 +362,7 @@ public class SoundManager : MonoBehaviour {
 			easeTimer = 0f;
 		}
 		
-		inhaleExhaleSource.volume = easetVal * (1.0f - (easeTimer/((float)(easeTimeStart))));
+		inhaleExhaleSource.volume = easeVolume * (1.0f - (easeTimer/easeTimeStart));
 		
 	}
 	
@@ -378,7 +378,7 @@ public class SoundManager : MonoBehaviour {
 		
 		// Example: easeTo 0.6 with 0.5 s of 1 s left gives 0.3; it reaches 0 on the frame the
 		// source stops.
-		inhaleExhaleSource.volume = easetVal * (easeTimer/((float)(easeTimeStart)));
+		inhaleExhaleSource.volume = easeVolume * (easeTimer/easeTimeStart);
 		
 	}
 	
