@@ -168,7 +168,7 @@ public class TutorialLevelController : MonoBehaviour
 			breathIndicator.StartHold(newTimer);
 
 			inhaleFX.BoolPlayFalse(string.Empty, true);
-			((FadeMeInOut)fingerSpriteRenderer.GetComponent<FadeMeInOut>()).FadeIn(0.5f);
+			fingerSpriteRenderer.GetComponent<FadeMeInOut>().FadeIn(0.5f);
 			fingerSpriteRenderer.sprite = fingerSprites[0];
 			
 			break;
@@ -200,7 +200,7 @@ public class TutorialLevelController : MonoBehaviour
 			fingerSpriteRenderer.sprite = fingerSprites[0];
 			finishCoin.TriggerStr("Pickup");
 
-			((FadeMeInOut)fingerSpriteRenderer.GetComponent<FadeMeInOut>()).FadeOut(0.5f);
+			fingerSpriteRenderer.GetComponent<FadeMeInOut>().FadeOut(0.5f);
 			break;
 
 		case 7:
@@ -254,7 +254,7 @@ public class TutorialLevelController : MonoBehaviour
 
 			newTimer = 3f;
 
-			((FadeMeInOut)fingerSpriteRenderer.GetComponent<FadeMeInOut>()).FadeOut(0.5f);
+			fingerSpriteRenderer.GetComponent<FadeMeInOut>().FadeOut(0.5f);
 			break;
 		case 11:
 			newTimer = 2f;
