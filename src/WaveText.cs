@@ -45,8 +45,8 @@ public class WaveText : MonoBehaviour {
 		if (waveTimer >= 360f) {
 			waveTimer -= 360f;
 		}
-		int f = Mathf.Clamp(Mathf.FloorToInt(waveTimer), 0, 359);
-		transform.localEulerAngles = oriRot + Vector3.forward * (waveTilt * GetSines()[f]);
+		int degree = Mathf.Clamp(Mathf.FloorToInt(waveTimer), 0, 359);
+		transform.localEulerAngles = oriRot + Vector3.forward * (waveTilt * GetSines()[degree]);
 	}
 
 	protected void Init() {
