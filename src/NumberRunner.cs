@@ -74,7 +74,7 @@ public class NumberRunner : MonoBehaviour
 		}
 		// CeilToInt rounds toward the target while counting up. For example, going from 0 to 10,
 		// with 0.25 of the time gone, shows 3.
-		this.currNum = this.startnum + Mathf.CeilToInt((float)(this.targetNum - this.startnum) * (1f - this.timer / this.startTimer));
+		this.currNum = this.startnum + Mathf.CeilToInt((this.targetNum - this.startnum) * (1f - this.timer / this.startTimer));
 		this.uiText.text = string.Empty + this.currNum;
 	}
 }
