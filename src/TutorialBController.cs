@@ -237,7 +237,6 @@ public class TutorialBController : BreathController
 		release2Delegate = UpdateHold;
 		
 		int idx = (int)GameStates.START;
-		idx = (int)GameStates.START;
 		stateStartDelegates[idx] = OnStartPhase;
 		stateCheckEndDelegates[idx] = WaitPlayerInput;
 		stateUpdateDelegates[idx] = StartPhaseWaitOops;
@@ -320,7 +319,7 @@ public class TutorialBController : BreathController
 		{
 			// Playback rate that runs all lung frames over the inhale, e.g. 60 frames over 2
 			// seconds gives 30 per second.
-			float multiplier = lungs.GetFrames()/1f/timer;
+			float multiplier = lungs.GetFrames()/timer;
 			lungs.Play(true, false, multiplier);
 		}
 			
@@ -430,7 +429,7 @@ public class TutorialBController : BreathController
 			float currframe = lungs.CurrentFrame();
 			// Plays the lungs backward from the frame they stopped on, so they reach frame 0 as
 			// the exhale timer ends.
-			float multiplier = currframe/1f/timer;
+			float multiplier = currframe/timer;
 			lungs.Play(false, true, multiplier);
 		}
 		
