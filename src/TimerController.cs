@@ -45,13 +45,13 @@ public class TimerController : MonoBehaviour {
         // Tens of seconds, 0 to 5: e.g. 83 s gives 23 % 60, then 2.
         tenSec.GoToFrame(Mathf.FloorToInt(currTimer % 60 * 0.1f));
 
-        float min = Mathf.Floor(currTimer / 60);
+        float minutes = Mathf.Floor(currTimer / 60);
 
-        oneMin.GoToFrame(Mathf.FloorToInt(min % 10));
+        oneMin.GoToFrame(Mathf.FloorToInt(minutes % 10));
         if(tenMin != null)
         {
             // Capped at 9, so the shown minutes stop at 99.
-            tenMin.GoToFrame(Mathf.Min(Mathf.FloorToInt(min * 0.1f), 9));
+            tenMin.GoToFrame(Mathf.Min(Mathf.FloorToInt(minutes * 0.1f), 9));
         }
 	}
 }
