@@ -216,13 +216,13 @@ public static class Engine {
 	static void Broadcast(string message) {
 		foreach (MonoBehaviour mb in behaviours.ToArray()) if (mb.started && !mb.destroyed && mb.isActiveAndEnabled) Call(mb, message, null);
 	}
-	internal static MethodInfo Find(Type type, string name, int args) {
-		string key = type.FullName + ":" + name + ":" + args;
+	internal static MethodInfo Find(Type type, string name, int argCount) {
+		string key = type.FullName + ":" + name + ":" + argCount;
 		MethodInfo m;
 		if (methods.TryGetValue(key, out m)) return m;
 		for (Type t = type; m == null && t != null && t != typeof(Object); t = t.BaseType)
 			foreach (MethodInfo mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if (mi.Name == name && mi.GetParameters().Length == args) { m = mi; break; }
+				if (mi.Name == name && mi.GetParameters().Length == argCount) { m = mi; break; }
 		methods[key] = m;
 		return m;
 	}
@@ -267,10 +267,10 @@ public static class Engine {
 			try { more = top.MoveNext(); } catch (Exception e) { Debug.LogException(e); co.done = true; return; }
 			if (co.done) return;
 			if (!more) { co.stack.Pop(); continue; }
-			object y = top.Current;
-			if (y is IEnumerator) { co.stack.Push((IEnumerator)y); continue; }
-			co.wait = y;
-			if (y is WaitForSeconds) co.waitUntil = Time.time + ((WaitForSeconds)y).seconds;
+			object yielded = top.Current;
+			if (yielded is IEnumerator) { co.stack.Push((IEnumerator)yielded); continue; }
+			co.wait = yielded;
+			if (yielded is WaitForSeconds) co.waitUntil = Time.time + ((WaitForSeconds)yielded).seconds;
 			return;
 		}
 		co.done = true;
