@@ -73,7 +73,7 @@ public class Player {
 			if (t == null) Debug.LogError("toggle: no active " + rest); else t.isOn = !t.isOn;
 			break;
 		}
-		case "web": { string[] pa = rest.Split(new[] { ' ' }, 2); Engine.Web(pa[0], pa.Length > 1 ? pa[1] : ""); break; }
+		case "web": { string[] pathAndArgs = rest.Split(new[] { ' ' }, 2); Engine.Web(pathAndArgs[0], pathAndArgs.Length > 1 ? pathAndArgs[1] : ""); break; }
 		default: Debug.LogError("Unknown input action: " + action); break;
 		}
 	}
