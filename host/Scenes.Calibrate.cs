@@ -10,11 +10,11 @@ public static partial class Scenes {
 		GameObject touch = Add<PlayerTouchController>("TouchController").gameObject;
 		touch.AddComponent<PressGesture>(); touch.AddComponent<PanGesture>(); touch.AddComponent<ReleaseGesture>(); touch.AddComponent<FlickGesture>();
 
-		PlayerController bi = Indicator(-1.5f);
+		PlayerController indicator = Indicator(-1.5f);
 
 		CalibrateController cc = new GameObject("Calibrate", typeof(Animator)).AddComponent<CalibrateController>();
 		cc.tutorialBIPos = new Vector3(0, -4f, 0);
-		cc.playerBI = Art<FadeMeInOut>("BIGlow", bi.transform);
+		cc.playerBI = Art<FadeMeInOut>("BIGlow", indicator.transform);
 		cc.throbber = Add<RotaterController>("Throbber", cc.transform);
 		Art<FadeMeInOut>("ThrobberRing", cc.throbber.transform);
 		cc.endFadeouts = new GameObject("EndFadeouts");
