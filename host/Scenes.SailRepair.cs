@@ -135,13 +135,13 @@ public static partial class Scenes {
 		TimerController t = new GameObject("Timer").AddComponent<TimerController>();
 		t.transform.SetParent(parent, false);
 		Sprite[] frames = Frames(10);
-		VariableFrameAnim[] d = new VariableFrameAnim[4];
+		VariableFrameAnim[] digits = new VariableFrameAnim[4];
 		for (int i = 0; i < 4; i++) {
-			d[i] = new GameObject("Digit" + i, typeof(SpriteRenderer)).AddComponent<VariableFrameAnim>();
-			d[i].frames = frames;
-			d[i].transform.SetParent(t.transform, false);
+			digits[i] = new GameObject("Digit" + i, typeof(SpriteRenderer)).AddComponent<VariableFrameAnim>();
+			digits[i].frames = frames;
+			digits[i].transform.SetParent(t.transform, false);
 		}
-		t.tenMin = d[0]; t.oneMin = d[1]; t.tenSec = d[2]; t.oneSec = d[3];
+		t.tenMin = digits[0]; t.oneMin = digits[1]; t.tenSec = digits[2]; t.oneSec = digits[3];
 		return t;
 	}
 
