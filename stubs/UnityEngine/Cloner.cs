@@ -33,9 +33,9 @@ internal static class Cloner {
 		map[src] = go; map[src.transform] = t;
 		foreach (Component c in src.components) {
 			if (c is Transform || c.destroyed) continue;
-			Component cc = (Component)Activator.CreateInstance(c.GetType(), true);
-			go.Attach(cc);
-			map[c] = cc;
+			Component copy = (Component)Activator.CreateInstance(c.GetType(), true);
+			go.Attach(copy);
+			map[c] = copy;
 		}
 		foreach (Transform ch in src.transform.children) CopyTree(ch.gameObject, t, map);
 		return go;
